@@ -1,0 +1,44 @@
+using System.Diagnostics;
+
+using System.Windows;
+using System.Windows.Threading;
+using System.Net.NetworkInformation;
+
+using System.Management;
+using System.Diagnostics.Tracing;
+using DCWlanProfile;
+using System.Net.Sockets;
+using System.Xml.Serialization;
+
+
+class MyTraceSource : TraceSource
+{
+   /// <summary>
+   /// Stays null when the two-argument constructor is used.
+   /// </summary>
+   protected string useseperatedlogfileattribute;
+   public MyTraceSource(string s, SourceLevels l)
+      : base(s, l)
+   { }
+
+   public MyTraceSource(string s)
+      : base(s)
+   {
+      useseperatedlogfileattribute = "";
+   }
+
+
+   public string UseSeperatedLogFileAttribute { set { useseperatedlogfileattribute = value; } }
+
+   /// <summary>
+   /// Declaring the attribute lets a TraceSource entry in the config file carry
+   /// UseSeperatedLogFileAttribute. Without it, TraceSource rejects the attribute as unsupported.
+   /// </summary>
+   protected override string[] GetSupportedAttributes()
+   {
+      string[] mystrs = null;
+      mystrs = new string[1];
+      mystrs[0] = "UseSeperatedLogFileAttribute";
+      return mystrs;
+   }
+}

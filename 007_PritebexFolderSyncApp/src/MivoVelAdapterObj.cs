@@ -1,0 +1,9 @@
+namespace Pritebex.FolderSyncApp
+{
+    public class MivoVelAdapterObj
+    {
+        public MivoVelAdapterObj()
+        {
+        }
+    }
+}

@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Pritebex.P2PUIMain.ObjLib;
+using Pritebex.DCWlan;
+using Pritebex.Trace;
+using AutoNetwork;
+using Pritebex.P2PUIMain.CustomMessageBox;
+using Pritebex.DirectClient;
+
+
+namespace Pritebex.P2PUIMain.CustomWizard
+{
+    /// <summary>
+    /// Drives an invite-first connection: the peer is invited, and a PIN is asked for only if the
+    /// session requests one. Only one request can be in flight, because a new one is refused unless
+    /// the state is NotInited.
+    /// </summary>
+    class NewConnReqInviteDeviceManager : NewConnReqInviteDeviceStateMachine
+    {
+        #region variables
+        private DCMainObj m_p2pConnecitonCore;
+        private ConnectionReqManager m_mainManager;
+        private DCP2PDevice m_currPendingDevice;
+        private DirectDevice m_currPendingDDDevie;
+        private string m_pin = "";
+        public FinisheventHandler OnFinish;
+        #endregion
+
+        #region public function
+        public NewConnReqInviteDeviceManager(DCMainObj dcCore, ConnectionReqManager mainManager)
+        {
+            m_p2pConnecitonCore = dcCore;
+            m_mainManager = mainManager;
+            OnStateChanged += OnMyStateChanged;
+        }
+        /// <summary>
+        /// Returns false without touching state when the device or its Tag is null, when the Tag
+        /// does not implement DCP2PDevice, or when a request is already running.
+        /// </summary>
+        public bool IssueNewConnectionRequest(DirectDevice devInf)
+        {
+            if (devInf == null || devInf.Tag == null)
+            {
+                AthTrace.Error("Issued a new conection request with null parameter");
+                return false;
+            }
+            // The Tag is cast to DCP2PDevice below, so this check keeps the cast from throwing.
+            if (!devInf.Tag.GetType().GetInterfaces().Contains(typeof(DCP2PDevice)))
+            {
+                AthTrace.Error("Issued a new conection request with wrong type of parameter");
+                return false;
+            }
+            if (State != NewConnReqInviteDeviceStates.NotInited)
+            {
+                AthTrace.Error("Issued a new conection request when the request manager is still in process");
+                return false;
+            }
+
+            // Reset runs before the new device and PIN are stored, so nothing from an earlier
+            // request remains.
+            Reset();
+
+            // An empty PIN makes the Connecting state pick QuickConnect instead of UseTheirPin.
+            m_pin = "";
+            m_currPendingDDDevie = devInf;
+            m_currPendingDevice = (DCP2PDevice)devInf.Tag;
+            // Both triggers fire back to back, so Discovering is left at once and the invite goes
+            // out in the same call.
+            this.UpdateState(NewConnReqInviteDeviceTriggers.StartDiscover);
+            this.UpdateState(NewConnReqInviteDeviceTriggers.StartInvite);
+            return true;
+        }
+        
+        /// <summary>
+        /// Resets before notifying, so the OnFinish handler sees NotInited and can issue a new
+        /// request right away.
+        /// </summary>
+        protected void FirstFinishEvent(ConnectionReqStatus status)
+        {
+            this.Reset();
+            if (OnFinish != null)
+            {
+                OnFinish(this, status);
+            }
+        }
+        public void AdapterEventHandler(object sender, DCEventArgs e)
+        {
+            AthTrace.Debug("NewDeviceConnectionRequestManager Invite device handler:" + e.type.ToString());
+            switch (e.type)
+            {
+                case DCEventType.DC_CONNECTION_RESULT:
+                    string deviceAddress;
+                    // The reported address has its colons removed and is upper-cased, then matched
+                    // against the pending address with its first two characters dropped. For
+                    // example, "aa:bb:cc:dd:ee:ff" becomes "AABBCCDDEEFF". Results for other
+                    // devices are ignored.
+                    deviceAddress = e.description.Replace(":", "").ToUpper();
+                    if (deviceAddress.Contains(m_currPendingDevice.Address.ToString().Remove(0, 2)))
+                    {
+                        this.UpdateState(NewConnReqInviteDeviceTriggers.Connected);
+                        break;
+                    }
+                    break;
+                // Either event moves on to connecting with whatever PIN is held. That PIN is empty
+                // unless OnDisplayPinReturned has already supplied one.
+                case DCEventType.DC_P2PSESSION_EVENT_WAITING_FOR_ACTION:
+                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_ACCEPTED:                
+                    this.UpdateState(NewConnReqInviteDeviceTriggers.StartConnect);
+                    break;
+                case DCEventType.DC_P2PSESSION_EVENT_LOCAL_REQUEST_DISPLAY_PASSPHASE:
+                    this.UpdateState(NewConnReqInviteDeviceTriggers.RequestPin);
+                    break;
+                case DCEventType.DC_P2PSESSION_EVENT_FAILED:
+                    this.UpdateState(NewConnReqInviteDeviceTriggers.Failed);
+                    break;
+                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_DEVICE_DID_NOT_CONFIRM_IN_SESSION:
+                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_REJECTED:
+                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_DESIRED_CONFIG_FORMAT:
+                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_TIMEOUT:
+                case DCEventType.DC_DATA_MESSAGING:                
+                case DCEventType.DC_P2P_AUTHENTICATION_OVER:
+                case DCEventType.DC_CONFIGURATION_RESULT_EVENT:
+                default:
+                    //ignore these events
+                    break;
+                // These events count as a failure only while Connecting. In any other state they
+                // are ignored.
+                case DCEventType.DC_START_ACTIVITY_RESULT:
+                case DCEventType.DC_STOP_ACTIVITY_RESULT:
+                case DCEventType.DC_P2PSESSION_EVENT_GROUP_STARTED:
+                    if (State == NewConnReqInviteDeviceStates.Connecting)
+                    {
+                        this.UpdateState(NewConnReqInviteDeviceTriggers.Failed);
+                        break;
+                    }
+                    break;
+            }
+        }
+
+        #endregion
+
+        #region private function
+        /// <summary>
+        /// Runs on each state entry and performs that state's side effect. Terminal states end by
+        /// calling FirstFinishEvent, which resets the machine.
+        /// </summary>
+        private void OnMyStateChanged(NewConnReqInviteDeviceStates currState, NewConnReqInviteDeviceStates lastState, NewConnReqInviteDeviceTriggers trigger)
+        {
+            string err = "";
+            bool ret = false;
+            switch (currState)
+            {
+                case NewConnReqInviteDeviceStates.Inviting:
+                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Inviting);
+                    m_p2pConnecitonCore.InvitePeer(m_currPendingDevice, null);
+                    break;
+                case NewConnReqInviteDeviceStates.WaitForPin:
+                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.WaitForPin);
+                    break;
+                case NewConnReqInviteDeviceStates.Connecting:
+                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Connecting);
+                    // A PIN entered by the user selects UseTheirPin. Without one, QuickConnect is
+                    // used.
+                    if (m_pin != "")
+                    {
+                        ret = m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out err, null);
+                    }
+                    else
+                    {
+                        ret = m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, SimpleConnectWizard.ConnectionTypes.QuickConnect, m_pin, out err, null);
+                    }
+                    // A failed call finishes the request at once instead of waiting for the
+                    // Connecting timer.
+                    if (!ret)
+                    {
+                        FirstFinishEvent(ConnectionReqStatus.Failed);
+                    }
+                    break;
+                case NewConnReqInviteDeviceStates.Connected:
+                    // Success is reported before the device details are saved, so the OnFinish
+                    // handler runs before SaveDeviceNetworkInfo.
+                    FirstFinishEvent(ConnectionReqStatus.Success);
+                    AddDirectDisplayDevice();
+                    break;
+                case NewConnReqInviteDeviceStates.Timeout:
+                    // Only a timeout while still Discovering is reported as a discovery timeout. A
+                    // timeout in any later state is reported as a plain failure.
+                    if (lastState == NewConnReqInviteDeviceStates.Discovering)
+                    {
+                        FirstFinishEvent(ConnectionReqStatus.DeviceDiscoveryTimeout);
+                    }
+                    else
+                    {
+                        FirstFinishEvent(ConnectionReqStatus.Failed);
+                    }
+                    break;
+                case NewConnReqInviteDeviceStates.Failed:
+                    FirstFinishEvent(ConnectionReqStatus.Failed);
+                    break;
+                default:
+                    break;
+            }
+        }
+        private void AddDirectDisplayDevice()
+        {
+            String pName;
+            String pIPAddress;
+            String pMacAddress;
+            pName = m_currPendingDevice.name;
+            pIPAddress = "";
+            pMacAddress = m_currPendingDevice.Address.ToString();
+            foreach (DCDevice device in m_p2pConnecitonCore.neighbors)
+            {
+                if (ConnectionReqManager.IfMacAddressMatch(m_currPendingDevice.Address, device.Address))
+                {
+                    m_mainManager.SaveDeviceNetworkInfo(device);
+                    if (device.name != "")
+                    {
+                        pName = device.name;
+                    }
+                    if ((device.ipAddress.ToString() != "") && (device.ipAddress.ToString() != "0.0.0.0"))
+                    {
+                        pIPAddress = device.ipAddress.ToString();
+                    }
+                    break;
+                }
+            }
+            AthTrace.Debug("Successfully added a new device. name:" + pName + " mac:" + pMacAddress + " ip:" + pIPAddress);
+        }
+
+        #endregion
+
+        #region public UI function
+        public void OnDisplayPinReturned(DirectDevice devInf, string pin)
+        {
+            // A PIN for a different device, or an empty PIN, is not accepted. The UI is asked to
+            // prompt for the PIN again.
+            if ((m_currPendingDDDevie == devInf) && (pin != ""))
+            {
+                m_pin = pin;
+                this.UpdateState(NewConnReqInviteDeviceTriggers.StartConnect);
+            }
+            else
+            {
+                m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.WaitForPin);
+            }
+        }
+
+        /// <summary>
+        /// Does nothing when no request is active, so no finish event is raised for an idle
+        /// manager.
+        /// </summary>
+        public void CancelConnectionRequest()
+        {
+            if (State != NewConnReqInviteDeviceStates.NotInited)
+            {
+                FirstFinishEvent(ConnectionReqStatus.CanceledByUser);
+            }
+        }
+
+        #endregion
+    }
+}
