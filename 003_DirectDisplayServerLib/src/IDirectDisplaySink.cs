@@ -59,6 +59,8 @@ namespace DirectDisplayServerLib
     public class DirectDisplaySinkClass : IDirectDisplaySink, DirectDisplaySink, _IDirectDisplaySinkEvents_Event
     {
         
+        public virtual extern event _IDirectDisplaySinkEvents_DirectDisplayEventEventHandler DirectDisplayEvent;
+
         // NOTE: The following methods are implemented 
         // automatically at run-time.
 

@@ -59,6 +59,8 @@ namespace DirectDisplayServerLib
     public class DirectDisplaySourceClass : IDirectDisplaySource, DirectDisplaySource, _IDirectDisplaySourceEvents_Event
     {
         
+        public virtual extern event _IDirectDisplaySourceEvents_DirectDisplayEventEventHandler DirectDisplayEvent;
+
         // NOTE: The following methods are implemented 
         // automatically at run-time.
 
