@@ -24,7 +24,7 @@ namespace DCAdmin
         /// <summary>
         /// Created by InitAdminTrace; every logging call assumes it is already set.
         /// </summary>
-        static TraceSource _traceSource = null;
+        static AdminTraceSource _traceSource = null;
         static string eventLogsrc = "MivoVelAdmin";
         static string logName = "MivoVelAdminLog";
         static string logFileName = "";
@@ -221,7 +221,10 @@ namespace DCAdmin
             Process[] p = Process.GetProcessesByName(processName);
             foreach (Process proc in p)
             {
-                if (!proc.WaitForExit(5000))
+                // Polled: Mono's WaitForExit returns at once for a process it did not start.
+                for (int waited = 0; waited < 5000 && !proc.HasExited; waited += 100)
+                    System.Threading.Thread.Sleep(100);
+                if (!proc.HasExited)
                 {
                     proc.Kill();
                 }
@@ -255,7 +258,7 @@ namespace DCAdmin
         /// </summary>
         public static void InitAdminTrace()
         {
-            _traceSource = new TraceSource("DCAdminTrace");
+            _traceSource = new AdminTraceSource("DCAdminTrace");
             _traceSource.Switch.Level = SourceLevels.All;
 
             try

@@ -28,9 +28,9 @@ namespace DCFWHelper
         //Pritebex firewall rule stuff
 
         int CurrentProfilesBitMask = 0;
-        Type tNetFwPolicy2 = Type.GetTypeFromProgID("HNetCfg.FwPolicy2");
+        Type tNetFwPolicy2 = typeof(NetFwTypeLib.FwPolicy2); // stand-in of HNetCfg.FwPolicy2
 
-        Type typeFWRule = Type.GetTypeFromProgID("HNetCfg.FWRule");
+        Type typeFWRule = typeof(NetFwTypeLib.FWRule); // stand-in of HNetCfg.FWRule
        
         /// <summary>
         /// Group name stamped on every rule AddRule creates.
