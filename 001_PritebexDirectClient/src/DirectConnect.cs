@@ -80,7 +80,8 @@ public enum DCConnectionEventType {
 	  	Connecting,		/// Negotiating Connection
 	  	Connected,		/// Successful Connection
 	  	ConnectFail,	/// Unable to connect to the device
-		Timeout			/// Connection timed out.
+		Timeout,		/// Connection timed out.
+		Canceled		/// Connection request canceled
       };
 
 /**

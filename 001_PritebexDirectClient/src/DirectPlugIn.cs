@@ -19,26 +19,21 @@ DirectClient application should call IDirectConnect in order to communicate with
  */
 public interface IDirectConnect {
    
-	  	  /**
-	  * connect to a device offering the service. 
-	  * @param[in] type	service to be connected
-	  * @param[in] bPersist	whether the connection is persistent
-	  * @return 	DCResult
-	  */
-	  	 DCResult ConnectService(ServiceType type,bool bPersist);
-	  	 
    /** 
-	  * connect to the new device.  
+	  * connect to the new device, or with no device start this computer's own group.  
 	  * @param[in] device to be connected
+	  * @param[in] scenario how the connection is made
+	  * @param[in] persist whether the connection is persistent
 	  * @return 	DCResult
 	  */
-	  	 DCResult ConnectDevice(DirectDevice conn);
+	  	 DCResult ConnectDevice(DirectDevice conn, ConnectionScenario scenario, bool persist);
 	  	
     /** 
 	   * Cancel connection 
+	   * @param[in] disconnect whether to drop a connection already made
 	   * @return DCResult
 	   */
-	  	 DCResult CancelConnect();
+	  	 DCResult CancelConnect(bool disconnect);
 	  	 
    /** 
 	  * Disconnect only the wifi direct connection not the Wifi connection 
@@ -49,9 +44,9 @@ public interface IDirectConnect {
 	  	
     /**
      * Set the display information to DC Service SDK
-     * @ param[in]DDDisplayDeviceInfo - device info
+     * @ param[in]DDWFDInfo - device info
      * @return DCResult */
-     	 DCResult SetDisplayInformation(DDDisplayDeviceInfo ddInfo) ;
+     	 DCResult SetWFDInformation(DDWFDInfo ddInfo) ;
      
      /** 
           * Set device pin
@@ -63,9 +58,10 @@ public interface IDirectConnect {
     
     /** 
 	   * Start discovering devices so that they will be reported. Discovery is automatically terminated after connection.
+	   * @param[in] force discover even while Wi-Fi Direct is disabled
 	   * @return 	DCResult
 	   */ 
-	    DCResult StartDiscovery();    
+	    DCResult StartDiscovery(bool force);    
 	  	 
     /** 
 	   * Save the connection so that it will be  automatically reconnectable database
@@ -76,7 +72,27 @@ public interface IDirectConnect {
 	  /**
 	   * Return connected devices
 	   */
-	  	DirectDeviceList connectedDevices { get; }
+	  	DirectDevice[] GetConnectedDevices();
+
+	  /**
+	   * Return the devices saved for the service
+	   */
+	  	DirectDevice[] GetSavedDevices(ServiceType type);
+
+	  /**
+	   * All devices found or connected, kept up to date
+	   */
+	  	ReadOnlyDirectDeviceList allDevices { get; }
+
+	  /**
+	   * Forget a device: it is no longer reconnected
+	   */
+	  	DCResult RemoveDevice(DirectDevice device);
+
+	  /**
+	   * How strongly this computer asks to be group owner
+	   */
+	  	int GOIntentionLevel { get; set; }
 	  	 
 	  	 
      /** 
@@ -124,7 +140,12 @@ public interface IDCDeviceNotificationSink {
 	  *  Clients can display UI in response to status
 	  *  @param[in] status of connect
 	  */
-	void OnConnectionReqStatusChange(ConnectionReqStatus status);  
+	void OnConnectionReqStatusChange(ConnectionReqStatus status, DirectDevice device);  
+
+/** 
+	  * WFD connection to the device is about to be closed.  
+	  * @param[in] connObj reference to the device, or null for the current connection */
+	 void OnDisconnecting(DirectDevice connObj);
     
   };
 

@@ -69,6 +69,8 @@ namespace Pritebex.DirectClient
         CommandPending,
         SessionStarted,
         StreamStared,
+        P2PDisplayResInvalid,
+        P2PDisplayResIndeterminate,
     }
 
     /// <summary>

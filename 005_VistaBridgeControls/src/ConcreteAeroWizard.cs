@@ -9,7 +9,6 @@ namespace VistaBridgeControls
     using System.Windows.Automation.Peers;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
-    using VistaBridgeLibrary;
     
     
     /// <summary>
@@ -22,6 +21,7 @@ namespace VistaBridgeControls
         /// </summary>
         public ConcreteAeroWizard()
         {
+            InitializeComponent();
         }
         
 

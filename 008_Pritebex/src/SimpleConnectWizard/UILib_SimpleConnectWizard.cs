@@ -6,8 +6,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Microsoft.Windows.Controls.PropertyGrid;
-using Microsoft.Windows.Controls.PropertyGrid.Editors;
 using System.Windows.Media.Animation;
 using Pritebex.DCWlan;
 using Pritebex.DirectClient;
@@ -49,20 +47,3 @@ namespace SimpleConnectWizard
     }
     #endregion
 }//SimpleConnectWizard
-namespace SimpleConnectWizard.Pages
-{
-    /// <summary>
-    /// The zero default is Default, not NotInited, so an unassigned field reads as Default.
-    /// </summary>
-    public enum ResultStates
-    {
-        Default = 0,
-        Connecting = 1,
-        Inviting = 2,
-        ConnectingLegacy = 3,
-        Timeout = 4,
-        Success = 5,
-        Failure = 6,
-        NotInited = 7
-    }
-}

@@ -105,9 +105,9 @@ namespace Pritebex.DirectClient
                 // Connected exactly when a DCDevice is attached, as after DeviceConnected;
                 // otherwise available.
                 if (null != _dcDevice)
-                    return DirectDeviceStatus.DD_STATUS_CONNECTED;
+                    return DirectDeviceStatus.Connnected;
 
-                return DirectDeviceStatus.DD_STATUS_AVAILABLE;
+                return DirectDeviceStatus.NotConnected;
             }
         }
 

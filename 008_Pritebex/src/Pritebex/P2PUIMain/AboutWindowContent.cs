@@ -58,9 +58,9 @@ namespace Pritebex.P2PUIMain
                 try
                 {
                     string driver;
-                    // The driver file name depends on Wow.Is64BitOperatingSystem: athrx.sys when
+                    // The driver file name depends on whether the OS is 64-bit: athrx.sys when
                     // it is true and athr.sys otherwise, both under the system drivers folder.
-                    if (Wow.Is64BitOperatingSystem)
+                    if (DCAdmin.OSInfo.OSPlatform == DCAdmin.OSInfo.Platform.X64)
                         driver = Environment.SystemDirectory + @"\drivers\athrx.sys";
                     else
                         driver = Environment.SystemDirectory + @"\drivers\athr.sys";
@@ -119,7 +119,7 @@ namespace Pritebex.P2PUIMain
 
         private static String GetBinVersion(String binLastName)
         {
-            String install = CommonUtility.InstallationFolder();
+            String install = DCAdmin.DCRegHelper.GetInstallPath();
             // Directory.Exists is also false for a null or empty path, so those cases fall back to
             // the working directory as well.
             if (!Directory.Exists(install))

@@ -16,7 +16,6 @@ using Pritebex.P2PUIMain.UILib;
 using Pritebex.P2PUIMain.DevProperties;
 
 using Pritebex.P2PUIMain.Utils;
-using MessageUtil;
 
 namespace Pritebex.P2PUIMain
 {

@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using Pritebex.Trace;
 using Pritebex.P2PUIMain.ObjLib;
-using Pritebex.P2PUIMain.DataObj;
 using Pritebex.P2PUIMain.UILib;
 
 namespace SimpleConnectWizard.Pages

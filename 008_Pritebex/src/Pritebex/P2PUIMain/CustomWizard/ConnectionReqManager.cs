@@ -4,9 +4,6 @@ using Microsoft.Win32;
 using System.Threading;
 using Pritebex.DirectClient;
 using Pritebex.Trace;
-using Pritebex.P2PUIMain.UserConfig;
-using Pritebex.DirectClientHelper;
-using Pritebex.P2PUIMain.ScreenCap;
 using Pritebex.P2PUIMain.ObjLib;
 using Pritebex.DCWlan;
 using Pritebex.P2PUIMain.Utils;
@@ -14,16 +11,6 @@ using System.Net.NetworkInformation;
 
 namespace Pritebex.P2PUIMain.CustomWizard
 {
-    enum ConnectionRequestType
-    { 
-        None = 0,
-        NewDeviceConnQuickConnect = 1,
-        NewDeviceConnPinConnect = 2,
-        NewDeviceConnGODevicePin = 3,
-        NewDeviceConnInviteConnect = 4,
-        Reconnection = 5,
-    }
-   
     class ConnectionReqManager
     {
         DCMainObj m_p2pConnecitonCore;
@@ -120,8 +107,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
             m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
 
-            if (status == DirectClient.ConnectionReqStatus.ConnectionFail
-                || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
+            if (status == DirectClient.ConnectionReqStatus.ConnectFail
+                || status == DirectClient.ConnectionReqStatus.ConnectFail
                 || status == DirectClient.ConnectionReqStatus.Timeout
                 )
             {
@@ -138,8 +125,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
-            if (status == DirectClient.ConnectionReqStatus.ConnectionFail
-                || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
+            if (status == DirectClient.ConnectionReqStatus.ConnectFail
+                || status == DirectClient.ConnectionReqStatus.ConnectFail
                 || status == DirectClient.ConnectionReqStatus.Timeout
                 )
             {
@@ -153,8 +140,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
-            if (status == DirectClient.ConnectionReqStatus.ConnectionFail
-                || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
+            if (status == DirectClient.ConnectionReqStatus.ConnectFail
+                || status == DirectClient.ConnectionReqStatus.ConnectFail
                 || status == DirectClient.ConnectionReqStatus.Timeout
                 )
             {
@@ -169,8 +156,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
             m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
 
-            if (status == DirectClient.ConnectionReqStatus.ConnectionFail
-                || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
+            if (status == DirectClient.ConnectionReqStatus.ConnectFail
+                || status == DirectClient.ConnectionReqStatus.ConnectFail
                 || status == DirectClient.ConnectionReqStatus.Timeout
                 )
             {
@@ -187,8 +174,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
             m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
           
-            if (status == DirectClient.ConnectionReqStatus.ConnectionFail
-                || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
+            if (status == DirectClient.ConnectionReqStatus.ConnectFail
+                || status == DirectClient.ConnectionReqStatus.ConnectFail
                 || status == DirectClient.ConnectionReqStatus.Timeout
                 )
             {
@@ -206,8 +193,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
             if (ConnectionReqStatusChangeHandler != null)
             {
 
-                if (status == DirectClient.ConnectionReqStatus.ConnectionFail
-                    || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
+                if (status == DirectClient.ConnectionReqStatus.ConnectFail
+                    || status == DirectClient.ConnectionReqStatus.ConnectFail
                     || status == DirectClient.ConnectionReqStatus.Timeout
                     )
                 {
@@ -524,19 +511,19 @@ namespace Pritebex.P2PUIMain.CustomWizard
                         AthTrace.Debug("Issue ReconnectionRequest: " + device.address.ToString());
                         ret = this.ReconnectionRequest(dev.Address.ToString(), dev.name);
                     }
-                    else if (scenario == ConnectionScenario.ConnectionScenario_GO_DevicePIN)
+                    else if (scenario == ConnectionScenario.GODevicePin)
                     {
                         AthTrace.Debug("Issue NewConnReqGODevicePin: " + device.address.ToString());
                         m_currentDevice = device;
                         ret = this.NewConnReqGODevicePin(device);
                     }
-                    else if (scenario == ConnectionScenario.ConnectionScenario_QuickConnect)
+                    else if (scenario == ConnectionScenario.QuickConnect)
                     {
                         AthTrace.Debug("Issue NewConnReqQuickConnect: " + device.address.ToString());
                         m_currentDevice = device;
                         ret = this.NewConnReqQuickConnect(device);
                     }
-                    else if (scenario == ConnectionScenario.ConnectionScenario_KeyPadPin)
+                    else if (scenario == ConnectionScenario.PinConnect)
                     {
                         AthTrace.Debug("Issue NewConnReqPinConnect: " + device.address.ToString());
                         m_currentDevice = device;

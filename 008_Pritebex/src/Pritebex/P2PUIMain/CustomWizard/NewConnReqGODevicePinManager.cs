@@ -3,8 +3,6 @@ using System.Linq;
 using Pritebex.P2PUIMain.ObjLib;
 using Pritebex.DCWlan;
 using Pritebex.Trace;
-using AutoNetwork;
-using Pritebex.P2PUIMain.CustomMessageBox;
 using Pritebex.DirectClient;
 
 namespace Pritebex.P2PUIMain.CustomWizard
@@ -132,11 +130,11 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     m_p2pConnecitonCore.StartNewGOGroup(true);
                     break;
                 case NewConnReqGODevicePinStates.Inviting:
-                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Inviting);
+                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.InvitationSent);
                     m_p2pConnecitonCore.InvitePeer(m_currPendingDevice, null);
                     break;
                 case NewConnReqGODevicePinStates.WaitForPin:
-                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.WaitForPin);
+                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.PinEntry);
                     break;
                 case NewConnReqGODevicePinStates.Connecting:
                     m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Connecting);
@@ -144,13 +142,13 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // OnDisplayPinReturned stored.
                     if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out err, null))
                     {
-                        FirstFinishEvent(ConnectionReqStatus.Failed);
+                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
                     break;
                 case NewConnReqGODevicePinStates.Connected:
                     // Success is reported before the device details are saved, so the OnFinish
                     // handler runs before SaveDeviceNetworkInfo.
-                    FirstFinishEvent(ConnectionReqStatus.Success);
+                    FirstFinishEvent(ConnectionReqStatus.Connected);
                     AddDirectDisplayDevice();
                     break;
                 case NewConnReqGODevicePinStates.Timeout:
@@ -158,15 +156,15 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // timeout in any later state is reported as a plain failure.
                     if (lastState == NewConnReqGODevicePinStates.Discovering)
                     {
-                        FirstFinishEvent(ConnectionReqStatus.DeviceDiscoveryTimeout);
+                        FirstFinishEvent(ConnectionReqStatus.DiscoverFail);
                     }
                     else
                     {
-                        FirstFinishEvent(ConnectionReqStatus.Failed);
+                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
                     break;
                 case NewConnReqGODevicePinStates.Failed:
-                    FirstFinishEvent(ConnectionReqStatus.Failed);
+                    FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     break;
                 default:
                     break;
@@ -212,7 +210,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             }
             else
             {
-                m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.WaitForPin);
+                m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.PinEntry);
             }
         }
         /// <summary>
@@ -222,7 +220,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             if (State != NewConnReqGODevicePinStates.NotInited)
             {
-                FirstFinishEvent(ConnectionReqStatus.CanceledByUser);
+                FirstFinishEvent(ConnectionReqStatus.Canceled);
             }
         }
         #endregion

@@ -1,9 +1,6 @@
 using Pritebex.P2PUIMain.ObjLib;
 using Pritebex.DCWlan;
 using Pritebex.Trace;
-using AutoNetwork;
-using Pritebex.P2PUIMain.CustomMessageBox;
-using Pritebex.P2PUIMain.Task;
 using Pritebex.DirectClient;
 
 namespace Pritebex.P2PUIMain.CustomWizard

@@ -4,8 +4,6 @@ using System.Linq;
 using Pritebex.P2PUIMain.ObjLib;
 using Pritebex.DCWlan;
 using Pritebex.Trace;
-using AutoNetwork;
-using Pritebex.P2PUIMain.CustomMessageBox;
 using Pritebex.DirectClient;
 
 
@@ -152,11 +150,11 @@ namespace Pritebex.P2PUIMain.CustomWizard
             switch (currState)
             {
                 case NewConnReqInviteDeviceStates.Inviting:
-                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Inviting);
+                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.InvitationSent);
                     m_p2pConnecitonCore.InvitePeer(m_currPendingDevice, null);
                     break;
                 case NewConnReqInviteDeviceStates.WaitForPin:
-                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.WaitForPin);
+                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.PinEntry);
                     break;
                 case NewConnReqInviteDeviceStates.Connecting:
                     m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Connecting);
@@ -174,13 +172,13 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // Connecting timer.
                     if (!ret)
                     {
-                        FirstFinishEvent(ConnectionReqStatus.Failed);
+                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
                     break;
                 case NewConnReqInviteDeviceStates.Connected:
                     // Success is reported before the device details are saved, so the OnFinish
                     // handler runs before SaveDeviceNetworkInfo.
-                    FirstFinishEvent(ConnectionReqStatus.Success);
+                    FirstFinishEvent(ConnectionReqStatus.Connected);
                     AddDirectDisplayDevice();
                     break;
                 case NewConnReqInviteDeviceStates.Timeout:
@@ -188,15 +186,15 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // timeout in any later state is reported as a plain failure.
                     if (lastState == NewConnReqInviteDeviceStates.Discovering)
                     {
-                        FirstFinishEvent(ConnectionReqStatus.DeviceDiscoveryTimeout);
+                        FirstFinishEvent(ConnectionReqStatus.DiscoverFail);
                     }
                     else
                     {
-                        FirstFinishEvent(ConnectionReqStatus.Failed);
+                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
                     break;
                 case NewConnReqInviteDeviceStates.Failed:
-                    FirstFinishEvent(ConnectionReqStatus.Failed);
+                    FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     break;
                 default:
                     break;
@@ -243,7 +241,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             }
             else
             {
-                m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.WaitForPin);
+                m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.PinEntry);
             }
         }
 
@@ -255,7 +253,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             if (State != NewConnReqInviteDeviceStates.NotInited)
             {
-                FirstFinishEvent(ConnectionReqStatus.CanceledByUser);
+                FirstFinishEvent(ConnectionReqStatus.Canceled);
             }
         }
 

@@ -7,7 +7,6 @@ using Pritebex.DirectClient;
 using Pritebex.DCWlan;
 using SimpleConnectWizard;
 using Pritebex.P2PUIMain.ObjLib;
-using Pritebex.P2PUIMain.NetAPI;
 
 namespace Pritebex.P2PUIMain.CustomWizard
 {

@@ -3,15 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Pritebex.DirectClient;
 using Pritebex.DCWlan;
-using Pritebex.CommonPanel;
-using Pritebex.SvcConstant;
 using Pritebex.P2PUIMain.ObjLib;
-using Pritebex.P2PUIMain.Utility;
 using System.Threading;
-using Pritebex.P2PUIMain.Lib;
-using Pritebex.P2PUIMain.Config;
-using Pritebex.WinInf;
-using TeamDev.Redips.UILibrary;
 using System.Windows.Threading;
 using System.Net.NetworkInformation;
 using Pritebex.Trace;
@@ -433,7 +426,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // produces carries a stale tag and is ignored.
                     if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, specifiedNetworkPath, SimpleConnectWizard.ConnectionTypes.QuickConnect, "",out unpnpManufactureName))
                     {
-                        FirstFinishEvent(ConnectionReqStatus.Failed);
+                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }                    
 
                     break;
@@ -450,17 +443,17 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // reported as DevNotFound instead of Failed.
                     if (lastState == NewConnReqQuickConnectStates.Discovering)
                     {
-                        FirstFinishEvent(ConnectionReqStatus.DevNotFound);
+                        FirstFinishEvent(ConnectionReqStatus.DiscoverFail);
                     }
                     else
                     {
-                        FirstFinishEvent(ConnectionReqStatus.Failed);
+                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
 
                     break;
 
                 case NewConnReqQuickConnectStates.Failed:
-                    FirstFinishEvent(ConnectionReqStatus.Failed);
+                    FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     break;
                 default:
                     break;
@@ -504,7 +497,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             if (State != NewConnReqQuickConnectStates.NotInited)
             {
-                FirstFinishEvent(ConnectionReqStatus.Cancelled);
+                FirstFinishEvent(ConnectionReqStatus.Canceled);
             }
         }
     }
@@ -597,7 +590,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                 UpdateState(NewConnReqPinConnectTriggers.StartConnect);
             }else
             {
-                m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Undefined);
+                m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.PinEntry);
             }
             
         }
@@ -665,7 +658,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // The stored PIN is passed to the connect call.
                     if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, specifiedNetworkPath, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out unpnpManufactureName))
                     {
-                        FirstFinishEvent(ConnectionReqStatus.Failed);
+                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
                     
                     break;
@@ -676,7 +669,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                 case NewConnReqPinConnectStates.WaitForPin:
                     // Undefined is raised while waiting for the user's PIN. OnDisplayPinReturned
                     // raises the same status when it rejects a PIN.
-                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Undefined);
+                    m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.PinEntry);
                     break;
                 case NewConnReqPinConnectStates.Connected:
                     FirstFinishEvent(ConnectionReqStatus.Connected);
@@ -687,17 +680,17 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // waiting for a PIN or while connecting are reported as Failed.
                     if (lastState == NewConnReqPinConnectStates.Discovering)
                     {
-                        FirstFinishEvent(ConnectionReqStatus.DevNotFound);
+                        FirstFinishEvent(ConnectionReqStatus.DiscoverFail);
                     }
                     else
                     {
-                        FirstFinishEvent(ConnectionReqStatus.Failed);
+                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
 
                     break;
 
                 case NewConnReqPinConnectStates.Failed:
-                    FirstFinishEvent(ConnectionReqStatus.Failed);
+                    FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     break;
                 default:
                     break;
@@ -736,7 +729,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             if( State != NewConnReqPinConnectStates.NotInited)
             {
-                FirstFinishEvent(ConnectionReqStatus.Cancelled);
+                FirstFinishEvent(ConnectionReqStatus.Canceled);
             }
         }
     }

@@ -4,12 +4,8 @@ using Pritebex.P2PUIMain.ObjLib;
 using Pritebex.DCWlan;
 using Pritebex.Trace;
 using Pritebex.DirectClient;
-using Pritebex.DCUtil;
-using Pritebex.P2PUIMain.SecureConnectWizard;
-using Pritebex.P2PUIMain.SimpleConnectWizard;
 using System.Windows;
 using System.Windows.Controls;
-using Pritebex.P2PUIMain.SimpleConnectWizard;
 using Pritebex.P2PUIMain.ObjLib;
 using System.Threading;
 using System.Windows.Threading;
@@ -44,7 +40,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         /// </summary>
         public bool IssueReconnectionRequest(string mac)
         {
-            if (this.State != ReconnectionRequestStates.Idle)
+            if (this.State != ReconnectionRequestStates.NotInited)
             {
                 AthTrace.Error("Issued a reconection request when the request manager is still in process");
                 return false;
@@ -265,7 +261,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                 case ReconnectionRequestStates.WaitForPin:
                     {
                         AthTrace.Debug("### reconnect device pin request sent");
-                        m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.RequestDisplayPIN);
+                        m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.PinEntry);
                         break;
                     }
                 case ReconnectionRequestStates.Connected:
@@ -281,7 +277,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                         switch (lastState)
                         {
                             case ReconnectionRequestStates.Discovering:
-                                this.FireFinishEvent(ConnectionReqStatus.DisplayDeviceIsGone);
+                                this.FireFinishEvent(ConnectionReqStatus.DiscoverFail);
                                 break;
                             case ReconnectionRequestStates.Inviting:
                             case ReconnectionRequestStates.Connecting:
@@ -330,7 +326,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             switch (this.State)
             {
-                case ReconnectionRequestStates.Idle:
+                case ReconnectionRequestStates.NotInited:
                     break;
                 default:
                     this.FireFinishEvent(ConnectionReqStatus.Canceled);

@@ -2,9 +2,6 @@ using System.Threading;
 using Pritebex.Trace;
 using Pritebex.P2PUIMain.ObjLib;
 using Pritebex.DCWlan;
-using AutoNetwork;
-using Pritebex.P2PUIMain.Task;
-using Pritebex.P2PUIMain.CustomMessageBox;
 
 namespace Pritebex.P2PUIMain.CustomWizard
 {

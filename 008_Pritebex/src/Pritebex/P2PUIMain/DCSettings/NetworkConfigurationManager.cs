@@ -39,7 +39,7 @@ namespace Pritebex.P2PUIMain.DCSettings
             // only load profile from file is ncessary
             AthTrace.Debug("GTM Loading profile in locally object");
             _profile = DCMainObj.Instance.GetHostProfile();
-            bool ifWinShareEnabled = CommonUtility.IsFileAndPrinterSharingEnabled();
+            bool ifWinShareEnabled = new DCFWHelper.FWConfig().IsFileAndPrinterSharingEnabled();
             bool ifSharedFolder = WinShare.IsSharedFolder(_profile.fileSharingSettings.folderPath, _profile.fileSharingSettings.folderName);
             _ifWinShareEnabled = ifWinShareEnabled && ifSharedFolder;
 
@@ -64,7 +64,7 @@ namespace Pritebex.P2PUIMain.DCSettings
                 DCMainObj.Instance.UpdateP2PConfigure();
             }
 
-            bool newWinShare = CommonUtility.IsFileAndPrinterSharingEnabled() && WinShare.IsSharedFolder(_profile.fileSharingSettings.folderPath, _profile.fileSharingSettings.folderName);
+            bool newWinShare = new DCFWHelper.FWConfig().IsFileAndPrinterSharingEnabled() && WinShare.IsSharedFolder(_profile.fileSharingSettings.folderPath, _profile.fileSharingSettings.folderName);
 
             if (this._ifWinShareEnabled != newWinShare) // check if this has been edited
             {
@@ -123,7 +123,7 @@ namespace Pritebex.P2PUIMain.DCSettings
             get
             {
                 if (CheckAutoIPAddress && !_profile.enableICS)
-                    _profile.dhcpSettings.subnet = CommonUtility.GenSubNetFromProcessorID();
+                    _profile.dhcpSettings.subnet = WiFiDirectApplication.CCommonUtility.GenSubNetFromProcessorID();
 
                 return _profile.dhcpSettings.subnet;
             }
@@ -380,12 +380,12 @@ namespace Pritebex.P2PUIMain.DCSettings
                         bool shareErr = EnableShare(folderPath, shareName, description, enable);
                         if (enable)
                         {
-                            if (CommonUtility.IsFileAndPrinterSharingEnabled() == enable)
+                            if (new DCFWHelper.FWConfig().IsFileAndPrinterSharingEnabled() == enable)
                             {
                                 return shareErr;
                             }
 
-                            fileprintErr = CommonUtility.EnableFilePrinterSharing(enable);
+                            fileprintErr = new DCFWHelper.FWConfig().EnableFilePrinterSharing(enable);
                         }
                         return fileprintErr && shareErr;
                     }
@@ -395,7 +395,7 @@ namespace Pritebex.P2PUIMain.DCSettings
                         bool ifSharedFolder = false;
                         bool ifSharingEnabled = false;
                         ifSharedFolder = IsSharedFolder(folderPath, shareName);
-                        ifSharingEnabled = CommonUtility.IsFileAndPrinterSharingEnabled();
+                        ifSharingEnabled = new DCFWHelper.FWConfig().IsFileAndPrinterSharingEnabled();
 
 
                         // Validate setting when user UI Config want to do change

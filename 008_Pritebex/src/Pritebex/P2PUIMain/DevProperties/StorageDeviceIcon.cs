@@ -5,7 +5,6 @@ using System.Windows.Media.Effects;
 using Pritebex.DCWlan;
 using Pritebex.P2PUIMain.UILib;
 using Pritebex.P2PUIMain.Utils;
-using Pritebex.P2PUIMain.CommonLib;
 
 namespace Pritebex.P2PUIMain.DevProperties
 {

@@ -12,7 +12,6 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using Pritebex.Trace;
 using Pritebex.DCWlan;
-using Pritebex.P2PShared;
 using Pritebex.P2PUIMain.UILib;
 using Pritebex.P2PUIMain.Utils;
 using Microsoft.Win32;

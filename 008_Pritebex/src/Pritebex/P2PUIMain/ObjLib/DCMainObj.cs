@@ -13,12 +13,10 @@ using System.Windows;
 using Pritebex.Trace;
 using Pritebex.DCWlan;
 using Pritebex.DCWiFiDisplay;
-using Pritebex.P2PShared;
 using Pritebex.P2PUIMain.UILib;
 using Pritebex.P2PUIMain.Utils;
 using System.Collections.ObjectModel;
 using Microsoft.Win32;
-using Pritebex.P2PUIMain.BasicConnect;
 
 
 namespace Pritebex.P2PUIMain.ObjLib
@@ -437,7 +435,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                     // saving; with ICS on, the stored subnet is kept.
                     if (profile.dhcpSettings.autoIPAddress && !profile.enableICS) //if not we will try to change GO's IP address (in DHCP ICS case) to guess the peers IP address
                     {
-                        profile.dhcpSettings.subnet = CommonUtility.GenSubNetFromProcessorID();
+                        profile.dhcpSettings.subnet = WiFiDirectApplication.CCommonUtility.GenSubNetFromProcessorID();
                     }
                     _wlanInterface.CreateProfile(profile);
                   
@@ -817,7 +815,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                     // initialisation and plain P2P enabled; otherwise the name is empty.
                     if (_hostInterface.p2pMode == DCMode.GO || _hostInterface.p2pMode == DCMode.Client)
                     {
-                        if (State !=  DCStates.Initializing && State != DCStates.Uninitialized && State != DCStates.P2PDisabled && State !=  DCStates.P2PEnabled)
+                        if (State !=  DCStates.Initializing && State != DCStates.NotInited && State != DCStates.P2PDisabled && State !=  DCStates.P2PEnabled)
                         {
                             network = _hostInterface.p2pProfile.ssid;
                         }

@@ -16,7 +16,6 @@ using System.Windows;
 using Pritebex.Trace;
 using Pritebex.DCWlan;
 using Pritebex.DCWiFiDisplay;
-using Pritebex.P2PShared;
 using Pritebex.P2PUIMain.UILib;
 using Pritebex.P2PUIMain.Utils;
 using System.Windows.Threading;
@@ -394,7 +393,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             //Whether Video Level 3.2 is supported.  
             videoFormats.LevelsH264L3_2 = Tools.GetAppSettings("DDLevelsH264L3_2", false);
             //Whether Video Level 4 is supported. 
-            videoFormats.LevelsH264L4 = Tools.GetAppSettings("DDLevelsH264L4  ", false);
+            videoFormats.LevelsH264L4 = Tools.GetAppSettings("DDLevelsH264L4", false);
             //Whether Video Level 4.1 is supported. 
             videoFormats.LevelsH264L4_1 = Tools.GetAppSettings("DDLevelsH264L4_1", false);
             //Whether Video Level 4.2 is supported.  
@@ -502,7 +501,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             // LPCM Modes Support of 2 channel LPCM 48 KHz audio at 16 bits per sample.  
             audioFormats.LPCMModesSupport2ChannelLPCMAudio = Tools.GetAppSettings("DDLPCMModesSupport2ChannelLPCMAudio", false);
             // LPCM Modes Support of other LPCM format. 
-            audioFormats.LPCMModesSupportOtherAudioFormat = Tools.GetAppSettings("DDLPCMModesSupportOtherAudioFormat ", false);
+            audioFormats.LPCMModesSupportOtherAudioFormat = Tools.GetAppSettings("DDLPCMModesSupportOtherAudioFormat", false);
             // Decoder Latency for LPCM (N + 1) * 2 milliseconds.
             audioFormats.LPCMDecoderLatency = Tools.GetAppSettings("DDLPCMDecoderLatency", 0);
             // ACC Modes Support of 2 channel.

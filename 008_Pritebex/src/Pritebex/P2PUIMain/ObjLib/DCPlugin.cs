@@ -19,7 +19,7 @@ using Pritebex.P2PUIMain.Utils;
 
 namespace Pritebex.P2PUIMain.ObjLib
 {
-    public class DCPlugin : IDirectConnect
+    public class DCPlugin : IDirectConnect, IDCDeviceNotificationSink
     {
 
         private DCApp m_server;
@@ -159,14 +159,14 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             DCMainObj.Instance.SetWFDInformation(ddInfo);
 
-            return DCResult.DC_SUCCESS;
+            return DCResult.OperationSuccessful;
         }
 
         public DCResult SetDevicePin(DirectDevice device, string pin)
         {
             ConnectionReqManager.Instance.SetDevicePin(device, pin);
 
-            return DCResult.DC_SUCCESS;
+            return DCResult.OperationSuccessful;
         }
 
         /// <summary>
@@ -178,24 +178,24 @@ namespace Pritebex.P2PUIMain.ObjLib
             // Discovery is skipped while the connection wizard is open or a connection request is
             // in progress.
             if (DCTrayWindow.Instance.IsConnectionWizardActive)
-                return DCResult.DC_SUCCESS;
+                return DCResult.OperationSuccessful;
 
             // A disabled P2P mode blocks discovery unless the caller passes force = true.
             if (DCMainObj.Instance.P2PMode == DCMode.Disabled && force == false)
-                return DCResult.DC_SUCCESS;
+                return DCResult.OperationSuccessful;
 
             if (ConnectionReqManager.Instance.IsInProcess)
-                return DCResult.DC_SUCCESS;
+                return DCResult.OperationSuccessful;
 
             // Discovery starts only when the neighbors list exists and is empty: with one
             // neighbor, Count is 1 and the method returns without discovering.
             if (DCMainObj.Instance.neighbors == null ||
                 DCMainObj.Instance.neighbors.Count > 0)
-                return DCResult.DC_SUCCESS;
+                return DCResult.OperationSuccessful;
 
             AthTrace.Debug("Discovery request from UI");
             DCMainObj.Instance.StartDiscovery(TimerDef.DISCOVER_TIMER, null);
-            return DCResult.DC_SUCCESS;
+            return DCResult.OperationSuccessful;
         }
 
         public string IsDCAvailable()
@@ -208,9 +208,9 @@ namespace Pritebex.P2PUIMain.ObjLib
         public DCResult CancelConnect(bool disconnect)
         {
             ConnectionReqManager.Instance.CancelConnect(disconnect);
-            // Reports DC_CANCELLED_BY_USER after any cancel, whether or not disconnect was
+            // Reports OperationCanceled after any cancel, whether or not disconnect was
             // requested.
-            return DCResult.DC_CANCELLED_BY_USER;
+            return DCResult.OperationCanceled;
         }
 
         public DCResult ConnectDevice(DirectDevice conn, ConnectionScenario scenario, bool persist)
@@ -224,13 +224,13 @@ namespace Pritebex.P2PUIMain.ObjLib
             }
             else if (ConnectionReqManager.Instance.InitializeConnectionReqManager() == true &&
                     !ConnectionReqManager.Instance.ConnectDevice(conn, scenario, persist)) {
-                           return DCResult.DC_FAILED;
+                           return DCResult.OperationFailed;
                 
             }
 
             // Reached after auto-GO, after an accepted connect request, or when initialization did
             // not return true.
-            return DCResult.DC_CANCELLED_BY_USER;
+            return DCResult.OperationCanceled;
         }
 
         private bool AutoGOEnabled
@@ -249,9 +249,9 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             // The conn argument is not used; the result depends only on P2PDisconnect.
             if (DCMainObj.Instance.P2PDisconnect())
-                return DCResult.DC_SUCCESS;
+                return DCResult.OperationSuccessful;
 
-            return DCResult.DC_FAILED;
+            return DCResult.OperationFailed;
         }
 
         public DCResult RemoveDevice(DirectDevice device) {
@@ -266,7 +266,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                 if (isRawDevice)
                     DCMainObj.Instance.RemoveReconnectable((DCRawDevice)device.Tag);
             }
-            return DCResult.DC_SUCCESS;
+            return DCResult.OperationSuccessful;
         }
 
         public DirectDevice[] GetConnectedDevices()
@@ -282,12 +282,12 @@ namespace Pritebex.P2PUIMain.ObjLib
 
         public DCResult SaveConnection(DirectDevice conn)
         {
-            return DCResult.DC_FAILED;
+            return DCResult.OperationFailed;
         }
 
         public DCResult DeleteConnection(DirectDevice conn)
         {
-            return DCResult.DC_FAILED;
+            return DCResult.OperationFailed;
         }
 
         public int GOIntentionLevel

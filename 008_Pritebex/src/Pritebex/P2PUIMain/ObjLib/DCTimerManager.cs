@@ -2,12 +2,8 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Threading;
-using Pritebex.Network;
-using Pritebex.DCWlan;
-using Pritebex.Permit;
 using Pritebex.Trace;
 using System.Collections;
-using Pritebex.P2PUIMain.DCSettings;
 
 
 namespace Pritebex.P2PUIMain.ObjLib

@@ -27,7 +27,7 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             foreach (DirectDevice p in this)
             {
-                if (p.status == DirectDeviceStatus.Connected)
+                if (p.status == DirectDeviceStatus.Connnected)
                 {
                     DirectDisplayDeviceImpl displayDevice = p as DirectDisplayDeviceImpl;
 
@@ -52,7 +52,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                 if (IfMacAddressMatch(p.address,dev.Address) == true)
                 {
                     impl = p as DirectDeviceImpl;
-                    if (p.status == DirectDeviceStatus.Disconnected)
+                    if (p.status == DirectDeviceStatus.NotConnected)
                     {
                         if (p != null)
                         {
@@ -99,7 +99,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                 // A matching entry blocks the add only while it is not disconnected. A
                 // disconnected one is left as it is, and a second entry is added alongside it.
                 if (IfMacAddressMatch(p.address,dev.Address)==true&&
-                    p.status!=DirectDeviceStatus.Disconnected)
+                    p.status!=DirectDeviceStatus.NotConnected)
                 {
                     return;
                 }
@@ -150,7 +150,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             // into the current slot.
             while (index < this.Count)
             {
-                if (this[index].status == DirectDeviceStatus.Disconnected)
+                if (this[index].status == DirectDeviceStatus.NotConnected)
                 {
                     this.RemoveAt(index);
                 }
@@ -167,7 +167,7 @@ namespace Pritebex.P2PUIMain.ObjLib
 
             while (index < this.Count)
             {
-                if (this[index].status == DirectDeviceStatus.Connected)
+                if (this[index].status == DirectDeviceStatus.Connnected)
                 {
                     this.RemoveAt(index);
                 }

@@ -6,7 +6,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Trace;
 using Pritebex.Trace;
 
 using Pritebex.P2PUIMain.Utils;

@@ -10,7 +10,6 @@ using System.Windows.Controls.Primitives;
 
 
 using Pritebex.DCWlan;
-using Pritebex.P2PUIMain.Net;
 using Pritebex.P2PUIMain.Utils;
 
 using Pritebex.P2PUIMain.ObjLib;

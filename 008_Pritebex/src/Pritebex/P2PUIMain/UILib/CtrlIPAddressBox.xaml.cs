@@ -100,25 +100,25 @@ namespace Pritebex.P2PUIMain.UILib
 						// mode, 0 is left alone.
 						txtBox.Text = "1";
 						txtBox.SelectAll();
-						MessageBox.Show(byteValue + " " + Pritebex.P2PUIMain.StrRes.strInvalidIPAddress + "1 " + Pritebex.P2PUIMain.StrRes.strAndString + " 223.", Pritebex.P2PUIMain.StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+						MessageBox.Show(byteValue + " " + StrRes.strInvalidIPAddress + "1 " + StrRes.strAndString + " 223.", StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					}
 					else if ((byteValue > 223) && (!_isSubnetMask))
 					{	//not subnetMask, 1st txtBox should be < 224
 						txtBox.Text = "223";
 						txtBox.SelectAll();
-						MessageBox.Show(byteValue + " " + Pritebex.P2PUIMain.StrRes.strInvalidIPAddress + "1 " + Pritebex.P2PUIMain.StrRes.strAndString + " 223.", Pritebex.P2PUIMain.StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+						MessageBox.Show(byteValue + " " + StrRes.strInvalidIPAddress + "1 " + StrRes.strAndString + " 223.", StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					}
 					else if ((byteValue > 255) && (_isSubnetMask))
 					{	//subnetMask
 						txtBox.Text = "255";
 						txtBox.SelectAll();
-						MessageBox.Show(byteValue + " " + Pritebex.P2PUIMain.StrRes.strInvalidIPAddress + "1 " + Pritebex.P2PUIMain.StrRes.strAndString + " 255.", Pritebex.P2PUIMain.StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+						MessageBox.Show(byteValue + " " + StrRes.strInvalidIPAddress + "1 " + StrRes.strAndString + " 255.", StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					}
 					else if (byteValue < 0)
 					{	//negtive
 						txtBox.Text = "1";
 						txtBox.SelectAll();
-						MessageBox.Show(byteValue + " " + Pritebex.P2PUIMain.StrRes.strInvalidIPAddress + "1 " + Pritebex.P2PUIMain.StrRes.strAndString + " 223.", Pritebex.P2PUIMain.StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+						MessageBox.Show(byteValue + " " + StrRes.strInvalidIPAddress + "1 " + StrRes.strAndString + " 223.", StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					}
 				}
 				else
@@ -130,7 +130,7 @@ namespace Pritebex.P2PUIMain.UILib
 					{
 						txtBox.Text = "255";
 						txtBox.SelectAll();
-						MessageBox.Show(byteValue + " " + Pritebex.P2PUIMain.StrRes.strInvalidIPAddress + "1 " + Pritebex.P2PUIMain.StrRes.strAndString + " 255.", Pritebex.P2PUIMain.StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+						MessageBox.Show(byteValue + " " + StrRes.strInvalidIPAddress + "1 " + StrRes.strAndString + " 255.", StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					}
 				}
 			}
@@ -142,7 +142,7 @@ namespace Pritebex.P2PUIMain.UILib
 				{	//not subnetMask, 1st txtBox should be < 224
 					txtBox.Text = "223";
 					txtBox.SelectAll();
-					MessageBox.Show(byteValue + " " + Pritebex.P2PUIMain.StrRes.strInvalidIPAddress + "1 " + Pritebex.P2PUIMain.StrRes.strAndString + " 223.", Pritebex.P2PUIMain.StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+					MessageBox.Show(byteValue + " " + StrRes.strInvalidIPAddress + "1 " + StrRes.strAndString + " 223.", StrRes.strErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				}
 			}
 

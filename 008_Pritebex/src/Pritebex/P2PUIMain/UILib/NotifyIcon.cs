@@ -10,8 +10,6 @@ using System.Windows.Interop;
 using Pritebex.Trace;
 using Pritebex.P2PUIMain.Utils;
 using Pritebex.P2PUIMain.ObjLib;
-using DCTrace;
-using MessageUtil;
 
 namespace Pritebex.P2PUIMain.UILib
 {

@@ -5,10 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Pritebex.DCWlan;
 using Pritebex.P2PUIMain.ObjLib;
-using Pritebex.P2PUIMain.SystemTrayCore;
 using Pritebex.P2PUIMain.UILib;
-using Pritebex.P2PUIMain.Utils.Logging;
-using Pritebex.DCFT;
 using System.Net;
 
 namespace Pritebex.P2PUIMain.SendTo.Pages

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using Pritebex.P2PUIMain.ObjLib;
+using Pritebex.P2PUIMain.Utils;
+using Xunit;
+
+namespace P2PUIMain.Tests
+{
+    public class DCStateMachineTests
+    {
+        class Machine : DCStateMachine
+        {
+            public readonly List<string> Changes = new List<string>();
+            public Machine() { DCStateChanged += (s, last, t) => Changes.Add(last + ">" + s + ":" + t); }
+            public void Fire(DCStateTrigger t) { UpdateState(t); }
+            public void Cancel() { CancelConnectionAttempt(); }
+        }
+
+        [Fact]
+        public void ConnectsThroughTheTransferTable()
+        {
+            Machine m = new Machine();
+            m.Fire(DCStateTrigger.AdapterFound);
+            m.Fire(DCStateTrigger.EnableP2P);
+            m.Fire(DCStateTrigger.P2PStartConnect);
+            m.Fire(DCStateTrigger.P2PConnectionSuccess);
+            Assert.Equal(DCStates.P2PConnected, m.State);
+            Assert.Equal(new[] { "NotInited>Initializing:AdapterFound", "Initializing>P2PEnabled:EnableP2P",
+                "P2PEnabled>P2PConnecting:P2PStartConnect", "P2PConnecting>P2PConnected:P2PConnectionSuccess" }, m.Changes);
+        }
+
+        [Fact]
+        public void TriggerWithoutRuleLeavesStateAndFiresNothing()
+        {
+            Machine m = new Machine();
+            m.Fire(DCStateTrigger.P2PConnectionSuccess);
+            Assert.Equal(DCStates.NotInited, m.State);
+            Assert.Empty(m.Changes);
+        }
+
+        [Fact]
+        public void CancelStopsTheRunningAttempt()
+        {
+            Machine m = new Machine();
+            m.Fire(DCStateTrigger.AdapterFound);
+            m.Fire(DCStateTrigger.EnableP2P);
+            m.Fire(DCStateTrigger.P2PNetworkUp);
+            m.Fire(DCStateTrigger.AddDevice);
+            Assert.Equal(DCStates.P2PWaitingDeviceConnect, m.State);
+            m.Cancel();
+            Assert.Equal(DCStates.P2PConnected, m.State);
+            Assert.Equal("P2PWaitingDeviceConnect>P2PConnected:StopWaitConnect", m.Changes[m.Changes.Count - 1]);
+        }
+
+        [Fact]
+        public void StateDescriptionIsReadFromTheEmbeddedStrings()
+        {
+            Machine m = new Machine();
+            m.Fire(DCStateTrigger.AdapterFound);
+            m.Fire(DCStateTrigger.EnableP2P);
+            Assert.Equal("Wi-Fi Direct enabled", m.CurrStateDescription);
+            m.Fire(DCStateTrigger.P2PJoin);
+            Assert.Equal("Connecting", m.CurrStateDescription);
+        }
+
+        [Theory]
+        [InlineData("12345670", true)]
+        [InlineData("12345678", false)]
+        [InlineData("1234567", false)]
+        [InlineData("1234567a", false)]
+        public void WpsPinChecksum(string pin, bool valid)
+        {
+            Assert.Equal(valid, CommonUtility.ValidatePin(pin));
+        }
+    }
+}
