@@ -27,9 +27,11 @@ internal class WebConfigReadWrite
         }
         else
         {
-            VirtualDirectoryMapping vdm = new VirtualDirectoryMapping(f.DirectoryName, true, f.Name);
-            fm.VirtualDirectories.Add(@"/", vdm);
-            _ConfigFile = WebConfigurationManager.OpenMappedWebConfiguration(fm, @"/");
+            // Mapped as a plain config file, since Mono's mapped web configuration does not read
+            // the file by the given name.
+            ExeConfigurationFileMap efm = new ExeConfigurationFileMap();
+            efm.ExeConfigFilename = physicalPath;
+            _ConfigFile = ConfigurationManager.OpenMappedExeConfiguration(efm, ConfigurationUserLevel.None);
         }
     }
 

@@ -208,6 +208,10 @@ namespace FileSharingWebSite
                                 Response.ContentType = "application/" + formatType;
                                 Response.AppendHeader("Content-Disposition", contentDetails);
                                 Response.TransmitFile(selected);
+                                // Sends the file and drops the page output, since Mono's End does
+                                // not always abort the page.
+                                Response.Flush();
+                                Response.SuppressContent = true;
                                 // Ends the response, which throws a thread abort that the catch
                                 // below also receives.
                                 Response.End();
@@ -237,10 +241,12 @@ namespace FileSharingWebSite
         /// </summary>
         private static bool IsUnderSharedFolder(string path)
         {
-            string root = System.IO.Path.GetFullPath(ConfigurationSettings.SharedFolderPath).TrimEnd('\\');
+            // GetFullPath gives the system's own separator, which is not a backslash under Mono.
+            char sep = System.IO.Path.DirectorySeparatorChar;
+            string root = System.IO.Path.GetFullPath(ConfigurationSettings.SharedFolderPath).TrimEnd(sep);
             string full = System.IO.Path.GetFullPath(path);
             return full.Equals(root, StringComparison.OrdinalIgnoreCase)
-                || full.StartsWith(root + "\\", StringComparison.OrdinalIgnoreCase);
+                || full.StartsWith(root + sep, StringComparison.OrdinalIgnoreCase);
         }
 
         private void LoadLocalizedStrings()

@@ -1,0 +1,5 @@
+<%@ Page Language="C#" MasterPageFile="~/SiteMaster.master" AutoEventWireup="true" Inherits="FileSharingWebSite.WebForm11" %>
+<asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <h2><asp:Label ID="Label1" runat="server" Text="Shared Files" /></h2>
+    <asp:TreeView ID="TreeView1" runat="server" OnTreeNodePopulate="TreeView1_TreeNodePopulate" OnSelectedNodeChanged="TreeView1_SelectedNodeChanged" />
+</asp:Content>
