@@ -14,7 +14,7 @@ using System.Xml.Serialization;
 class MyTraceSource : TraceSource
 {
    /// <summary>
-   /// Stays null when the two-argument constructor is used.
+   /// Set only through the property; the config file's attribute is read while it is null.
    /// </summary>
    protected string useseperatedlogfileattribute;
    public MyTraceSource(string s, SourceLevels l)
@@ -24,11 +24,18 @@ class MyTraceSource : TraceSource
    public MyTraceSource(string s)
       : base(s)
    {
-      useseperatedlogfileattribute = "";
    }
 
 
-   public string UseSeperatedLogFileAttribute { set { useseperatedlogfileattribute = value; } }
+   /// <summary>
+   /// The attribute of this source's entry in the config file, or the value set here; "" when
+   /// neither gives one.
+   /// </summary>
+   public string UseSeperatedLogFileAttribute
+   {
+      get { return useseperatedlogfileattribute ?? Attributes["UseSeperatedLogFileAttribute"] ?? ""; }
+      set { useseperatedlogfileattribute = value; }
+   }
 
    /// <summary>
    /// Declaring the attribute lets a TraceSource entry in the config file carry

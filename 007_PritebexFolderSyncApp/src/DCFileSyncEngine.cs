@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Synchronization.Files;
 using Microsoft.Synchronization;
-using DCWlan;
 using System.Windows.Forms;
 using System.IO;
 using System.Threading;

@@ -371,7 +371,7 @@ namespace Pritebex.FolderSyncApp
 				}
 			}
 
-			if (_eng.Status.State != FileSyncState.Ready)
+			if (_eng.Status.State != FileSyncState.Idle)
 			{
 				this.btnSyncnow.Enabled = false;
 				this.btnPreview.Enabled = false;

@@ -46,7 +46,7 @@ namespace Pritebex.FolderSyncApp
 
         /// <summary>
         /// Runs auto-sync at most once per reset, and only after the device becomes browsable. It
-        /// syncs only when the engine's status is stateSuccess.
+        /// syncs only when the engine is idle.
         /// </summary>
         public void CheckAutoFileSync(DCDevice dev)
         {
@@ -59,7 +59,7 @@ namespace Pritebex.FolderSyncApp
                 {
                     this._syncEngine = new DCFileSyncEngine(this);
                 }
-                if (this._syncEngine.Status.State == DCFileSyncEngine.e_sycnState.stateSuccess)
+                if (this._syncEngine.Status.State == FileSyncState.Idle)
                 {
                     this._syncEngine.DoSync(true);
                 }

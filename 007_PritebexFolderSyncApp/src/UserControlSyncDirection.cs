@@ -10,7 +10,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Pritebex.FolderSyncApp.Properties;
-using Pritebex.DC;
 
 namespace Pritebex.FolderSyncApp {
     /// <summary>

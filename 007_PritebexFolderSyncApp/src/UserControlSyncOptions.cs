@@ -10,7 +10,6 @@ using System.Windows.Forms;
 
 namespace Pritebex.FolderSyncApp
 {
-    public delegate void DataModified();
     public partial class UserControlSyncOptions : UserControl
     {
         UIDCDevice _device = null;

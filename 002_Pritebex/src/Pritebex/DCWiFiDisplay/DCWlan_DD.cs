@@ -257,6 +257,66 @@ namespace Pritebex.DCWiFiDisplay
         private DCDisplayDevice _currentDevice;
         private DDState _state;
 
+        /// <summary>
+        /// Creates the streaming server and subscribes to its events. Without the server the
+        /// state stays ServerNotFound and every command reports it.
+        /// </summary>
+        private DDSourceVInterface()
+        {
+            _dispatcher = Dispatcher.FromThread(System.Threading.Thread.CurrentThread);
+            _serverState = DDServerState.DD_ServerState_ServerNotFound;
+            try
+            {
+                _displayServer = new DirectDisplaySourceClass();
+                _serverState = DDServerState.DD_ServerState_ServerNotInited;
+                _displayServer.DirectDisplayEvent += _OnServerEvent;
+                _serverState = DDServerState.DD_ServerState_ServerInited;
+            }
+            catch (Exception e)
+            {
+                NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, "Display server not available: " + e.Message);
+            }
+        }
+
+        /// <summary>
+        /// A server event: open, play, stop and close completions move the session state (when
+        /// they succeeded) and reach ProcessDDEvent, on the dispatcher when there is one. The
+        /// session's handlers are dropped after its close.
+        /// </summary>
+        private void _OnServerEvent(string bstrSessionId, tag_dds_event eventType, uint hresult)
+        {
+            DDEventType type;
+            DDState next;
+            switch (eventType)
+            {
+                case tag_dds_event.DDS_EVENT_OPEN_COMPLETE: type = DDEventType.DD_Event_Open_Complete; next = DDState.SessionStarted; break;
+                case tag_dds_event.DDS_EVENT_PLAY_COMPLETE: type = DDEventType.DD_Event_Play_Complete; next = DDState.StreamStared; break;
+                case tag_dds_event.DDS_EVENT_STOP_COMPLETE: type = DDEventType.DD_Event_Stop_Complete; next = DDState.SessionStarted; break;
+                case tag_dds_event.DDS_EVENT_CLOSE_COMPLETE: type = DDEventType.DD_Event_Close_Complete; next = DDState.NotInited; break;
+                default: return;
+            }
+            bool failed = (int)hresult < 0;
+            if (!failed)
+            {
+                _state = next;
+            }
+            else if (type == DDEventType.DD_Event_Open_Complete)
+            {
+                _state = DDState.NotInited;
+                _currentDevice = null;
+            }
+            DDEventArgs args = new DDEventArgs(type, bstrSessionId);
+            args.Result = (int)hresult;
+            if (_dispatcher != null)
+            {
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, new DDEventHandler(_ddEventHandler), args);
+            }
+            else
+            {
+                _ddEventHandler(args);
+            }
+        }
+
         #region Singleton model implementation
         private static DDSourceVInterface _me;
         /// <summary>
@@ -316,28 +376,28 @@ namespace Pritebex.DCWiFiDisplay
 
             // Values outside the supported range are ignored, so the server keeps whatever setting
             // it had before.
-            if (config.SessionMgmtType >= DDSessionMgmtType.DDSessionMgmtType_RTSP &&
-                    config.SessionMgmtType <= DDSessionMgmtType.DDSessionMgmtType_Transparent)
+            if (config.SessionMgmtType >= DDSessionMgmtType.DDSessionMgmtSDP &&
+                    config.SessionMgmtType <= DDSessionMgmtType.DDSessionMgmtRTSP)
             {
-                _displayServer.SessionManagementType = config.SessionMgmtType;
+                _displayServer.SessionManagementType = (tag_dds_session_mgmt_type)config.SessionMgmtType;
             }
 
-            if (config.VideoEncoderType >= DDVideoEncoderType.DDVideoEncoderType_H264_SW &&
-                    config.VideoEncoderType <= DDVideoEncoderType.DDVideoEncoderType_H264_HW)
+            if (config.VideoEncoderType >= DDVideoEncoderType.DDVideoNecoderAVC &&
+                    config.VideoEncoderType <= DDVideoEncoderType.DDVideoEncoderIntelH264)
             {
-                _displayServer.VideoEncoderType = config.VideoEncoderType;
+                _displayServer.VideoEncoderType = (tag_dds_video_encoder_type)config.VideoEncoderType;
             }
 
-            if (config.AudioEncoderType >= DDAudioEncoderType.DDAudioEncoderType_NONE &&
-                    config.AudioEncoderType <= DDAudioEncoderType.DDAudioEncoderType_LPCM)
+            if (config.AudioEncoderType >= DDAudioEncoderType.DDAudioEncoderMPEG &&
+                    config.AudioEncoderType <= DDAudioEncoderType.DDAudioEncoderLPCM)
             {
-                _displayServer.AudioEncoderType = config.AudioEncoderType;
+                _displayServer.AudioEncoderType = (tag_dds_audio_encoder_type)config.AudioEncoderType;
             }
 
-            if (config.TransportType >= DDTransportType.DDTransportType_MPEGTS &&
-                    config.TransportType <= DDTransportType.DDTransportType_RTP)
+            if (config.TransportType >= DDTransportType.DDTransportUDP &&
+                    config.TransportType <= DDTransportType.DDTransportRTP)
             {
-                _displayServer.TransportType = config.TransportType;
+                _displayServer.TransportType = (tag_dds_transport_type)config.TransportType;
             }
 
             // Read, modify, write: any other fields of the server's rectangle are preserved.
@@ -595,11 +655,21 @@ namespace Pritebex.DCWiFiDisplay
             {
                 handler(args);
             }
+            if (args.Type == DDEventType.DD_Event_Close_Complete)
+            {
+                ProcessDDEvent = null;
+            }
         }
 
         #region Destructor
         protected virtual void Dispose(bool disposing)
         {
+            if (disposing && _displayServer != null)
+            {
+                _displayServer.DirectDisplayEvent -= _OnServerEvent;
+                _displayServer = null;
+                _serverState = DDServerState.DD_ServerState_ServerNotFound;
+            }
         }
 
         public void Dispose()

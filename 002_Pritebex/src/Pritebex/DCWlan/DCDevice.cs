@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Pritebex.DCIPC;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Pritebex.DCWlan;

@@ -1,7 +1,6 @@
 using Pritebex.DCWiFiDisplay;
 using DCWlanProfile;
 using DirectDisplayServerLib;
-using FunctionDiscovery;
 using Microsoft.Win32;
 using System;
 using System.CodeDom.Compiler;
@@ -18,7 +17,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Principal;
 using System.ServiceProcess;
 using System.Xml.Serialization;
-using Wpa_Supplicant;
 namespace Pritebex.DCWlan
 {
     [Serializable]
@@ -206,6 +204,7 @@ namespace Pritebex.DCWlan
         DC_Event_P2P_Connection_Request = 500,
 
         //wlan adapter and profile
+        DC_Event_DirectDiscover_STA = 406,
         DC_Event_AdapterLimit = 405,
         DC_Event_WlanSystemFault = 404,
         DC_Event_AdapterFault = 403,
@@ -215,6 +214,7 @@ namespace Pritebex.DCWlan
 
 
         //wps connection event
+        DC_Event_WPS_Fail_PBC_Overlap = 308,
         DC_Event_WPS_ProfileCreated = 307,
         DC_Event_WPS_DeviceEnrolled = 306,
         DC_Event_WPS_Busy = 305,
@@ -436,6 +436,7 @@ namespace Pritebex.DCWlan
 
         public enum P2PServiceType
         {
+            Service_All = 3,
             Service_DnsSD = 2,
             Service_Upnp = 1,
             Service_None = 0

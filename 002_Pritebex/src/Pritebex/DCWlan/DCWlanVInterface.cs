@@ -23,7 +23,6 @@ namespace Pritebex.DCWlan
         private bool _hostedNetworkAlreadyEnabled;
 
         private DCHostVInterfaceImpl _hostInterface;
-        private PritebexDevice m_pVAdapter;
         private DCP2PVInterface _p2pInterface;
 
         private Dispatcher _dispatcher;
@@ -211,6 +210,7 @@ namespace Pritebex.DCWlan
         private void InitializeComponent()
         {
             components = new System.ComponentModel.Container();
+            _dispatcher = Dispatcher.FromThread(System.Threading.Thread.CurrentThread);
         }
 
         private uint GetWlanAdapter(string descrip)
@@ -224,7 +224,7 @@ namespace Pritebex.DCWlan
             _win7Support = false;
             _hostInterface = null;
 
-            pAdapter = new WlanAdapter(descrip);
+            pAdapter = wpaSupplicantEnabled ? new WpaWlanAdapter(descrip) : new WlanAdapter(descrip);
             dwResult = pAdapter.GetWlanErrorCode();
 
             // An adapter that opens with no error but reports not_ready is still treated as
@@ -250,7 +250,7 @@ namespace Pritebex.DCWlan
             _win7Support = false;
             _hostInterface = null;
             
-            pAdapter = new WlanAdapter(guidIntf);
+            pAdapter = wpaSupplicantEnabled ? new WpaWlanAdapter(guidIntf) : new WlanAdapter(guidIntf);
             dwResult = pAdapter.GetWlanErrorCode();
 
             if (dwResult == 0 && pAdapter.m_state != _WLAN_INTERFACE_STATE.wlan_interface_state_not_ready)
@@ -274,7 +274,7 @@ namespace Pritebex.DCWlan
             _win7Support = false;
             _hostInterface = null;
 
-            pAdapter = new WlanAdapter();
+            pAdapter = wpaSupplicantEnabled ? new WpaWlanAdapter() : new WlanAdapter();
             dwResult = pAdapter.GetWlanErrorCode();
 
             if (dwResult == 0 && pAdapter.m_state != _WLAN_INTERFACE_STATE.wlan_interface_state_not_ready)
@@ -1375,7 +1375,7 @@ namespace Pritebex.DCWlan
             }
             else
             {
-                raise_ProcessEvent(this, args);
+                _wlanIntfEventHandler(args);
             }
         }
 

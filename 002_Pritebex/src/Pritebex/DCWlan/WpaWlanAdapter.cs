@@ -1213,8 +1213,6 @@ namespace Pritebex.DCWlan
             try
             {
 
-                // bssidStr is parsed here as a text address, while _LoadP2pProfiles casts its
-                // first six chars to bytes.
                 _wpaAdapter.P2PConfigPersistedGroup(
                     myProfile.ssid,
                     myProfile.psk,
@@ -2375,21 +2373,15 @@ namespace Pritebex.DCWlan
             }
             {
 
-                // Each saved group is re-registered with the supplicant. The first six characters
-                // of bssidStr are taken as the six address bytes, each char cast to a byte. A
-                // failure on one entry is logged and the rest continue.
+                // Each saved group is re-registered with the supplicant, with bssidStr read as a
+                // text address. A failure on one entry is logged and the rest continue.
                 foreach (KeyValuePair<string, P2PProfile> entry in _p2pProfiles)
                 {
                     obj = entry.Value;
                     try
                     {
 
-                        byte[] tmp = new byte[6];
- 
-                        for (i = 0; i < 6; i++)
-                        {
-                            tmp[i] = (byte)((P2PProfile)obj).bssidStr[i];
-                        }
+                        byte[] tmp = PhysicalAddress.Parse(((P2PProfile)obj).bssidStr).GetAddressBytes();
 
                         _wpaAdapter.P2PConfigPersistedGroup(
                             ((P2PProfile)obj).ssid,
