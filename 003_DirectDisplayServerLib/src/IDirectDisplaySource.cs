@@ -45,6 +45,29 @@ namespace DirectDisplayServerLib
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(6)]
         void DeleteFilterGraphView();
+        // Session settings, read by StartSession.
+        [DispId(7)]
+        string ConfigFilePath { [return: MarshalAs(UnmanagedType.BStr)] get; [param: MarshalAs(UnmanagedType.BStr)] set; }
+        [DispId(8)]
+        string DestIpAddress { [return: MarshalAs(UnmanagedType.BStr)] get; [param: MarshalAs(UnmanagedType.BStr)] set; }
+        [DispId(9)]
+        string DestIpAddress2 { [return: MarshalAs(UnmanagedType.BStr)] get; [param: MarshalAs(UnmanagedType.BStr)] set; }
+        [DispId(10)]
+        string SourceIpAddress { [return: MarshalAs(UnmanagedType.BStr)] get; [param: MarshalAs(UnmanagedType.BStr)] set; }
+        [DispId(11)]
+        int CoupledSinkEnable { get; set; }
+        [DispId(12)]
+        uint RtspPort { get; set; }
+        [DispId(13)]
+        tag_dds_session_mgmt_type SessionManagementType { get; set; }
+        [DispId(14)]
+        tag_dds_video_encoder_type VideoEncoderType { get; set; }
+        [DispId(15)]
+        tag_dds_audio_encoder_type AudioEncoderType { get; set; }
+        [DispId(16)]
+        tag_dds_transport_type TransportType { get; set; }
+        [DispId(17)]
+        tag_dds_rect CaptureRect { get; set; }
     }
 
     /// <summary>
@@ -87,5 +110,28 @@ namespace DirectDisplayServerLib
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [DispId(6)]
         public extern virtual void DeleteFilterGraphView();
+        // Session settings, read by StartSession.
+        [DispId(7)]
+        public extern virtual string ConfigFilePath { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)][return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)][param: MarshalAs(UnmanagedType.BStr)] set; }
+        [DispId(8)]
+        public extern virtual string DestIpAddress { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)][return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)][param: MarshalAs(UnmanagedType.BStr)] set; }
+        [DispId(9)]
+        public extern virtual string DestIpAddress2 { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)][return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)][param: MarshalAs(UnmanagedType.BStr)] set; }
+        [DispId(10)]
+        public extern virtual string SourceIpAddress { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)][return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)][param: MarshalAs(UnmanagedType.BStr)] set; }
+        [DispId(11)]
+        public extern virtual int CoupledSinkEnable { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] set; }
+        [DispId(12)]
+        public extern virtual uint RtspPort { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] set; }
+        [DispId(13)]
+        public extern virtual tag_dds_session_mgmt_type SessionManagementType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] set; }
+        [DispId(14)]
+        public extern virtual tag_dds_video_encoder_type VideoEncoderType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] set; }
+        [DispId(15)]
+        public extern virtual tag_dds_audio_encoder_type AudioEncoderType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] set; }
+        [DispId(16)]
+        public extern virtual tag_dds_transport_type TransportType { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] set; }
+        [DispId(17)]
+        public extern virtual tag_dds_rect CaptureRect { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] set; }
     }
 }

@@ -184,7 +184,7 @@ namespace WiFiDirectApplication
       
             switch (clEvent.type)
             {
-                case DCEventType.DCEVENT_TYPE_WIFI_CONNECTED:
+                case DCEventType.DC_Event_ConnectedToNetwork:
                     {
                         // Here just for launcher LOGO .
                         if (null != m_clMessageManager)
@@ -203,7 +203,7 @@ namespace WiFiDirectApplication
                         break;
                     }
 
-                case DCEventType.DCEVENT_TYPE_WIFI_DISCONNECTED:
+                case DCEventType.DC_Event_DisconnectedFromNetwork:
                     {
                         if (null != m_clMessageManager)
                         {
@@ -218,24 +218,23 @@ namespace WiFiDirectApplication
                         
                         break;
                     }
-                case DCEventType.DCEVENT_TYPE_P2P_AP_UP: //through this returned event , can check the interface mode is client or GO
+                case DCEventType.DC_Event_HostUp: //through this returned event , can check the interface mode is client or GO
                     {
                         break;
                     }
       
                 // WLAN interface event  ......
-                case DCEventType.DCEVENT_TYPE_SCAN_FINISHED:
+                case DCEventType.DC_Event_Auto_Scan_Complete:
                 // These cases share case labels and fall through with no body down to P2PCC_CTX,
                 // so all of them are ignored.
-                case DCEventType.DCEVENT_TYPE_STA_CONNECT_FAILED:
+                case DCEventType.DC_Event_Auto_Connection_Fail:
                 case DCEventType.DCEVENT_TYPE_STA_NETWORK_NOT_FOUND:
-                case DCEventType.DCEVENT_TYPE_STA_AUTHENTICATING:
-                case DCEventType.DCEVENT_TYPE_STA_CONNECTING:
+                case DCEventType.DC_Event_Authenticating:
+                case DCEventType.DC_Event_Associating:
                 case DCEventType.DCEVENT_TYPE_STA_RECONNECTING:
                 case DCEventType.DCEVENT_TYPE_STA_DETECTED_BEACON_MISS:
                 case DCEventType.DCEVENT_TYPE_FORCED_DISCONNECTED:
-                case DCEventType.DCEVENT_TYPE_AP_STA_JOIN:
-                case DCEventType.DCEVENT_TYPE_AP_STA_LEAVE:
+                case DCEventType.DC_Event_DeviceAuthenticated:
                 case DCEventType.DCEVENT_TYPE_AP_STA_REJECTED:
                
 
@@ -246,7 +245,7 @@ namespace WiFiDirectApplication
                 case DCEventType.DCEVENT_TYPE_AP_CONNECT_FAILED:
                 case DCEventType.DCEVENT_TYPE_AP_RECONNECTING:
                 case DCEventType.DCEVENT_TYPE_AP_DETECTED_BEACON_MISS:
-                case DCEventType.DCEVENT_TYPE_P2P_AP_DOWN:
+                case DCEventType.DC_Event_HostDown:
                 case DCEventType.DCEVENT_TYPE_P2P_LINK_UP:
                 case DCEventType.DCEVENT_TYPE_P2P_LINK_DOWN:
 
@@ -258,7 +257,7 @@ namespace WiFiDirectApplication
                         break;
                     }
 
-                case DCEventType.DCEVENT_TYPE_P2PCC_CONNECTION_RESULT:
+                case DCEventType.DC_Event_P2P_Connection_FAILURE:
                     {
                         DCP2PVInterface.P2PConnectionResult result;
 
@@ -301,7 +300,7 @@ namespace WiFiDirectApplication
                         break;
                     }
       
-                case DCEventType.DCEVENT_TYPE_P2P_CLIENT_INVITATION:
+                case DCEventType.DC_Event_P2P_Connection_Request:
                     {
                         // Ignore further requests while one is already being handled.
                         if (m_bReceiveRequest )
@@ -321,7 +320,7 @@ namespace WiFiDirectApplication
                         break;
                     }
       
-                case DCEventType.DCEVENT_TYPE_P2P_DEVICE_FOUND:
+                case DCEventType.DC_Event_P2P_Device_Discovered:
                     {
                          // For WSCIE connect logic execute func
                          if ( m_bWSCIEConnect )
@@ -339,20 +338,13 @@ namespace WiFiDirectApplication
                          break;
                     }
 
-                case DCEventType.DCEVENT_TYPE_P2P_GO_NEG_SUCCESS:
+                case DCEventType.DC_Event_P2P_Connection_SUCCESS:
                     {      
-                        break;
-                    }
-
-                case DCEventType.DCEVENT_TYPE_P2P_GO_NEG_REQUEST:
-                    {
                         break;
                     }
 
                 case DCEventType.DCEVENT_TYPE_P2P_GO_NEG_REQUEST_REJECTED:
                 case DCEventType.DCEVENT_TYPE_P2P_GO_NEG_REQUEST_TIMEOUT:
-                case DCEventType.DCEVENT_TYPE_P2P_GO_NEG_FAILURE:
-             
                     break;
 
                 case DCEventType.DCEVENT_TYPE_P2P_REVOKE_SEC_CLASS:
@@ -366,7 +358,7 @@ namespace WiFiDirectApplication
                         break;
                     }
                     
-                case DCEventType.DCEVENT_TYPE_P2PAP_START:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_GO:
                     {
                         P2PProfile p2pProfile;
 
@@ -398,7 +390,7 @@ namespace WiFiDirectApplication
                         break;
                     }  
 
-                case DCEventType.DCEVENT_TYPE_P2PCC_START:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_Client:
                     {
                         if ( null != m_clMessageManager )
                         {
@@ -437,7 +429,7 @@ namespace WiFiDirectApplication
                         break;
                     }  
 
-                case DCEventType.DCEVENT_TYPE_P2PAP_STOP:
+                case DCEventType.DC_Event_P2P_GROUP_REMOVED:
                     {
                         // Entered when DisconnectAllDevices was called to answer a peer request.
                         // The saved request is now replayed with its own method: push button goes
@@ -447,12 +439,12 @@ namespace WiFiDirectApplication
                         {
                             SetSTARequestStatus( false );     // Add this because of DisconnectAllDevices();
                                                           // in ConnectDirect will raise this event .
-                            if ( m_P2PConnectionRequest.connMethod.Equals( DCP2PDevicePasswordType.DCP2P_DEV_REQ_DEV_PASS_ID))
+                            if ( m_P2PConnectionRequest.connMethod.Equals( DCP2PDevicePasswordType.PBC))
                             {
                                 ResponseConnectDirect();
                             }
-                            else if ( m_P2PConnectionRequest.connMethod.Equals(DCP2PDevicePasswordType.DCP2P_DEV_PASS_ID_REG_SPEC)
-                                || m_P2PConnectionRequest.connMethod.Equals( DCP2PDevicePasswordType.DCP2P_DEV_PASS_ID_KEYPAD)
+                            else if ( m_P2PConnectionRequest.connMethod.Equals(DCP2PDevicePasswordType.Registra)
+                                || m_P2PConnectionRequest.connMethod.Equals( DCP2PDevicePasswordType.User)
                                 )
                             {
                                 if ( null != m_clRegisterManager )
@@ -480,10 +472,7 @@ namespace WiFiDirectApplication
                         break;
                     }  
 
-                case DCEventType.DCEVENT_TYPE_P2PCC_STOP:
-                    break;
-
-                case DCEventType.DCEVENT_TYPE_P2P_PROV_DISC_SHOW_PIN:
+                case DCEventType.DC_Event_P2P_PROV_DISC_SHOW_PIN:
                     {
                         break;
                     } 
@@ -494,13 +483,13 @@ namespace WiFiDirectApplication
                         break;
                     }   
 
-                case DCEventType.DCEVENT_TYPE_P2P_PROV_DISC_PBC_RESP:
+                case DCEventType.DC_Event_P2P_PROV_DISC_PBC_RESP:
                     {
                        // This event is used to create PBC process ...or start a user provided pin connecting process
                         break;
                     }
 
-                case DCEventType.DCEVENT_TYPE_P2P_PROV_DISC_PBC_REQ:
+                case DCEventType.DC_Event_P2P_PROV_DISC_PBC_REQ:
                     {
                        // This event  potentially used for auto GO request 
                         break;
@@ -509,17 +498,12 @@ namespace WiFiDirectApplication
                 case DCEventType.DCEVENT_TYPE_P2P_PROV_DISC_FAILURE:
                     break;
 
-                case DCEventType.DCEVENT_TYPE_P2P_INVITATION_RESULT:
+                case DCEventType.DC_Event_P2P_INVITATION_RESULT:
                     {                 
                         break;
                     }   
 
-                case DCEventType.DCEVENT_TYPE_P2P_CLIENT_DISCONNECTED:
-                    {
-                        break;
-                    }
-
-                case DCEventType.DCEVENT_TYPE_P2P_INVITATION_REQUEST:
+                case DCEventType.DC_Event_P2P_INVITATION_RECEIVED:
                     {
                         if ( m_bReceiveRequest )
                         {
@@ -602,7 +586,7 @@ namespace WiFiDirectApplication
                         break;
                     }
 
-                case DCEventType.DCEVENT_TYPE_P2P_STA_DISCONNECTED:  
+                case DCEventType.DC_Event_DeviceLeft:  
                     {
                                                                        
                         if ( null != m_clMessageManager )
@@ -702,7 +686,7 @@ namespace WiFiDirectApplication
                     m_p2pInf.StartDiscovery(
                           300,
                           // 5 minutes .
-                          DCP2PVInterface.P2PDiscoveryType.DCP2P_DISC_FULL_DISCOVERY
+                          DCP2PVInterface.P2PDiscoveryType.Full
                           );
             
                     bRetVal = true;
@@ -950,15 +934,15 @@ namespace WiFiDirectApplication
 
                     // A push-button request and a PIN request post different prompts. Any other
                     // method posts nothing.
-                    if (m_P2PConnectionRequest.connMethod.Equals(DCP2PDevicePasswordType.DCP2P_DEV_REQ_DEV_PASS_ID))
+                    if (m_P2PConnectionRequest.connMethod.Equals(DCP2PDevicePasswordType.PBC))
                     {
                          if (null != m_clMessageManager)
                          {
                              m_clMessageManager.PostMessageToLogWindow(WM_WFD_DIRECT_CONNECT_REQUEST);
                          }
                     }
-                    else if (m_P2PConnectionRequest.connMethod.Equals(DCP2PDevicePasswordType.DCP2P_DEV_PASS_ID_REG_SPEC)
-                                || m_P2PConnectionRequest.connMethod.Equals(DCP2PDevicePasswordType.DCP2P_DEV_PASS_ID_KEYPAD))
+                    else if (m_P2PConnectionRequest.connMethod.Equals(DCP2PDevicePasswordType.Registra)
+                                || m_P2PConnectionRequest.connMethod.Equals(DCP2PDevicePasswordType.User))
                     {
                         if (null != m_clMessageManager)
                         {
@@ -1021,7 +1005,7 @@ namespace WiFiDirectApplication
 
                     // Push button is started only if the last saved request asked for it. A null
                     // saved request throws, and that exception is caught and ignored.
-                    if ( m_P2PConnectionRequest.connMethod.Equals( DCP2PDevicePasswordType.DCP2P_DEV_REQ_DEV_PASS_ID ) )
+                    if ( m_P2PConnectionRequest.connMethod.Equals( DCP2PDevicePasswordType.PBC ) )
                     {
                         m_hostInterface.StartWPSPushButtonMode();
                     }
@@ -1126,15 +1110,15 @@ namespace WiFiDirectApplication
                     dcHostProfile = new DCHostProfile();
 
                     dcHostProfile.autoConnect = false;
-                    dcHostProfile.networkType = DCNetworkType.DCNETWORK_TYPE_ADHOC;
-                    dcHostProfile.hostapBand = DCAPWirelessBand.DCAPWIRELESS_BAND_24GHz;
+                    dcHostProfile.networkType = DCNetworkType.DC_AdHoc;
+                    dcHostProfile.hostapBand = DCAPWirelessBand.DC_AP_DOT11G;
                     dcHostProfile.hostChannel = 1;
-                    dcHostProfile.hostpreamble = DCPreamble.DCPREAMBLE_LONG;
+                    dcHostProfile.hostpreamble = DCPreamble.DC_LONG_SHORT_Preamble;
                     dcHostProfile.hostBeaconInterval = 100;
                     dcHostProfile.hostDTIM = 1;
                     dcHostProfile.hostKeyindex = 1;
-                    dcHostProfile.authentication = DCAuthMethod.DCAUTH_METHOD_OPEN;
-                    dcHostProfile.encryption = DCEncryptionMethod.DCENCR_METHOD_NONE;
+                    dcHostProfile.authentication = DCAuthMethod.DC_Auth_Open;
+                    dcHostProfile.encryption = DCEncryptionMethod.DC_Encrypt_None;
                     // SSID and P2P device name both follow the machine name, trimmed. An existing
                     // profile is saved again only when the stored name differs.
                     dcHostProfile.ssid = System.Environment.MachineName.Trim();
@@ -1184,7 +1168,7 @@ namespace WiFiDirectApplication
                 {
 
                     // The profile is stored as temporary.
-                    clProfile.userType = DCProfileUserType.DCPROF_USER_TYPE_TEMP;
+                    clProfile.userType = DCProfileUserType.DC_Temp;
 
                     // here is for LOGO , whose the dhcp subnet NOT send by DHCP server software:
                     // so i just setting for forcing subnet .
@@ -1213,9 +1197,8 @@ namespace WiFiDirectApplication
             {
                 string strSSID = clP2PProfile.ssid;
                                
-                // The equality check against the combined GO|CLIENT value passes only when p2pMode
-                // holds exactly both flags. Otherwise nothing is written.
-                if ((m_hostInterface != null) && m_hostInterface.p2pMode == (DCMode.DC_MODE_P2P_GO | DCMode.DC_MODE_P2P_CLIENT))
+                // Written when this side is group owner or client of a group.
+                if ((m_hostInterface != null) && (m_hostInterface.p2pMode == DCMode.DC_P2P_GO || m_hostInterface.p2pMode == DCMode.DC_P2P_Client))
                 {
                     string strPsk = clP2PProfile.psk;
 
@@ -1251,12 +1234,12 @@ namespace WiFiDirectApplication
              {
                  // In client mode the existing link is dropped before the new group starts. Other
                  // modes do nothing.
-                 if (DCMode.DC_MODE_P2P_GO == m_hostInterface.p2pMode)
+                 if (DCMode.DC_P2P_GO == m_hostInterface.p2pMode)
                  {
                      m_p2pInf.StopDiscovery();
                      m_p2pInf.StartNewGroup( false );                   
                  }
-                 else if (DCMode.DC_MODE_P2P_CLIENT == m_hostInterface.p2pMode)
+                 else if (DCMode.DC_P2P_Client == m_hostInterface.p2pMode)
                  {
                      // start this as client
                      DisconnectAllDevices();
@@ -1644,7 +1627,7 @@ namespace WiFiDirectApplication
             {
                 // When already group owner, a new group is started before WPS so the peer joins a
                 // fresh group.
-                if ( DCMode.DC_MODE_P2P_GO == m_hostInterface.p2pMode )
+                if ( DCMode.DC_P2P_GO == m_hostInterface.p2pMode )
                 {
                      if ( null != m_p2pInf )
                      {
@@ -1662,7 +1645,7 @@ namespace WiFiDirectApplication
         {
             if ( null != m_hostInterface )
             {
-                if ( DCMode.DC_MODE_P2P_GO == m_hostInterface.p2pMode )
+                if ( DCMode.DC_P2P_GO == m_hostInterface.p2pMode )
                 {
                     if ( null != m_p2pInf )
                     {

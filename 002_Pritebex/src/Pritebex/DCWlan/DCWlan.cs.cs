@@ -182,6 +182,29 @@ namespace Pritebex.DCWlan
     public delegate void DCEventHandler(object sender, DCEventArgs e);
     public enum DCEventType
     {
+        // driver events that WiFiDirectApplication's handler names and this layer doesn't raise
+        DCEVENT_TYPE_AP_CONNECTING = 700,
+        DCEVENT_TYPE_AP_CONNECT_FAILED = 701,
+        DCEVENT_TYPE_AP_DETECTED_BEACON_MISS = 702,
+        DCEVENT_TYPE_AP_RECONNECTING = 703,
+        DCEVENT_TYPE_AP_STA_REJECTED = 704,
+        DCEVENT_TYPE_DRIVER_INIT_SUCCESS = 705,
+        DCEVENT_TYPE_FORCED_DISCONNECTED = 706,
+        DCEVENT_TYPE_P2PAP_CTX = 707,
+        DCEVENT_TYPE_P2PCC_CTX = 708,
+        DCEVENT_TYPE_P2P_FIND_TIMEOUT = 709,
+        DCEVENT_TYPE_P2P_GO_NEG_REQUEST_REJECTED = 710,
+        DCEVENT_TYPE_P2P_GO_NEG_REQUEST_TIMEOUT = 711,
+        DCEVENT_TYPE_P2P_INVITATION_RESPONSE_RX = 712,
+        DCEVENT_TYPE_P2P_LINK_DOWN = 713,
+        DCEVENT_TYPE_P2P_LINK_UP = 714,
+        DCEVENT_TYPE_P2P_PROV_DISC_FAILURE = 715,
+        DCEVENT_TYPE_P2P_PROV_DISC_SHOW_PIN_RESP = 716,
+        DCEVENT_TYPE_P2P_REVOKE_SEC_CLASS = 717,
+        DCEVENT_TYPE_STA_DETECTED_BEACON_MISS = 718,
+        DCEVENT_TYPE_STA_NETWORK_NOT_FOUND = 719,
+        DCEVENT_TYPE_STA_RECONNECTING = 720,
+
         //p2p connection and service discovery
         DC_Event_P2P_Service_Discovered = 605,
         DC_Event_Device_Server_IP_Found = 604,
@@ -325,6 +348,7 @@ namespace Pritebex.DCWlan
     }
     public enum DCProfileUserType
     {
+        DC_Temp = 3,
         DC_PerUser = 2,
         DC_GroupPolicy = 1,
         DC_AllUser = 0,
