@@ -1,9 +1,11 @@
 /*
  * Stand-in for DCWpaSupplicantLib, the COM interop library of the supplicant service that drives
- * the Wi-Fi device (a native Windows COM server that can't be had here). It declares only the
- * types and members that DCWlan calls; the members do the supplicant's work in the stand-in that
- * runs the device (until then they throw NotImplementedException, which DCWlan logs like any
- * supplicant failure).
+ * the Wi-Fi device (a native Windows COM server that can't be had here). It has only the types
+ * and members that DCWlan calls, and does the supplicant's work in a plain form: each
+ * WpaAdapterClass is one supplicant on one interface, with its P2P device, peer table, group and
+ * persisted groups; the DCWpaCtlMsgClass created after it receives its control messages, in the
+ * text form of wpa_supplicant's control-interface events, on the supplicant's own thread shortly
+ * after the call that causes them (see Supplicant.cs).
  */
 using System;
 
@@ -76,57 +78,52 @@ namespace DCWpaSupplicantLib
     public delegate void _IDCWpaCtlMsgEvents_WpaCtlEventEventHandler(string bstrMsg);
     public delegate void _IDCWpaCtlMsgEvents_WpaTraceEventEventHandler(string bstrMsg);
 
-    /// <summary>Control message channel: supplicant events and trace lines.</summary>
-    public class DCWpaCtlMsgClass
+    /// <summary>
+    /// Control message channel of the supplicant created last on this thread: its events and
+    /// trace lines (the trace also goes to the file given to EnableTrace).
+    /// </summary>
+    public class DCWpaCtlMsgClass : IDisposable
     {
         public event _IDCWpaCtlMsgEvents_WpaCtlEventEventHandler WpaCtlEvent;
         public event _IDCWpaCtlMsgEvents_WpaTraceEventEventHandler WpaTraceEvent;
 
-        public int EnableTrace(string logFilePath) { throw new NotImplementedException(); }
+        private WpaAdapterClass _adapter;
+        private string _logFile;
 
-    }
+        public DCWpaCtlMsgClass()
+        {
+            _adapter = WpaAdapterClass.lastCreated;
+            if (_adapter != null) _adapter.ctl = this;
+        }
 
-    /// <summary>One supplicant instance on one adapter interface.</summary>
-    public class WpaAdapterClass
-    {
-        public string adapterName { get; set; }
-        public byte[] p2pDevAddr { get { throw new NotImplementedException(); } }
-        public tag_WPA_BSS current_bss { get { throw new NotImplementedException(); } }
-        public tag_sta_info[] staList { get { throw new NotImplementedException(); } }
+        /// <summary>Trace lines also go to this file; an empty path turns the file off.</summary>
+        public int EnableTrace(string logFilePath)
+        {
+            _logFile = string.IsNullOrEmpty(logFilePath) ? null : logFilePath;
+            return 0;
+        }
 
-        public uint Start(tag_wpa_trace_level level) { throw new NotImplementedException(); }
-        public void Stop() { throw new NotImplementedException(); }
-        public void Scan() { throw new NotImplementedException(); }
-        public void Disconnect() { throw new NotImplementedException(); }
-        public void ConfigNetwork0_PSK(string ssid, string psk) { throw new NotImplementedException(); }
-        public void ConnectNetwork(int id) { throw new NotImplementedException(); }
-        public void StartWPSPushButtonControl(byte[] bssid) { throw new NotImplementedException(); }
-        public string StartWPSPinMethod(byte[] bssid, string pin) { throw new NotImplementedException(); }
-        public void EnableHT40Mode(bool enable) { throw new NotImplementedException(); }
-        public void SetDisplayIEsCmd(string ies) { throw new NotImplementedException(); }
+        internal void RaiseCtl(string msg)
+        {
+            _IDCWpaCtlMsgEvents_WpaCtlEventEventHandler h = WpaCtlEvent;
+            if (h != null) h(msg);
+        }
 
-        public tag_p2p_device get_p2pPeerDevice(byte[] addr) { throw new NotImplementedException(); }
-        public tag_p2p_device[] get_p2pPeerList(bool all) { throw new NotImplementedException(); }
-        public void P2PConfig(string devName, string priDevType, string manufacturer, string model, string modelNum, string serialNum, string ssidPostfix, string wpsMethod) { throw new NotImplementedException(); }
-        public void P2PConfigOperation(int goIntent, int listenChannel, int opChannel, int listenClass, int opClass) { throw new NotImplementedException(); }
-        public void P2PDiscover(uint timeoutSec, tag_p2p_discovery_type type) { throw new NotImplementedException(); }
-        public void P2PStopDiscover() { throw new NotImplementedException(); }
-        public void P2PListen(uint timeoutSec) { throw new NotImplementedException(); }
-        public int P2PConnectPeer(byte[] addr, string pin, tag_p2p_wps_method method, bool join, out string outPin) { throw new NotImplementedException(); }
-        public void P2PCancelConnecting() { throw new NotImplementedException(); }
-        public void P2PSendProvReq(byte[] addr, tag_p2p_wps_method method) { throw new NotImplementedException(); }
-        public void P2PAddGroup(bool persistent, int freq) { throw new NotImplementedException(); }
-        public bool P2PGetGOState(out string ssid, out byte[] passphrase) { throw new NotImplementedException(); }
-        public void P2PInvite(string groupIfName, byte[] peerAddr, byte[] goAddr) { throw new NotImplementedException(); }
-        public void P2PConfigPersistedGroup(string ssid, string psk, bool goMode, byte[] bssid) { throw new NotImplementedException(); }
-        public bool P2PStartPersitedGroup(string ssid, int freq) { throw new NotImplementedException(); }
-        public bool P2PInivtePersistedGroup(string ssid, byte[] peerAddr) { throw new NotImplementedException(); }
-        public int P2PServiceAddUpnp(int version, string service) { throw new NotImplementedException(); }
-        public int P2PServiceDelUpnp(int version, string service) { throw new NotImplementedException(); }
-        public int P2PServiceAddDnsSD(byte[] query, byte[] response) { throw new NotImplementedException(); }
-        public int P2PServiceDelDnsSD(byte[] query) { throw new NotImplementedException(); }
-        public int P2PServiceDiscoveryUpnp(byte[] addr, int version, string service) { throw new NotImplementedException(); }
-        public int P2PServiceDiscoveryRaw(byte[] addr, byte[] tlvs) { throw new NotImplementedException(); }
-        public void P2PServiceDiscoveryCancel(int id) { throw new NotImplementedException(); }
+        internal void RaiseTrace(string msg)
+        {
+            _IDCWpaCtlMsgEvents_WpaTraceEventEventHandler h = WpaTraceEvent;
+            if (h != null) h(msg);
+            if (_logFile != null)
+            {
+                try { System.IO.File.AppendAllText(_logFile, DateTime.Now.ToString("HH:mm:ss.fff ") + msg + Environment.NewLine); }
+                catch (Exception) { _logFile = null; }
+            }
+        }
+
+        public void Dispose()
+        {
+            if (_adapter != null && _adapter.ctl == this) _adapter.ctl = null;
+            _adapter = null;
+        }
     }
 }

@@ -205,6 +205,11 @@ namespace Pritebex.DCWlan
         DCEVENT_TYPE_STA_NETWORK_NOT_FOUND = 719,
         DCEVENT_TYPE_STA_RECONNECTING = 720,
 
+        // P2P mode switches that P2PUIMain's handlers name and this layer doesn't raise
+        DC_Event_P2P_Enabled = 800,
+        DC_Event_P2P_Disabled = 801,
+        DC_Event_P2P_Enable_Fail = 802,
+
         //p2p connection and service discovery
         DC_Event_P2P_Service_Discovered = 605,
         DC_Event_Device_Server_IP_Found = 604,
@@ -277,6 +282,10 @@ namespace Pritebex.DCWlan
     public enum DCDeviceType
     {
 
+        /// <summary>
+        /// A device found by UPnP, labelled by its services rather than its type.
+        /// </summary>
+        DC_UPnP = 17,
         DC_DeviceTypeInvalid = 16,
         DC_DirectDisplay = 15,
         DC_NetworkInfrastructure = 14,

@@ -127,7 +127,7 @@ namespace Pritebex.DCWlan
     {
         public bool hostMode = true;
         [XmlIgnore] public PhysicalAddress bssid = PhysicalAddress.None;
-        [XmlElement("bssid")] public string bssidText { get { return bssid.ToString(); } set { bssid = PhysicalAddress.Parse(value); } }
+        [XmlElement("bssid")] public string bssidText { get { return bssid.ToString(); } set { bssid = string.IsNullOrEmpty(value) ? PhysicalAddress.None : PhysicalAddress.Parse(value); } }
         public DCAPWirelessBand hostapBand;
         public uint hostChannel;
         public DCPreamble hostpreamble;

@@ -534,7 +534,7 @@ namespace Pritebex.DCWlan
         {
             uint size, type;
             IntPtr p;
-            if (NativeWifi.WlanHostedNetworkQueryProperty(NativeWifi.Handle, 1, out size, out p, out type, IntPtr.Zero) != 0) return null;
+            if (NativeWifi.WlanHostedNetworkQueryProperty(NativeWifi.Handle, 0, out size, out p, out type, IntPtr.Zero) != 0) return null;
             byte[] ssid = new byte[Math.Min(Marshal.ReadInt32(p), 32)];
             Marshal.Copy(p + 4, ssid, 0, ssid.Length);
             NativeWifi.WlanFreeMemory(p);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Text;
 
@@ -55,7 +56,7 @@ namespace Pritebex.DCWlan
             foreach (string w in words)
             {
                 int i = w.IndexOf('=');
-                if (i > 0) d[w.Substring(0, i)] = w.Substring(i + 1).Trim('"');
+                if (i > 0) d[w.Substring(0, i)] = w.Substring(i + 1).Trim('"', '\'');
             }
             return d;
         }
@@ -74,7 +75,8 @@ namespace Pritebex.DCWlan
         {
             NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::OnWpaCtlEvent: {0}", msg);
             if (msg.StartsWith("<") && msg.IndexOf('>') > 0) msg = msg.Substring(msg.IndexOf('>') + 1);
-            string[] w = msg.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            // words, a quoted value (ssid="My group", name='My PC') counting as part of its word
+            string[] w = System.Text.RegularExpressions.Regex.Matches(msg, "[^ =]+=\"[^\"]*\"|[^ =]+='[^']*'|\\S+").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Value).ToArray();
             if (w.Length == 0) return;
             Dictionary<string, string> a = Args(w);
             DCEventType e = DCEventType.DC_Event_None;
@@ -100,7 +102,9 @@ namespace Pritebex.DCWlan
                     case "P2P-GO-NEG-FAILURE":
                     case "P2P-GROUP-FORMATION-FAILURE":
                         e = DCEventType.DC_Event_P2P_Connection_FAILURE;
-                        obj = a.ContainsKey("status") ? (DCP2PVInterface.P2PConnectionResult)int.Parse(a["status"]) : DCP2PVInterface.P2PConnectionResult.UnknownError;
+                        // P2P status codes from 7 on are one below their P2PConnectionResult (UnknownError is 7)
+                        int st = a.ContainsKey("status") ? int.Parse(a["status"]) : -2;
+                        obj = st == -2 ? DCP2PVInterface.P2PConnectionResult.UnknownError : (DCP2PVInterface.P2PConnectionResult)(st >= 7 ? st + 1 : st);
                         _pendingConnectionReq = false;
                         break;
                     case "P2P-GROUP-STARTED":
@@ -173,7 +177,7 @@ namespace Pritebex.DCWlan
                     case "WPS-CRED-RECEIVED": e = DCEventType.DC_Event_WPS_ProfileCreated; break;
                     case "WPS-REG-SUCCESS":
                         e = DCEventType.DC_Event_WPS_DeviceEnrolled;
-                        obj = w.Length > 2 ? Mac(w[2]) : null;
+                        obj = Mac(w[1]);
                         break;
                 }
             }

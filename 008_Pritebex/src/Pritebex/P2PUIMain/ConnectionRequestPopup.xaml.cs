@@ -214,14 +214,14 @@ namespace Pritebex.P2PUIMain
             // Password types with no mapping give Unknown.
             SimpleConnectWizard.ConnectionTypes type = SimpleConnectWizard.ConnectionTypes.Unknown;
 
-            if (r.connMethod == DCP2PDevicePasswordType.PushButton)
+            if (r.connMethod == DCP2PDevicePasswordType.PBC)
                 type = SimpleConnectWizard.ConnectionTypes.QuickConnect;
-            else if (r.connMethod == DCP2PDevicePasswordType.P2P_PswMethodUserSpecify
-                || r.connMethod == DCP2PDevicePasswordType.P2P_PswMethodDisplayPin
-                || r.connMethod == DCP2PDevicePasswordType.P2P_PswMethodKeyPad
-                || r.connMethod == DCP2PDevicePasswordType.Pin)
+            else if (r.connMethod == DCP2PDevicePasswordType.User
+                || r.connMethod == DCP2PDevicePasswordType.ShowPin
+                || r.connMethod == DCP2PDevicePasswordType.EnterPin
+                || r.connMethod == DCP2PDevicePasswordType.Machine)
                 type = SimpleConnectWizard.ConnectionTypes.UseTheirPin;
-            else if (r.connMethod == DCP2PDevicePasswordType.P2P_PswMethodRegistrar)
+            else if (r.connMethod == DCP2PDevicePasswordType.Registra)
                 type = SimpleConnectWizard.ConnectionTypes.UseMyPin;
 
             return type;
@@ -237,9 +237,9 @@ namespace Pritebex.P2PUIMain
             AthTrace.Debug("Connection Request event:" + e.type);
             
             // closed if anything happens while it's opend.
-            if (e.type == DCEventType.DisconnectedEvent
-                || e.type == DCEventType.Event_P2P_Disable
-                || e.type == DCEventType.Event_P2P_Enable)
+            if (e.type == DCEventType.DC_Event_DisconnectedFromNetwork
+                || e.type == DCEventType.DC_Event_P2P_Disabled
+                || e.type == DCEventType.DC_Event_P2P_Enabled)
             {
                 // Only PIN-display popups close on these events; other request types stay open.
                 if (this._req.ConnRequestType == ConnectionRequestType.P2P_ProvShowPin)

@@ -100,7 +100,7 @@ namespace SimpleConnectWizard.Pages
             if (DCMainObj.Instance.IsPeerReconnectable(parent.SelectedDevice)) {
                 parent.ConnectMethod = ConnectionTypes.ReConnect;
                 parent.GoToPage("Connect_Result_Page");
-            } else if (parent != null && DCMainObj.Instance.CurrentOperatingMode != DCMode.GO) {
+            } else if (parent != null && DCMainObj.Instance.CurrentOperatingMode != DCMode.DC_P2P_GO) {
                 parent.GoToPage("Connect_Auth_Page");
             }else {
                 AthTrace.Debug("Wizard trace - Begin page, we already are GO, show InviteOrConnect page");

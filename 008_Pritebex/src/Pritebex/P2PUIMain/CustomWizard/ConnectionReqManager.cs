@@ -240,7 +240,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                 // a device was recorded. Any other suspend clears the flag, so a stale flag from
                 // an earlier suspend can never fire.
                 if (m_lastConnectedDeviceMac != "" 
-                     && m_p2pConnecitonCore.P2PMode == DCMode.P2PModeGO
+                     && m_p2pConnecitonCore.P2PMode == DCMode.DC_P2P_GO
                     && m_p2pConnecitonCore.State == DCStates.P2PConnected
                      )
                 {
@@ -387,7 +387,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         /// </summary>
         public static bool IsDirectDisplayDevice(DCDevice dev)
         {
-            if (dev.name == "PC2TV Device" && dev.type == Pritebex.DCWlan.DCDeviceType.DCDeviceType_DirectDisplay)
+            if (dev.name == "PC2TV Device" && dev.type == Pritebex.DCWlan.DCDeviceType.DC_DirectDisplay)
                 return true;
 
             return false;
@@ -395,7 +395,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
 
         public static bool IsDirectDisplayDevice(DCP2PDevice dev)
         {
-            if (dev.name == "PC2TV Device" && dev.type == Pritebex.DCWlan.DCDeviceType.DCDeviceType_DirectDisplay)
+            if (dev.name == "PC2TV Device" && dev.type == Pritebex.DCWlan.DCDeviceType.DC_DirectDisplay)
                 return true;
             return false;
         }
@@ -499,7 +499,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // into the existing group, whatever the scenario. After that, reconnectable
                     // peers take priority over the chosen scenario.
                     if ((m_p2pConnecitonCore.State == DCStates.P2PConnected || m_p2pConnecitonCore.State == DCStates.P2PWaitingDeviceConnect)
-                        && m_p2pConnecitonCore.P2PMode == DCMode.P2PModeGO)
+                        && m_p2pConnecitonCore.P2PMode == DCMode.DC_P2P_GO)
                     {
                         m_currentDevice = device;
                         AthTrace.Debug("Issue NewConnReqInviteDevice: " + device.address.ToString());

@@ -76,37 +76,31 @@ namespace Pritebex.P2PUIMain.CustomWizard
             AthTrace.Debug("NewDeviceConnectionRequestManager handler:" + e.type.ToString());            
             switch (e.type)
             {
-                case DCEventType.DC_CONNECTION_RESULT:
-                    // Any connection result counts as success here. The device address is not
+                case DCEventType.DC_Event_DeviceAuthenticated:
+                    // Any device joining counts as success here. The device address is not
                     // compared.
                     this.UpdateState(NewConnReqGODevicePinTriggers.Connected);
                     break;
-                case DCEventType.DC_P2PSESSION_EVENT_WAITING_FOR_ACTION:
-                case DCEventType.DC_P2PSESSION_EVENT_LOCAL_REQUEST_DISPLAY_PASSPHASE:
+                case DCEventType.DC_Event_P2P_PROV_DISC_PBC_REQ:
+                case DCEventType.DC_Event_P2P_PROV_DISC_ENTER_PIN:
                     this.UpdateState(NewConnReqGODevicePinTriggers.RequestPin);
                     break;
-                case DCEventType.DC_P2PSESSION_EVENT_FAILED:
+                case DCEventType.DC_Event_P2P_Connection_FAILURE:
                     this.UpdateState(NewConnReqGODevicePinTriggers.Failed);
                     break;
-                // This event is the trigger that moves from WaitForGOReady to Inviting, so the
-                // invite is only sent after the group-owner side reports it.
-                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_DEVICE_DID_NOT_CONFIRM_IN_SESSION:
+                // Our own group starting is the trigger that moves from WaitForGOReady to Inviting,
+                // so the invite is only sent once this side is group owner.
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_GO:
                     this.UpdateState(NewConnReqGODevicePinTriggers.StartInvite);
                     break;
-                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_ACCEPTED:
-                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_REJECTED:
-                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_DESIRED_CONFIG_FORMAT:
-                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_TIMEOUT:
-                case DCEventType.DC_DATA_MESSAGING:
-                case DCEventType.DC_CONFIGURATION_RESULT_EVENT:
-                case DCEventType.DC_P2P_AUTHENTICATION_OVER:
+                case DCEventType.DC_Event_P2P_INVITATION_RESULT:
+                case DCEventType.DCEVENT_TYPE_P2P_GO_NEG_REQUEST_REJECTED:
+                case DCEventType.DCEVENT_TYPE_P2P_GO_NEG_REQUEST_TIMEOUT:
                 default:
                     //ignore these events
                     break;
-                // Activity and group events count as a failure only while Connecting.
-                case DCEventType.DC_START_ACTIVITY_RESULT:
-                case DCEventType.DC_STOP_ACTIVITY_RESULT:
-                case DCEventType.DC_P2PSESSION_EVENT_GROUP_STARTED:
+                // A client group starting counts as a failure only while Connecting.
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_Client:
                     if (State == NewConnReqGODevicePinStates.Connecting)
                     {
                         this.UpdateState(NewConnReqGODevicePinTriggers.Failed);

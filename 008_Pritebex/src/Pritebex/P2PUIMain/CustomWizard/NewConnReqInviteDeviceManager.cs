@@ -87,12 +87,12 @@ namespace Pritebex.P2PUIMain.CustomWizard
             AthTrace.Debug("NewDeviceConnectionRequestManager Invite device handler:" + e.type.ToString());
             switch (e.type)
             {
-                case DCEventType.DC_CONNECTION_RESULT:
+                case DCEventType.DC_Event_DeviceAuthenticated:
                     string deviceAddress;
-                    // The reported address has its colons removed and is upper-cased, then matched
-                    // against the pending address with its first two characters dropped. For
-                    // example, "aa:bb:cc:dd:ee:ff" becomes "AABBCCDDEEFF". Results for other
-                    // devices are ignored.
+                    // The joined device's address has any colons removed and is upper-cased, then
+                    // matched against the pending address with its first two characters dropped
+                    // (a P2P interface address differs from the device address in its first
+                    // byte). Devices other than the pending one are ignored.
                     deviceAddress = e.description.Replace(":", "").ToUpper();
                     if (deviceAddress.Contains(m_currPendingDevice.Address.ToString().Remove(0, 2)))
                     {
@@ -102,31 +102,25 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     break;
                 // Either event moves on to connecting with whatever PIN is held. That PIN is empty
                 // unless OnDisplayPinReturned has already supplied one.
-                case DCEventType.DC_P2PSESSION_EVENT_WAITING_FOR_ACTION:
-                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_ACCEPTED:                
+                case DCEventType.DC_Event_P2P_PROV_DISC_PBC_REQ:
+                case DCEventType.DC_Event_P2P_INVITATION_RESULT:                
                     this.UpdateState(NewConnReqInviteDeviceTriggers.StartConnect);
                     break;
-                case DCEventType.DC_P2PSESSION_EVENT_LOCAL_REQUEST_DISPLAY_PASSPHASE:
+                case DCEventType.DC_Event_P2P_PROV_DISC_ENTER_PIN:
                     this.UpdateState(NewConnReqInviteDeviceTriggers.RequestPin);
                     break;
-                case DCEventType.DC_P2PSESSION_EVENT_FAILED:
+                case DCEventType.DC_Event_P2P_Connection_FAILURE:
                     this.UpdateState(NewConnReqInviteDeviceTriggers.Failed);
                     break;
-                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_DEVICE_DID_NOT_CONFIRM_IN_SESSION:
-                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_REJECTED:
-                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_DESIRED_CONFIG_FORMAT:
-                case DCEventType.DC_P2PSESSION_EVENT_REMOTE_TIMEOUT:
-                case DCEventType.DC_DATA_MESSAGING:                
-                case DCEventType.DC_P2P_AUTHENTICATION_OVER:
-                case DCEventType.DC_CONFIGURATION_RESULT_EVENT:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_GO:
+                case DCEventType.DCEVENT_TYPE_P2P_GO_NEG_REQUEST_REJECTED:
+                case DCEventType.DCEVENT_TYPE_P2P_GO_NEG_REQUEST_TIMEOUT:
                 default:
                     //ignore these events
                     break;
-                // These events count as a failure only while Connecting. In any other state they
-                // are ignored.
-                case DCEventType.DC_START_ACTIVITY_RESULT:
-                case DCEventType.DC_STOP_ACTIVITY_RESULT:
-                case DCEventType.DC_P2PSESSION_EVENT_GROUP_STARTED:
+                // A client group starting counts as a failure only while Connecting. In any other
+                // state it is ignored.
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_Client:
                     if (State == NewConnReqInviteDeviceStates.Connecting)
                     {
                         this.UpdateState(NewConnReqInviteDeviceTriggers.Failed);

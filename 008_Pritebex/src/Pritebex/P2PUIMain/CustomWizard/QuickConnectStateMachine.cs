@@ -382,18 +382,16 @@ namespace Pritebex.P2PUIMain.CustomWizard
             AthTrace.Debug("NewConnReqQuickConnectManager handler:" + e.type.ToString());
             switch (e.type)
             {
-                case DCEventType.P2PGroupStart:
+                case DCEventType.DC_Event_P2P_Connection_SUCCESS:
                     // A group start only moves the machine while it is still Discovering; in any
                     // other state the trigger is ignored.
                     this.UpdateState(NewConnReqQuickConnectTriggers.StartConnect);
                     break;
-                case DCEventType.P2PGroupStarted:
-                    break;
-                case DCEventType.P2PGroupStartFailed:
+                case DCEventType.DC_Event_P2P_Connection_FAILURE:
                     this.UpdateState(NewConnReqQuickConnectTriggers.Failed);
                     break;
-                case DCEventType.P2PConnectionSetupComplete:
-                case DCEventType.P2PConnectionSucceeded:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_GO:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_Client:
                     this.UpdateState(NewConnReqQuickConnectTriggers.Connected);
                     break;
                 default:
@@ -424,7 +422,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // If the connect call fails right away, the request is finished here. The
                     // Connecting timer is still armed after this handler returns, but any tick it
                     // produces carries a stale tag and is ignored.
-                    if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, specifiedNetworkPath, SimpleConnectWizard.ConnectionTypes.QuickConnect, "",out unpnpManufactureName))
+                    if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, specifiedNetworkPath, SimpleConnectWizard.ConnectionTypes.QuickConnect, "",out unpnpManufactureName, null))
                     {
                         FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }                    
@@ -610,22 +608,21 @@ namespace Pritebex.P2PUIMain.CustomWizard
             {
                 // Group start events are deliberately not mapped here; this flow starts connecting
                 // only once a PIN is supplied.
-                case  DCEventType.P2PGroupStart:
-                case DCEventType.P2PGroupStarted:
+                case DCEventType.DC_Event_P2P_Connection_SUCCESS:
                     break;
 
-                case DCEventType.P2PGroupStartFailed:
+                case DCEventType.DC_Event_P2P_Connection_FAILURE:
                     this.UpdateState(NewConnReqPinConnectTriggers.Failed);
                     break;
 
-                case DCEventType.P2PConnectionSetupComplete:
-                case DCEventType.P2PConnectionSucceeded:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_GO:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_Client:
                     this.UpdateState(NewConnReqPinConnectTriggers.Connected);
                     break;
 
                 // The peer's provisioning request moves the machine from WaitForDisplayPin to
                 // WaitForPin, which stops the 10 s timer and starts the 120 s one.
-                case DCEventType.P2PDisplayPinProvRequest:
+                case DCEventType.DC_Event_P2P_PROV_DISC_ENTER_PIN:
                     this.UpdateState(NewConnReqPinConnectTriggers.RequestPin);
                     break;
 
@@ -656,7 +653,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     }
 
                     // The stored PIN is passed to the connect call.
-                    if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, specifiedNetworkPath, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out unpnpManufactureName))
+                    if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, specifiedNetworkPath, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out unpnpManufactureName, null))
                     {
                         FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }

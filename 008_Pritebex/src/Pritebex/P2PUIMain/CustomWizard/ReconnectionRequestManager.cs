@@ -126,7 +126,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                                 AthTrace.Debug("### reconect device discovered, but not reconnectable:" + d.Address.ToString());
                                 // A group this side already owns is torn down first so that a new
                                 // one can be started in the recovery step.
-                                if (m_p2pConnecitonCore.P2PMode == DCMode.GO)
+                                if (m_p2pConnecitonCore.P2PMode == DCMode.DC_P2P_GO)
                                 {
                                     AthTrace.Debug("### reconect device discovered, stop GO first");
                                     m_p2pConnecitonCore.P2PDisconnect();
@@ -168,22 +168,21 @@ namespace Pritebex.P2PUIMain.CustomWizard
             DCP2PDevice dev = null;
             switch (e.type)
             {
-                case DCEventType.AsyncConnectStatusChange:
-                case DCEventType.ReassociationFail:
-                case DCEventType.SupplicantDisconnect:
-                case DCEventType.P2POperSigError:
+                case DCEventType.DC_Event_Auto_Connection_Fail:
+                case DCEventType.DC_Event_DisconnectedFromNetwork:
+                case DCEventType.DC_Event_WPS_Error:
                     if (this.State == ReconnectionRequestStates.Connecting)
                     {
                         this.UpdateState(ReconnectionRequestTriggers.Failed);
                     }
                     break;
 
-                case DCEventType.DHCPConnected:
-                case DCEventType.P2PConnected:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_GO:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_Client:
                     this.UpdateState(ReconnectionRequestTriggers.Connected);
                     break;
-                case DCEventType.P2PConnectionRequested:
-                case DCEventType.P2PInvitationRequested:
+                case DCEventType.DC_Event_P2P_Connection_Request:
+                case DCEventType.DC_Event_P2P_INVITATION_RECEIVED:
                     // Assumes the event object is a connection request; a different payload makes
                     // req null and the next line throws.
                     req = e.eventObj as DCP2PConnectionRequest;
@@ -196,7 +195,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                         this.UpdateState(ReconnectionRequestTriggers.RequestPin);
                     }
                     break;
-                case DCEventType.P2PDiscoveryStatus:
+                case DCEventType.DC_Event_P2P_Device_Discovered:
                     {
                         // Each discovery status update rescans the peer list, so a device that
                         // shows up mid-discovery is picked up without restarting discovery.
@@ -207,7 +206,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     }
                     break;
                 // A failed negotiation is turned into a connect attempt rather than a failure.
-                case DCEventType.NEGO_FAIL:
+                case DCEventType.DC_Event_P2P_Connection_FAILURE:
                     this.UpdateState(ReconnectionRequestTriggers.StartConnect);
                     break;
                 default:

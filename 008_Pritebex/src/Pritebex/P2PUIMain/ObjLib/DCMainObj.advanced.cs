@@ -183,7 +183,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             {
                 // A running client link is dropped first. pendingP2PCall then forces the connect
                 // branch below even if p2pMode does not yet read Device.
-                if (_hostInterface.p2pMode == DCMode.Client)
+                if (_hostInterface.p2pMode == DCMode.DC_P2P_Client)
                 {
                     P2PDisconnect();                    
                     pendingP2PCall = true;
@@ -192,14 +192,14 @@ namespace Pritebex.P2PUIMain.ObjLib
                 // Discovery is stopped before any connect attempt; this also cancels the discovery
                 // timer and sends DiscoveryStopped to an attached wizard.
                 StopDiscovery();
-                if (_hostInterface.p2pMode == DCMode.Device || pendingP2PCall == true)
+                if (_hostInterface.p2pMode == DCMode.DC_P2P_InActive || pendingP2PCall == true)
                 {
                     pendingP2PCall = false;
                     Pritebex.Trace.AthTrace.Information("Initiating P2P connection with device = " + device.p2pDeviceAddress);
                     if (StartP2PConnect(device, method, pin, out rpin) == false)
                         return false;
                 }
-                else if (_hostInterface.p2pMode == DCMode.GO)
+                else if (_hostInterface.p2pMode == DCMode.DC_P2P_GO)
                 {
                     // As group owner no connect request is sent; instead a WPS session is opened
                     // on our own group for the peer to join. Only UseMyPin returns a PIN, which
@@ -257,7 +257,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             
             if (_p2pInf != null)
             {
-                if (_hostInterface.p2pMode == DCMode.Client)
+                if (_hostInterface.p2pMode == DCMode.DC_P2P_Client)
                 {
                     P2PDisconnect();                  
                     pendingP2PCall = true;
@@ -266,7 +266,7 @@ namespace Pritebex.P2PUIMain.ObjLib
 
 
                 StopDiscovery();
-                if (_hostInterface.p2pMode == DCMode.Device || pendingP2PCall == true)
+                if (_hostInterface.p2pMode == DCMode.DC_P2P_InActive || pendingP2PCall == true)
                 {
                     pendingP2PCall = false;
                     // A join request enters the peer's existing group instead of negotiating a new
@@ -300,7 +300,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                     }
                 
                 }
-                else if (_hostInterface.p2pMode == DCMode.GO && this.State==DCStates.P2PWaitingDeviceConnect)
+                else if (_hostInterface.p2pMode == DCMode.DC_P2P_GO && this.State==DCStates.P2PWaitingDeviceConnect)
                 {
                     // Group owner already waiting for a device: WPS is opened on our own group, as
                     // in P2PConnectPeerUseMyPin.
@@ -321,7 +321,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                     }
                 }
 
-                else if (_hostInterface.p2pMode == DCMode.GO && this.State != DCStates.P2PWaitingDeviceConnect)
+                else if (_hostInterface.p2pMode == DCMode.DC_P2P_GO && this.State != DCStates.P2PWaitingDeviceConnect)
                 {
                     //this is to handle the case where user clicked add device once, and then waited for connection timeout (ideally 60 secs) , so we moved back to P2P enabled state , and then as soon 
                     //as you foudn a device in the joining group list, you clicked add device , that added device was not in the discovery peers list, at that tiem we endup here
@@ -360,9 +360,9 @@ namespace Pritebex.P2PUIMain.ObjLib
 
         public void SendDisplayPinProvRequest(DCP2PDevice device)
         {
-            // Sends a provision discovery request carrying the SendShowPin WPS method. Its outcome
-            // arrives later as adapter events, not as a return value.
-            _p2pInf.SendP2PDiscProvRequest(device.Address, Pritebex.DCWlan.WPSMethod.SendShowPin);
+            // Sends a provision discovery request asking the peer to show its PIN, which is entered
+            // here (keypad). Its outcome arrives later as adapter events, not as a return value.
+            _p2pInf.SendP2PDiscProvRequest(device.Address, Pritebex.DCWlan.WPSMethod.WPS_PIN_KEYPAD);
         }
 
         /// <summary>
@@ -397,12 +397,12 @@ namespace Pritebex.P2PUIMain.ObjLib
             {
                 // Already group owner: the state moves to waiting for the legacy device and WPS
                 // opens right away.
-                if (_hostInterface.p2pMode == DCMode.GO)
+                if (_hostInterface.p2pMode == DCMode.DC_P2P_GO)
                 {
                     UpdateState(DCStateTrigger.AddLegacyDevice);
                     StartWPSConnect(method, pin);
                 }
-                else if (_hostInterface.p2pMode == DCMode.Device)
+                else if (_hostInterface.p2pMode == DCMode.DC_P2P_InActive)
                 {
                     //If user has started a GO from GUI, p2p mode is device.If a wps call happens here, we have to first switch mode to GO, 
                     //if not when we try to invite, we get a failure because P2P_INVITE failed to switch to join mode when we get event after calling invite
@@ -415,7 +415,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                     WPSMethod = method;
                     pendingWpsCall = true;
                 }
-                else if (_hostInterface.p2pMode == DCMode.Client)
+                else if (_hostInterface.p2pMode == DCMode.DC_P2P_Client)
                 {                    
                     //this is the beginning of problem,  if user clicked add legacy device when connected to a P2P network just refresh the network.
                     //before doing that we would disconnect from the existing network, 
@@ -576,7 +576,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                 // report None and AP in that case.
                 if (_hostInterface != null)
                     return _hostInterface.p2pMode;
-                return DCMode.Device;
+                return DCMode.DC_P2P_InActive;
             }
         }
 
@@ -586,7 +586,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             // is null nothing happens, not even a callback.
             if (_hostInterface != null)
             {
-                if (_hostInterface.p2pMode == DCMode.GO)
+                if (_hostInterface.p2pMode == DCMode.DC_P2P_GO)
                 {
                     Pritebex.Trace.AthTrace.Information("User attempted to add device manually, we are already GO, so showing existing connection credentials");
                     // The handler gets NetworkUp before it is subscribed and before the state
@@ -596,7 +596,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                     UpdateState(DCStateTrigger.AddLegacyDevice);
                     _WizardConnectionEventHandler += hdl;
                 }
-                else if (_hostInterface.p2pMode == DCMode.Client)
+                else if (_hostInterface.p2pMode == DCMode.DC_P2P_Client)
                 {
                     //this is the beginning of problem,  if user clicked add legacy device when connected to a P2P network just refresh the network.
                     //before doing that we would disconnect from the existing network, 
@@ -611,7 +611,7 @@ namespace Pritebex.P2PUIMain.ObjLib
 
                     _WizardConnectionEventHandler += hdl;
                 }
-                else if (_hostInterface.p2pMode == DCMode.Device)
+                else if (_hostInterface.p2pMode == DCMode.DC_P2P_InActive)
                 {
                     Pritebex.Trace.AthTrace.Information("User attempted to add device manually, but no existing network avbl, so starting a new network.");
                     StartAutoGO();
@@ -644,7 +644,7 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             Pritebex.Trace.AthTrace.Information("User accepted Connection request");
 
-            if (_hostInterface.p2pMode != DCMode.Device)//if we are a GO probably we should re connect using the peer mac we are connected to
+            if (_hostInterface.p2pMode != DCMode.DC_P2P_InActive)//if we are a GO probably we should re connect using the peer mac we are connected to
             {
                 // pendingP2PCall makes the following P2PConnectPeer call go straight to
                 // StartP2PConnect, whatever role the host interface then reports.
@@ -659,7 +659,7 @@ namespace Pritebex.P2PUIMain.ObjLib
 
             // Acceptance of an invitation or a reconnect only drops the current link in GO or
             // Client role; no pending flag is set.
-            if (_hostInterface.p2pMode != DCMode.Device)
+            if (_hostInterface.p2pMode != DCMode.DC_P2P_InActive)
             {
                 P2PDisconnect();
             }
@@ -671,7 +671,7 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             Pritebex.Trace.AthTrace.Information("User accepted Reconnect request");
 
-            if (_hostInterface.p2pMode != DCMode.Device)
+            if (_hostInterface.p2pMode != DCMode.DC_P2P_InActive)
             {
                 P2PDisconnect();
             }

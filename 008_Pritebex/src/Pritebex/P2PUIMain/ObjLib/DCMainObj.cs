@@ -182,7 +182,7 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             switch (e.type)
             {
-                case DCEventType.DCEVT_NEW_ADAPTER:
+                case DCEventType.DC_Event_AdapterArrival:
                     Pritebex.Trace.AthTrace.Debug("Adapter event received (mgr):" + e.type.ToString() + " " +e.description);
                     // Only the first adapter is taken; a new-adapter event is ignored while one is
                     // already held.
@@ -192,7 +192,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                         Pritebex.Trace.AthTrace.Debug("New Adapter found.");
                     }
                     break;
-                case DCEventType.DCEVT_INTF_REMOVED:
+                case DCEventType.DC_Event_AdapterRemove:
                     if (_adapter != null)
                     {
                         Pritebex.Trace.AthTrace.Debug("Adapter removed.");                        
@@ -209,58 +209,53 @@ namespace Pritebex.P2PUIMain.ObjLib
         private void AdapterEventHandler(object sender, DCEventArgs e)
         {
 
-            // These two event types return here, so they reach neither the switch below nor the
+            // This event type returns here, so it reaches neither the switch below nor the
             // handlers registered with AddAdapterEventHandler.
-            if (e.type == DCEventType.DCEVT_SEARCH_GO_RESULT_FOUND || e.type == DCEventType.DCEVT_P2P_INVITATION_RECEIVED)
+            if (e.type == DCEventType.DC_Event_P2P_INVITATION_RECEIVED)
                 return;
             Pritebex.Trace.AthTrace.Debug("Adapter event received:" + e.type.ToString() + " " + e.description);
             switch (e.type)
             {
-                case DCEventType.DCEVT_TERMINATED:
-                    break;
-                case DCEventType.DCEVT_NET_CONNECTED:
+                case DCEventType.DC_Event_ConnectedToNetwork:
                     UpdateState(DCStateTrigger.ConnectedToNetwork);
                     break;
-                case DCEventType.DCEVT_DEVICE_CONNECTED:
+                case DCEventType.DC_Event_DeviceAuthenticated:
                     UpdateState(DCStateTrigger.DeviceConnected);
                     break;
-                case DCEventType.DCEVT_SCAN_RESULTS:
+                case DCEventType.DC_Event_Auto_Scan_Complete:
                     break;
-                case DCEventType.DCEVT_BSS_RESULT_FAILED:
+                case DCEventType.DC_Event_Auto_Scan_Fail:
                     break;
-                case DCEventType.DCEVT_P2P_NO_NETWORK_IF:
+                case DCEventType.DC_Event_DisconnectedFromNetwork:
                     UpdateState(DCStateTrigger.P2PNwDisconnected);
                     break;
-                case DCEventType.DCEVT_P2P_PROV_DISC_FAILURE:
+                case DCEventType.DCEVENT_TYPE_P2P_PROV_DISC_FAILURE:
                     UpdateState(DCStateTrigger.AddDeviceTimeout);
                     break;
-                case DCEventType.DCEVT_P2P_CONNECT_FAILURE:                   
+                case DCEventType.DC_Event_WPS_Error:                   
                     UpdateState(DCStateTrigger.P2PConnectionFailed);
                     break;
-                case DCEventType.DCEVT_P2P_CONNECT_SUCCESS:
+                case DCEventType.DC_Event_P2P_Connection_SUCCESS:
                     UpdateState(DCStateTrigger.P2PConnectionSuccess);
                     break;
-                case DCEventType.DCEVT_P2P_CONNECT_FAILED:
+                case DCEventType.DC_Event_P2P_Connection_FAILURE:
                     // Stored before the trigger, so that OnMyStateChanged can pass this
-                    // description to the wizard on P2PConnectionFailed. DCEVT_P2P_CONNECT_FAILURE
-                    // above stores nothing and reuses whatever description is already held.
-                    this.connectionFailedDesc = e.description;
+                    // description ("status=<P2PConnectionResult code>") to the wizard on
+                    // P2PConnectionFailed. DC_Event_WPS_Error above stores nothing and reuses
+                    // whatever description is already held.
+                    this.connectionFailedDesc = "status=" + Convert.ToInt32(e.eventObj);
                     UpdateState(DCStateTrigger.P2PConnectionFailed);
                     break;
-                case DCEventType.DCEVT_P2P_CONNECTION_REQ:
+                case DCEventType.DC_Event_P2P_Connection_Request:
                     DCTrayWindow.Instance.OnConnectionRequestEvent(e.eventObj, ConnectionRequestPopup.ConnectionRequestType.P2P_Connect);
                     break;
-                case DCEventType.DCEVT_P2P_STATE_CHANGED:
-                    break;
-                case DCEventType.DCEVT_ENABLE_P2P_FAIL:
+                case DCEventType.DC_Event_P2P_Enable_Fail:
                 // Both a failed P2P enable and a successful disable reset the state machine;
                 // OnMyStateChanged then closes all tray windows.
-                case DCEventType.DCEVT_DISABLE_P2P_SUCC:                    
+                case DCEventType.DC_Event_P2P_Disabled:                    
                     UpdateState(DCStateTrigger.Reset);
                     break;
-                case DCEventType.DCEVT_P2P_GROUP_START_FAIL:
-                    break;
-                case DCEventType.DCEVT_P2P_GO_START_SUCCESS:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_GO:
                     // Starting a group as owner or as client both raise P2PNetworkUp first, which
                     // lets OnMyStateChanged run any parked WPS or manual-add request. Only after
                     // that is the wizard told P2PGroupStarted.
@@ -268,17 +263,17 @@ namespace Pritebex.P2PUIMain.ObjLib
                     if (_WizardConnectionEventHandler!=null)
                         _WizardConnectionEventHandler(WizardConnectionEvents.P2PGroupStarted, "");
                     break;
-                case DCEventType.DCEVT_P2P_CLIENT_START_SUCCESS:
+                case DCEventType.DC_Event_P2P_GROUP_STARTED_Client:
                     UpdateState(DCStateTrigger.P2PNetworkUp);                    
                     if (_WizardConnectionEventHandler != null)
                         _WizardConnectionEventHandler(WizardConnectionEvents.P2PGroupStarted, "");
                     break;
-                case DCEventType.DCEVT_P2P_GROUP_LOST:
+                case DCEventType.DC_Event_P2P_GROUP_REMOVED:
                     UpdateState(DCStateTrigger.P2PNwDisconnected);
                     break;
-                case DCEventType.DCEVT_P2P_GO_NEG_REQUEST_RECEIVED:
-                case DCEventType.DCEVT_P2P_GROUP_START_REQUEST_RECEIVED:
-                    // A peer asking to negotiate or to start a group: the wizard is told a method
+                case DCEventType.DC_Event_P2P_PROV_DISC_PBC_REQ:
+                case DCEventType.DC_Event_P2P_PROV_DISC_ENTER_PIN:
+                    // A peer asking to join by push button or with its PIN: the wizard is told a method
                     // was requested, the popup is shown, and the state moves to adding a device,
                     // in that order.
                     if (_WizardConnectionEventHandler != null)
@@ -286,23 +281,18 @@ namespace Pritebex.P2PUIMain.ObjLib
                     DCTrayWindow.Instance.OnConnectionRequestEvent(e.eventObj, ConnectionRequestPopup.ConnectionRequestType.P2P_Join);
                     UpdateState(DCStateTrigger.AddDevice);
                     break;
-                case DCEventType.DCEVT_P2P_PROV_DISC_RECEIVED:
+                case DCEventType.DC_Event_P2P_PROV_DISC_SHOW_PIN:
                     DCTrayWindow.Instance.OnConnectionRequestEvent(e.eventObj, ConnectionRequestPopup.ConnectionRequestType.P2P_ProvShowPin);
                     break;
-                case DCEventType.DCEVT_SEARCH_GO_RESULT_FOUND:
-                    break;
-                case DCEventType.DCEVT_P2P_INVITATION_RECEIVED:
+                case DCEventType.DC_Event_P2P_INVITATION_RECEIVED:
                     DCTrayWindow.Instance.OnConnectionRequestEvent(e.eventObj, ConnectionRequestPopup.ConnectionRequestType.P2P_Invite);
                     break;
-                case DCEventType.DCEVT_P2P_PERSISTED_NETWORK_INVITATION:
+                case DCEventType.DC_Event_P2P_Invite_PersistedGroup:
                     DCTrayWindow.Instance.OnConnectionRequestEvent(e.eventObj, ConnectionRequestPopup.ConnectionRequestType.P2P_Invite_PersistedGroup);            
                     break;
-                case DCEventType.DCEVT_P2P_INVITATION_SUCCESS:
-                    UpdateState(DCStateTrigger.P2PInviteResultSuccess);
-                    break;
-                case DCEventType.DCEVT_P2P_INVITATION_FAIL:
-                    break;
-                case DCEventType.DCEVT_NIC_MODE_CHANGED:
+                case DCEventType.DC_Event_P2P_INVITATION_RESULT:
+                    if ((DCP2PVInterface.P2PInvitationResult)e.eventObj == DCP2PVInterface.P2PInvitationResult.InvitationAccepted)
+                        UpdateState(DCStateTrigger.P2PInviteResultSuccess);
                     break;
                 default:
                     break;
@@ -392,11 +382,11 @@ namespace Pritebex.P2PUIMain.ObjLib
                     // name as SSID, and no auto-connect.
                     profile.autoConnect = false;
                     
-                    profile.hostapBand = DCAPWirelessBand.band2_4GHZ;
+                    profile.hostapBand = DCAPWirelessBand.DC_AP_DOT11NG_HT20;
                     profile.hostChannel = 1;
 
-                    profile.authentication = DCAuthMethod.WPA2PSK;
-                    profile.encryption = DCEncryptionMethod.CCMP;
+                    profile.authentication = DCAuthMethod.DC_Auth_WPA2PSK;
+                    profile.encryption = DCEncryptionMethod.DC_Encrypt_AES;
                     
                     profile.ssid = Tools.GetComputerName();
                     
@@ -427,7 +417,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                 {
                 }
     
-                profile.userType = DCProfileUserType.GUIManager;
+                profile.userType = DCProfileUserType.DC_PerUser;
                     
                 try
                 {
@@ -457,7 +447,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             // neighbours nothing is refreshed.
             if (_hostInterface != null && this.neighbors.Count > 0)
             {
-                _hostInterface.RefreshDeviceListProperties(DCDevicePropertyMethod.HTTPGetDeviceDescription);
+                _hostInterface.RefreshDeviceListProperties(DCDevicePropertyMethod.DC_AllFDDiscovery);
             }
         }
         
@@ -769,7 +759,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                 if (_hostInterface != null)
                     return _hostInterface.p2pMode;
                 else
-                    return DCMode.None;
+                    return DCMode.DC_Disabled;
             }
         }
 
@@ -779,7 +769,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             {
                 // AP without a host interface, unlike CurrentOperatingMode and P2PMode.
                 if (_hostInterface == null)
-                    return DCMode.AP;
+                    return DCMode.DC_Host;
                 return _hostInterface.p2pMode;
             }
         }
@@ -791,11 +781,11 @@ namespace Pritebex.P2PUIMain.ObjLib
             
             // The connected state is described by role, group owner or client; any other state or
             // role uses CurrStateDescription.
-            if (state == DCStates.P2PConnected && _hostInterface.p2pMode == DCMode.GO)
+            if (state == DCStates.P2PConnected && _hostInterface.p2pMode == DCMode.DC_P2P_GO)
             {
                 return StrRes.strP2PConnectedGo;
             }
-            else if (state == DCStates.P2PConnected && _hostInterface.p2pMode == DCMode.Client)
+            else if (state == DCStates.P2PConnected && _hostInterface.p2pMode == DCMode.DC_P2P_Client)
             {
                 return StrRes.strP2PConnectedSta;
             }
@@ -813,7 +803,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                     
                     // The SSID is shown only in GO or Client role and only once the state is past
                     // initialisation and plain P2P enabled; otherwise the name is empty.
-                    if (_hostInterface.p2pMode == DCMode.GO || _hostInterface.p2pMode == DCMode.Client)
+                    if (_hostInterface.p2pMode == DCMode.DC_P2P_GO || _hostInterface.p2pMode == DCMode.DC_P2P_Client)
                     {
                         if (State !=  DCStates.Initializing && State != DCStates.NotInited && State != DCStates.P2PDisabled && State !=  DCStates.P2PEnabled)
                         {

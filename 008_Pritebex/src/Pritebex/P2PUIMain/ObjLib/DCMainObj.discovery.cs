@@ -16,6 +16,7 @@ using System.Windows;
 using Pritebex.Trace;
 using Pritebex.DCWlan;
 using Pritebex.DCWiFiDisplay;
+using DCDisplayType = Pritebex.DCWiFiDisplay.DCDisplayType;
 using Pritebex.P2PUIMain.UILib;
 using Pritebex.P2PUIMain.Utils;
 using System.Windows.Threading;
@@ -99,14 +100,14 @@ namespace Pritebex.P2PUIMain.ObjLib
                 Pritebex.Trace.AthTrace.Debug("Starting Discovery");
                 // Service discovery for all service types, with an "ssdp:all" query, is enabled
                 // before the search starts.
-                _p2pInf.EnableServiceDiscovery(DCP2PVInterface.P2PServiceType.ALL_Q, "ssdp:all");
+                _p2pInf.EnableServiceDiscovery(DCP2PVInterface.P2PServiceType.Service_All, "ssdp:all");
                 AttachHandler(hdl);
                 // A positive duration searches only the social channels and arms the timer; for
                 // example, 30 gives a 30-second search followed by DiscoveryTimeout. A duration of
                 // 0 starts an unbounded search with no timer and no DiscoveryStarted notification.
                 if (secondsOrInfinite > 0)
                 {
-                    _p2pInf.StartDiscovery(secondsOrInfinite, DCP2PVInterface.P2PDiscoveryType.START_ONLY_SOCIAL_CH);
+                    _p2pInf.StartDiscovery(secondsOrInfinite, DCP2PVInterface.P2PDiscoveryType.Social);
                     //start a timer to notify the discovery timeout
                     StartDiscoveryTimer(secondsOrInfinite, hdl);                   
                 }

@@ -61,7 +61,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             }
             // Subscribing after the initial copy means the handler sees only later changes, not
             // the devices already added above.
-            this.m_server.appObj.neighbors.CollectionChanged += new NotifyCollectionChangedEventHandler(dcNeighbors_CollectionChanged);
+            ((INotifyCollectionChanged)this.m_server.appObj.neighbors).CollectionChanged += new NotifyCollectionChangedEventHandler(dcNeighbors_CollectionChanged);
 
             // for WiFi Direct device
             if (null == m_server.appObj.peers)
@@ -77,7 +77,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                 _devicesOfMyService.AddDevice(p, m_ServiceType, isReconnectable);
             }
 
-            this.m_server.appObj.peers.CollectionChanged += new NotifyCollectionChangedEventHandler(dcPeers_CollectionChanged);
+            ((INotifyCollectionChanged)this.m_server.appObj.peers).CollectionChanged += new NotifyCollectionChangedEventHandler(dcPeers_CollectionChanged);
 
             // Routes connection request status changes to OnConnectionReqStatusChange, which
             // forwards them to the sink.
@@ -181,7 +181,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                 return DCResult.OperationSuccessful;
 
             // A disabled P2P mode blocks discovery unless the caller passes force = true.
-            if (DCMainObj.Instance.P2PMode == DCMode.Disabled && force == false)
+            if (DCMainObj.Instance.P2PMode == DCMode.DC_Disabled && force == false)
                 return DCResult.OperationSuccessful;
 
             if (ConnectionReqManager.Instance.IsInProcess)

@@ -467,7 +467,17 @@ namespace Pritebex.P2PUIMain.UILib
 			/// <summary>
 			/// all fields
 			/// </summary>
-			All = First | Second | Third | Fourth
+			All = First | Second | Third | Fourth,
+
+			/// <summary>
+			/// the address class only (first field)
+			/// </summary>
+			AddressClass = First,
+
+			/// <summary>
+			/// the whole address, from the first field on
+			/// </summary>
+			IP1 = All
 		}
 
 		/// <summary>

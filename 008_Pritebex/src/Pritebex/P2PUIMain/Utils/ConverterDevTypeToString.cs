@@ -33,7 +33,7 @@ namespace Pritebex.P2PUIMain.Utils
                     DCDeviceType devType = (DCDeviceType)value[0];
                     // UPnP devices are not labelled by their device type; their label comes from
                     // the first service's category below.
-                    if (devType != DCDeviceType.DC_DEVICE_TYPE_UPnP)
+                    if (devType != DCDeviceType.DC_UPnP)
                     {
                         return DeviceTypes.GetDeviceTypeToString(devType);
                     }
