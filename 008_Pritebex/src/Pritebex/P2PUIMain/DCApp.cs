@@ -37,8 +37,9 @@ namespace Pritebex.P2PUIMain
                 Directory.SetCurrentDirectory(loc);
             }
 
-            // Shell launches this way when selecting files and choosing the link.
-            SendTo.DCCacheManager.Cache = String.Join("?", e.Args);
+            // Shell launches this way when selecting files and choosing the link. A launch without
+            // arguments asks the running copy for the connection wizard.
+            SendTo.DCCacheManager.Cache = e.Args.Length > 0 ? String.Join("?", e.Args) : "-DCP2PUIMain";
 
             // Singleton check runs before tracing or any window is built, so a second copy exits
             // without side effects.
@@ -50,9 +51,6 @@ namespace Pritebex.P2PUIMain
             ret = psm.CheckProcessInstanceExists(true);
             if (ret == true)
             {
-                // A second launch replaces the cached arguments with this marker, so the running
-                // copy opens the connection wizard instead of a file transfer.
-                SendTo.DCCacheManager.Cache = "-DCP2PUIMain";
                 Application.Current.Shutdown();
                 return;
             }

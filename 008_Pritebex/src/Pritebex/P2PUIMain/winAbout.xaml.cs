@@ -38,6 +38,11 @@ namespace Pritebex.P2PUIMain
         private void Window_Loaded (object sender, RoutedEventArgs e)
         {
             AthTrace.Debug("About box: load window");
+            DCVersion.Text = AboutWindowContent.ADCVersion;
+            AppVersion.Text = AboutWindowContent.AppVersion;
+            DriverVersion.Text = AboutWindowContent.DriverVersion;
+            SuppVersion.Text = AboutWindowContent.SupplicantVersion;
+            PlugInName.Text = AboutWindowContent.PlugInVersion;
 
         }
     }

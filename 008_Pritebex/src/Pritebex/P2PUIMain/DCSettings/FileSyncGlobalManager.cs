@@ -69,9 +69,8 @@ namespace Pritebex.P2PUIMain.DCSettings
             AthTrace.Debug("Starting FileSyncApp");
             _FileSyncProcess = new System.Diagnostics.Process();
             _FileSyncProcess.Exited += new EventHandler(ProcessExit);
-            // With EnableRaisingEvents false the Exited handler is not raised, so the queue
-            // advances only on the next add request or window open attempt.
-            _FileSyncProcess.EnableRaisingEvents = false;
+            // Exited starts the next queued device once this sync process ends.
+            _FileSyncProcess.EnableRaisingEvents = true;
             _FileSyncProcess.StartInfo.FileName = "FolderSyncApp.exe";
             // Arguments are a boolean flag, MAC, IP, the quoted name with inner quotes escaped,
             // and the device type as an integer; a device named Bob "2" becomes "Bob \"2\"".

@@ -156,7 +156,7 @@ namespace Pritebex.P2PUIMain.DCSettings
             set
             {
                 _profile.p2pSettings.go_intent = value;
-                OnPropertyChanged(new PropertyChangedEventArgs("P2PGOIntend"));
+                OnPropertyChanged(new PropertyChangedEventArgs("GOIntentionLevel"));
             }
         }
 
@@ -202,7 +202,7 @@ namespace Pritebex.P2PUIMain.DCSettings
             set
             {
                 ((DCWlan.DCProfile)_profile).wpapsk = value;
-                OnPropertyChanged(new PropertyChangedEventArgs("IsP2PNetwork"));
+                OnPropertyChanged(new PropertyChangedEventArgs("Passphrase"));
             }
         }
         #endregion

@@ -87,6 +87,18 @@ namespace Pritebex.P2PUIMain.DevProperties
         {
             if (device == null)
                 return null;
+            // Fax and home devices have no device type of their own: a discovered service names
+            // their category.
+            foreach (DCDeviceProperties prop in device.properties)
+            {
+                string category = prop.category ?? "";
+                if (category.IndexOf("FAX", StringComparison.OrdinalIgnoreCase) >= 0)
+                    return new FAXDeviceIcon(device);
+                if (category.IndexOf("HomeAutomation", StringComparison.OrdinalIgnoreCase) >= 0)
+                    return new HomeAutomationDeviceIcon(device);
+                if (category.IndexOf("HomeSecurity", StringComparison.OrdinalIgnoreCase) >= 0)
+                    return new HomeSecurityDeviceIcon(device);
+            }
             switch (device.type)
             {
                 case DCDeviceType.DC_Display:

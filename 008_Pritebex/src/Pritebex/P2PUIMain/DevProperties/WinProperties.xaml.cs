@@ -27,6 +27,8 @@ namespace Pritebex.P2PUIMain.DevProperties
             // Only the General tab binds to the device; service tabs get their data through their
             // own constructors.
             GeneralTab.DataContext = _deviceIcon.Device; 
+            DateTime start = new DateTime(_deviceIcon.Device.StartTime);
+            txtStartTime.Text = start.ToShortDateString() + " " + start.ToShortTimeString();
         }
 
         /// <summary>

@@ -819,6 +819,15 @@ namespace Pritebex.P2PUIMain.ObjLib
                 //remove shortcut
                 SendTo.DCFTManager.RemoveFileTransferLink();
             }
+
+            // Each connected device with an address is queued for its folder sync check once a
+            // connection succeeds.
+            if (trigger == DCStateTrigger.DeviceConnected || trigger == DCStateTrigger.P2PConnectionSuccess || trigger == DCStateTrigger.ConnectedToNetwork)
+            {
+                foreach (DCDevice dev in neighbors)
+                    if (dev.ipAddress != null)
+                        DCSettings.FileSyncGlobalManager.Instance.AddAutoSyncCheckingrequest(dev);
+            }
         }
     }
 }
