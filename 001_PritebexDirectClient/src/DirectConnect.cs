@@ -81,7 +81,8 @@ public enum DCConnectionEventType {
 	  	Connected,		/// Successful Connection
 	  	ConnectFail,	/// Unable to connect to the device
 		Timeout,		/// Connection timed out.
-		Canceled		/// Connection request canceled
+		Canceled,		/// Connection request canceled
+		DeviceCapabilityMissMatch	/// The device lacks a capability the connection needs
       };
 
 /**

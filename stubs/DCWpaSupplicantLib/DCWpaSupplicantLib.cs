@@ -4,7 +4,7 @@
  * and members that DCWlan calls, and does the supplicant's work in a plain form: each
  * WpaAdapterClass is one supplicant on one interface, with its P2P device, peer table, group and
  * persisted groups; the DCWpaCtlMsgClass created after it receives its control messages, in the
- * text form of wpa_supplicant's control-interface events, on the supplicant's own thread shortly
+ * text form of the supplicant's control-interface events, on the supplicant's own thread shortly
  * after the call that causes them (see Supplicant.cs).
  */
 using System;

@@ -17,8 +17,8 @@ namespace FileSharingWebSite.Tests
     public sealed class Site : IDisposable
     {
         public const string Ssid = "DIRECT-TestHost";
-        public const string Desktop = "Mozilla/5.0 (X11; Linux x86_64; rv:120.0) Gecko/20100101 Firefox/120.0";
-        public const string Mobile = "Mozilla/5.0 (Linux; Android 13; Pixel 7) AppleWebKit/537.36 Mobile";
+        public const string Desktop = "Mozilla/5.0 (X11; Linux x86_64; rv:120.0) Gecko/20100101 TestBrowser/1.0";
+        public const string Mobile = "Mozilla/5.0 (Linux; Mobile) TestBrowser/1.0 Mobile";
         public readonly string Root = Path.Combine(Path.GetTempPath(), "fsws-" + Guid.NewGuid().ToString("N"));
         public string Shared { get { return Path.Combine(Root, "shared"); } }
         public string Uploads { get { return Path.Combine(Root, "uploads"); } }

@@ -53,20 +53,41 @@ public class ControllerTests
         Assert.Contains(line, File.ReadAllLines(PostLog));
     }
 
+    /// <summary>The handler posts before it sets its flags: waits (5 s at most) for the condition.</summary>
+    static bool Eventually(Func<bool> condition)
+    {
+        for (int i = 0; i < 50 && !condition(); i++)
+            Thread.Sleep(100);
+        return condition();
+    }
+
     static string Reg(string name)
     {
         using (RegistryKey key = Registry.CurrentUser.OpenSubKey(KeyPath))
             return key == null ? null : key.GetValue(name) as string;
     }
 
+    /// <summary>The peer names that the controller published to the shared memory.</summary>
+    static string SharedNames()
+    {
+        byte[] view = new byte[1024];
+        Marshal.Copy(MapViewOfFile(OpenFileMapping(6, false, "SHAREDMEM"), 2, 0, 0, 1024), view, 0, view.Length);
+        return Encoding.Unicode.GetString(view).Split('\0')[0];
+    }
+
+    /// <summary>Starts the search and waits (5 s at most) until both peers are published.</summary>
+    static string Discover()
+    {
+        Posted(() => Assert.True(controller.StartDiscovery()), 0x84);
+        for (int i = 0; i < 50 && SharedNames().Count(c => c == ',') < 2; i++)
+            Thread.Sleep(100);
+        return SharedNames();
+    }
+
     [Fact]
     public void SearchWritesThePeerNamesToSharedMemory()
     {
-        Posted(() => Assert.True(controller.StartDiscovery()), 0x84);
-        Thread.Sleep(300);
-        byte[] view = new byte[1024];
-        Marshal.Copy(MapViewOfFile(OpenFileMapping(6, false, "SHAREDMEM"), 2, 0, 0, 1024), view, 0, view.Length);
-        string names = Encoding.Unicode.GetString(view).Split('\0')[0];
+        string names = Discover();
         Assert.Contains("Camera,", names);
         Assert.Contains("Living Room TV,", names);
         Assert.Equal(2, names.Count(c => c == ','));
@@ -75,18 +96,17 @@ public class ControllerTests
     [Fact]
     public void PushButtonConnectAsClientThenAsGroupOwnerWritesTheGroupsSsidAndKey()
     {
-        Posted(() => controller.StartDiscovery(), 0x84);
+        Discover();
         Posted(() => Assert.True(controller.ConnectDeviceDirect("Living Room TV")), 0x100);
-        Assert.True(controller.JudgeIsConnected());
-        Assert.True(controller.JudgeMyOwnIsOrNotClient());
+        Assert.True(Eventually(() => controller.JudgeIsConnected() && controller.JudgeMyOwnIsOrNotClient()));
         Assert.Null(Reg("strSSID"));
         Posted(controller.DisconnectAllDevices, 0x121);
 
-        Posted(() => controller.StartDiscovery(), 0x84);
+        Discover();
         Posted(() => Assert.True(controller.ConnectDeviceDirect("Camera")), 0x115);
         Assert.StartsWith("DIRECT-", Reg("strSSID"));
         Assert.False(string.IsNullOrEmpty(Reg("strKey")));
-        Assert.False(controller.JudgeMyOwnIsOrNotClient());
+        Assert.True(Eventually(() => controller.JudgeIsConnected() && !controller.JudgeMyOwnIsOrNotClient()));
         Posted(controller.DisconnectAllDevices, 0x121);
         Assert.False(controller.JudgeIsConnected());
     }
@@ -94,7 +114,7 @@ public class ControllerTests
     [Fact]
     public void ConnectToANameNoPeerHasStartsNothing()
     {
-        Posted(() => controller.StartDiscovery(), 0x84);
+        Discover();
         Assert.False(controller.ConnectDeviceDirect("Nobody"));
     }
 }

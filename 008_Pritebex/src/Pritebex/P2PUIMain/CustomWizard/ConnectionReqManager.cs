@@ -108,7 +108,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             DCTrayWindow.Instance.AcceptConnectionReq = true;
 
             if (status == DirectClient.ConnectionReqStatus.ConnectFail
-                || status == DirectClient.ConnectionReqStatus.ConnectFail
+                || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
                 || status == DirectClient.ConnectionReqStatus.Timeout
                 )
             {
@@ -126,7 +126,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
             if (status == DirectClient.ConnectionReqStatus.ConnectFail
-                || status == DirectClient.ConnectionReqStatus.ConnectFail
+                || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
                 || status == DirectClient.ConnectionReqStatus.Timeout
                 )
             {
@@ -141,7 +141,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
             if (status == DirectClient.ConnectionReqStatus.ConnectFail
-                || status == DirectClient.ConnectionReqStatus.ConnectFail
+                || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
                 || status == DirectClient.ConnectionReqStatus.Timeout
                 )
             {
@@ -157,7 +157,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             DCTrayWindow.Instance.AcceptConnectionReq = true;
 
             if (status == DirectClient.ConnectionReqStatus.ConnectFail
-                || status == DirectClient.ConnectionReqStatus.ConnectFail
+                || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
                 || status == DirectClient.ConnectionReqStatus.Timeout
                 )
             {
@@ -175,7 +175,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             DCTrayWindow.Instance.AcceptConnectionReq = true;
           
             if (status == DirectClient.ConnectionReqStatus.ConnectFail
-                || status == DirectClient.ConnectionReqStatus.ConnectFail
+                || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
                 || status == DirectClient.ConnectionReqStatus.Timeout
                 )
             {

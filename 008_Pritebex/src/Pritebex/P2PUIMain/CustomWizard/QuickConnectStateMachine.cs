@@ -383,8 +383,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
             switch (e.type)
             {
                 case DCEventType.DC_Event_P2P_Connection_SUCCESS:
-                    // A group start only moves the machine while it is still Discovering; in any
-                    // other state the trigger is ignored.
+                    // A negotiation success only moves the machine while it is still Discovering;
+                    // in any other state the trigger is ignored.
                     this.UpdateState(NewConnReqQuickConnectTriggers.StartConnect);
                     break;
                 case DCEventType.DC_Event_P2P_Connection_FAILURE:
@@ -575,7 +575,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
 
         /// <summary>
         /// The device must be the same DirectDevice reference that was passed to
-        /// IssueNewConnectionRequest, and the PIN must be non-empty. Otherwise only an Undefined
+        /// IssueNewConnectionRequest, and the PIN must be non-empty. Otherwise only a PinEntry
         /// status is raised, and the 120 s wait keeps running.
         /// </summary>
         public void OnDisplayPinReturned(DirectDevice devInf, string pin)
@@ -664,7 +664,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     m_p2pConnecitonCore.SendDisplayPinProvRequest(m_currPendingDevice);
                     break;
                 case NewConnReqPinConnectStates.WaitForPin:
-                    // Undefined is raised while waiting for the user's PIN. OnDisplayPinReturned
+                    // PinEntry is raised while waiting for the user's PIN. OnDisplayPinReturned
                     // raises the same status when it rejects a PIN.
                     m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.PinEntry);
                     break;
