@@ -130,18 +130,24 @@ namespace DCAdmin.Tests
         }
 
         [Fact]
-        public void ShutdownUi_GivesServiceProcessFiveSecondsThenKillsIt()
+        public void ShutdownUi_ClosesUiAtOnce_GivesServiceProcessFiveSecondsThenKillsIt()
         {
-            string service = Path.Combine(dir, "DCWpaSupplicant");
+            string service = Path.Combine(dir, "DCWpaSupplicant"), ui = Path.Combine(dir, "P2PUIMain");
             File.Copy("/bin/sleep", service);
+            File.Copy("/bin/sleep", ui);
             using (Process p = Process.Start(StartInfo(service, "60")))
+            using (Process u = Process.Start(StartInfo(ui, "60")))
+            using (Process admin = Process.Start(StartInfo("mono", "\"" + Exe + "\" -shutdownui")))
             {
                 Stopwatch watch = Stopwatch.StartNew();
-                Run("-shutdownui");
+                Assert.True(u.WaitForExit(4000), "P2PUIMain not closed");
+                Assert.False(p.HasExited);
+                Assert.True(admin.WaitForExit(60000), "DCAdmin did not exit");
                 Assert.True(watch.ElapsedMilliseconds >= 4500, "killed after " + watch.ElapsedMilliseconds + " ms");
                 Assert.True(p.WaitForExit(5000));
             }
             Assert.Contains("Request to shut down Host UI", Log);
+            Assert.DoesNotContain("exception", Log);
         }
 
         [Fact]
