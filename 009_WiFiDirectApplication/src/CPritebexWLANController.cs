@@ -185,6 +185,7 @@ namespace WiFiDirectApplication
             switch (clEvent.type)
             {
                 case DCEventType.DC_Event_ConnectedToNetwork:
+                case DCEventType.DC_Event_WPS_DeviceEnrolled:
                     {
                         // Here just for launcher LOGO .
                         if (null != m_clMessageManager)
@@ -363,7 +364,7 @@ namespace WiFiDirectApplication
                         P2PProfile p2pProfile;
 
                         // When this side started a WPS connect, the success dialog comes from the
-                        // WIFI_CONNECTED event instead. That avoids a second dialog.
+                        // DC_Event_WPS_DeviceEnrolled event instead. That avoids a second dialog.
                         if ( !m_bWPSConnect && null != m_clMessageManager )
                         {
                             m_clMessageManager.PostMessageToLogWindow(WM_WFD_SHOW_CONNECTION_SUCCESS_DLG);

@@ -432,12 +432,15 @@ DWORD WlanDisconnect(void *h, GUID *intf, void *reserved)
 }
 
 /* ---- profiles ---- */
+/* The profile's name is its own <name>, the root element's first child as the schema orders it. */
 DWORD WlanSetProfile(void *h, GUID *intf, DWORD flags, const WCHAR *xml, const WCHAR *security, int overwrite, void *reserved, DWORD *reason)
 {
     if (!is_ours(intf)) return h != &opened ? ERROR_INVALID_HANDLE : ERROR_NOT_FOUND;
     *reason = 0;
     if (!xml) return ERROR_INVALID_PARAMETER;
-    char *x = to_utf8(xml), *name = element(x, "name", 0, NULL, NULL);
+    char *x = to_utf8(xml), *r = strstr(x, "<WLANProfile"), *name = NULL;
+    if (r && (r = strchr(r, '>'))) r += 1 + strspn(r + 1, " \t\r\n");
+    if (r && !strncmp(r, "<name>", 6)) name = element(r, "name", 0, NULL, NULL);
     if (!name || !*name)
     {
         free(x); free(name);

@@ -100,6 +100,15 @@ public class AdapterAndProfileJobTests
         r.wlan.DeleteProfile("Host1");
         Assert.Null(r.wlan.GetFirstHostProfile());
         Assert.Throws<DCException>(() => r.wlan.DeleteProfile("Host1"));
+
+        // without a profile name, as 008 and 009 save their default: what reads back replaces it
+        r.wlan.CreateProfile(new DCHostProfile { ssid = "OldHost" });
+        back = r.wlan.GetFirstHostProfile();
+        back.ssid = "NewHost";
+        r.wlan.CreateProfile(back);
+        Assert.Equal("NewHost", r.wlan.GetFirstHostProfile().ssid);
+        r.wlan.DeleteProfile(back.profileName);
+        Assert.Null(r.wlan.GetFirstHostProfile());
     }
 
     [Fact]
@@ -189,9 +198,13 @@ public class P2PJobTests
         Assert.Equal(DCP2PVInterface.P2PConnectionResult.UserRejected, e.eventObj);
 
         // a keypad PIN to a push-button-only peer: incompatible provisioning
-        e = r.Last(() => r.p2p.ConnectPeerUsingPeerPin(r.Discover("Printer"), "12345670"), DCEventType.DC_Event_P2P_Connection_FAILURE);
+        DCP2PDevice printer = r.Discover("Printer");
+        e = r.Last(() => r.p2p.ConnectPeerUsingPeerPin(printer, "12345670"), DCEventType.DC_Event_P2P_Connection_FAILURE);
         Assert.Equal(DCP2PVInterface.P2PConnectionResult.IncompatibleProvision, e.eventObj);
         Assert.Equal(DCMode.DC_P2P_InActive, r.host.p2pMode);
+        // and a keypad provision discovery request to it fails
+        e = r.Last(() => r.p2p.SendP2PDiscProvRequest(printer.Address, WPSMethod.WPS_PIN_KEYPAD), DCEventType.DCEVENT_TYPE_P2P_PROV_DISC_FAILURE);
+        Assert.Equal("0266778899AA", e.description);
     }
 
     [Fact]

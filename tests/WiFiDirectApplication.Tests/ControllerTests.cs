@@ -112,6 +112,23 @@ public class ControllerTests
     }
 
     [Fact]
+    public void WpsPushButtonAsGroupOwnerPostsTheSuccessWhenTheStationEnrolls()
+    {
+        Discover();
+        Posted(() => Assert.True(controller.ConnectDeviceDirect("Camera")), 0x115);
+        string[] peers = File.ReadAllLines(Peers);
+        File.AppendAllLines(Peers, new[] { "name=Tablet;addr=02:00:00:00:00:07;request=pbc" });
+        try
+        {
+            Posted(controller.StartListen, 0x81);
+            controller.SetWPSConnectFlag(true);
+            Posted(controller.StartWPSPushButtonMode, 0x100);
+            Posted(controller.DisconnectAllDevices, 0x121);
+        }
+        finally { File.WriteAllLines(Peers, peers); }
+    }
+
+    [Fact]
     public void ConnectToANameNoPeerHasStartsNothing()
     {
         Discover();

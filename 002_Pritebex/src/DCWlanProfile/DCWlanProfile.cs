@@ -171,6 +171,7 @@ namespace DCWlanProfile
             }
             set
             {
+                if (string.IsNullOrEmpty(value.profileName)) value.profileName = value.ssid;
                 name = value.profileName;
                 SSIDConfig[0].nonBroadcastSpecified = value.enableBroadcast;
                 SSIDConfig[0].nonBroadcast = value.enableBroadcast;

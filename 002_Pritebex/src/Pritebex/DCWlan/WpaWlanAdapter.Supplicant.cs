@@ -141,6 +141,10 @@ namespace Pritebex.DCWlan
                         e = DCEventType.DC_Event_P2P_PROV_DISC_PBC_RESP;
                         obj = new DCP2PProvDiscRequest { deviceAddr = Mac(w[1]), connMethod = DCP2PDevicePasswordType.PBC };
                         break;
+                    case "P2P-PROV-DISC-FAILURE":
+                        e = DCEventType.DCEVENT_TYPE_P2P_PROV_DISC_FAILURE;
+                        obj = new DCP2PProvDiscRequest { deviceAddr = Mac(a["p2p_dev_addr"]) };
+                        break;
                     case "P2P-INVITATION-RECEIVED":
                         e = a.ContainsKey("persistent") ? DCEventType.DC_Event_P2P_Invite_PersistedGroup : DCEventType.DC_Event_P2P_INVITATION_RECEIVED;
                         obj = new DCP2PConnectionRequest { deviceAddr = Mac(a["sa"]) };
