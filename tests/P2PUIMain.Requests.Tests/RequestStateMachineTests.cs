@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Threading;
+using Pritebex.DirectClient;
 using Pritebex.P2PUIMain.CustomWizard;
+using Pritebex.P2PUIMain.ObjLib;
 using Xunit;
 
 namespace P2PUIMain.Requests.Tests
@@ -53,6 +57,25 @@ namespace P2PUIMain.Requests.Tests
             Assert.Equal(NewConnReqPinConnectStates.Connected, m.State);
             Assert.Equal(new[] { "NotInited>Discovering:StartDiscover", "Discovering>WaitForDisplayPin:RequestPeerToDisplayPin",
                 "WaitForDisplayPin>WaitForPin:RequestPin", "WaitForPin>Connecting:StartConnect", "Connecting>Connected:Connected" }, m.Changes);
+        }
+    
+
+        [Fact]
+        public void CapabilityMismatchCancelsTheRunningRequestBeforeItIsReported()
+        {
+            // The manager's constructor asks the WPF application for the core: the core is given
+            // to it here, and InitializeConnectionReqManager joins the sub-managers as the program does.
+            ConnectionReqManager manager = (ConnectionReqManager)FormatterServices.GetUninitializedObject(typeof(ConnectionReqManager));
+            FieldInfo core = typeof(ConnectionReqManager).GetField("m_p2pConnecitonCore", BindingFlags.NonPublic | BindingFlags.Instance);
+            core.SetValue(manager, new DCMainObj());
+            manager.InitializeConnectionReqManager();
+            typeof(ConnectionReqManager).GetField("m_connectionRequestType", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(manager, ConnectionRequestType.NewDeviceConnQuickConnect);
+            bool inProcessWhenReported = true;
+            manager.ConnectionReqStatusChangeHandler += (status, dev) => inProcessWhenReported = manager.IsInProcess;
+
+            manager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.DeviceCapabilityMissMatch);
+            Assert.False(inProcessWhenReported);
         }
     }
 }

@@ -1,7 +1,7 @@
 /*
  * Base of the connect wizard's pages: each page keeps the title, glyph, instruction and button
  * settings it wants, and Reset hands them to the wizard window. Reset runs whenever the page's
- * Visibility changes, that is each time the wizard shows or hides it.
+ * Visibility changes once the wizard shows pages, that is each time the wizard shows or hides it.
  */
 using System;
 using System.ComponentModel;
@@ -67,7 +67,8 @@ namespace SimpleConnectWizard
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
-            if (e.Property == VisibilityProperty)
+            // The wizard collapses every page while it is built, before it shows one: no Reset then.
+            if (e.Property == VisibilityProperty && ParentMainWindow != null && ParentMainWindow.CurrentPage != null)
                 Reset();
         }
     }

@@ -194,7 +194,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             {
 
                 if (status == DirectClient.ConnectionReqStatus.ConnectFail
-                    || status == DirectClient.ConnectionReqStatus.ConnectFail
+                    || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
                     || status == DirectClient.ConnectionReqStatus.Timeout
                     )
                 {

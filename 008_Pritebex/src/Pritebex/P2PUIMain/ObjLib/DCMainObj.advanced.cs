@@ -358,10 +358,16 @@ namespace Pritebex.P2PUIMain.ObjLib
         }
 
 
+        /// <summary>
+        /// The peer asked by SendDisplayPinProvRequest until its answer (or failure) arrives.
+        /// </summary>
+        private PhysicalAddress pinProvRequestPeer;
+
         public void SendDisplayPinProvRequest(DCP2PDevice device)
         {
             // Sends a provision discovery request asking the peer to show its PIN, which is entered
             // here (keypad). Its outcome arrives later as adapter events, not as a return value.
+            pinProvRequestPeer = device.Address;
             _p2pInf.SendP2PDiscProvRequest(device.Address, Pritebex.DCWlan.WPSMethod.WPS_PIN_KEYPAD);
         }
 

@@ -230,6 +230,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                     UpdateState(DCStateTrigger.P2PNwDisconnected);
                     break;
                 case DCEventType.DCEVENT_TYPE_P2P_PROV_DISC_FAILURE:
+                    pinProvRequestPeer = null;
                     UpdateState(DCStateTrigger.AddDeviceTimeout);
                     break;
                 case DCEventType.DC_Event_WPS_Error:                   
@@ -273,6 +274,14 @@ namespace Pritebex.P2PUIMain.ObjLib
                     break;
                 case DCEventType.DC_Event_P2P_PROV_DISC_PBC_REQ:
                 case DCEventType.DC_Event_P2P_PROV_DISC_ENTER_PIN:
+                    // The answer to SendDisplayPinProvRequest is no request to join: it only goes
+                    // on to the subscribers below.
+                    if (e.type == DCEventType.DC_Event_P2P_PROV_DISC_ENTER_PIN && pinProvRequestPeer != null
+                        && pinProvRequestPeer.Equals(((DCP2PConnectionRequest)e.eventObj).deviceAddr))
+                    {
+                        pinProvRequestPeer = null;
+                        break;
+                    }
                     // A peer asking to join by push button or with its PIN: the wizard is told a method
                     // was requested, the popup is shown, and the state moves to adding a device,
                     // in that order.
