@@ -107,7 +107,7 @@ using Pritebex.DCWlan;
         /// <summary>
         /// Runs while holding the mutex, so handlers invoked from here block other threads from
         /// registering or raising events until they return. Mutex ownership is reentrant, so the
-        /// same thread can re-enter.
+        /// same thread can re-enter. The mutex is released even when a handler throws.
         /// </summary>
         public static void RaiseDCEvent(Guid intf, DCEventType e, Object desc)
         {
@@ -117,37 +117,40 @@ using Pritebex.DCWlan;
 
             v2 = null;
             m_mut.WaitOne();
-
-            // An all-zero interface guid marks a hosted-network event, which is routed to the
-            // adapter recorded by RegisterAdapterHostedNetworkEvents.
-            if (intf.ToString("N") == "00000000000000000000000000000000")
-            {        // event of the hosted network
-                v2 = m_hostedNetworkPhyId;
-            }
-            else
+            try
             {
-                v2 = intf;
-            }
-
-            foreach (DCWlanVInterface entry2 in m_interfaces)
-            {
-                // Auto-scan failures are never passed to adapter interfaces.
-                if (entry2.dcAdapterGuid == (Guid)v2 && e != DCEventType.DC_Event_Auto_Scan_Fail)
+                // An all-zero interface guid marks a hosted-network event, which is routed to the
+                // adapter recorded by RegisterAdapterHostedNetworkEvents (to none while none is).
+                if (intf.ToString("N") == "00000000000000000000000000000000")
+                {        // event of the hosted network
+                    v2 = m_hostedNetworkPhyId;
+                }
+                else
                 {
-                    entry2.RaiseDCEvent(e, desc);
+                    v2 = intf;
+                }
+
+                foreach (DCWlanVInterface entry2 in m_interfaces)
+                {
+                    // Auto-scan failures are never passed to adapter interfaces.
+                    if (entry2.dcAdapterGuid.Equals(v2) && e != DCEventType.DC_Event_Auto_Scan_Fail)
+                    {
+                        entry2.RaiseDCEvent(e, desc);
+                    }
+                }
+
+                // Only event types strictly between these two enum values reach the manager, and they
+                // are passed with the original guid, not the hosted-network one.
+                if (m_manager != null && e > DCEventType.DC_Event_WPS_Fail_PBC_Overlap &&
+                    e < DCEventType.DC_Event_DirectDiscover_STA)
+                {
+                    m_manager.RaiseDCEvent(intf, e, desc);
                 }
             }
-
-            // Only event types strictly between these two enum values reach the manager, and they
-            // are passed with the original guid, not the hosted-network one.
-            if (m_manager != null && e > DCEventType.DC_Event_WPS_Fail_PBC_Overlap &&
-                e < DCEventType.DC_Event_DirectDiscover_STA)
+            finally
             {
-                m_manager.RaiseDCEvent(intf, e, desc);
+                m_mut.ReleaseMutex();
             }
-
-
-            m_mut.ReleaseMutex();
         }
 
         protected virtual void Dispose(bool disposing)

@@ -57,6 +57,20 @@ public class ProfileXmlTests
         Assert.Equal(6u, back.hostChannel);
         Assert.True(back.enableICS);
     }
+
+    [Fact]
+    public void ManualCckmAndEnterpriseProfilesKeepTheirSettings()
+    {
+        Assert.Contains("<connectionMode>manual</connectionMode>", WlanAdapter.ToXml(new DCProfile { ssid = "Cafe", autoConnect = false }));
+        Assert.Contains("<OUI>00037F</OUI>", WlanAdapter.ToXml(new DCProfile { ssid = "Cafe", authentication = DCAuthMethod.DC_Auth_CCKM }));
+        foreach (DCAuthMethod m in new[] { DCAuthMethod.DC_Auth_WPA, DCAuthMethod.DC_Auth_WPA2, DCAuthMethod.DC_Auth_OneX })
+        {
+            string xml = WlanAdapter.ToXml(new DCProfile { ssid = "Corp", authentication = m, encryption = DCEncryptionMethod.DC_Encrypt_AES, eap = DCEapType.DC_PeapMSChap });
+            Assert.Contains("<useOneX>true</useOneX>", xml);
+            Assert.Contains(">25</Type>", xml);
+            Assert.Equal(m, WlanAdapter.FromXml(xml).authentication);
+        }
+    }
 }
 
 public class ChannelTests

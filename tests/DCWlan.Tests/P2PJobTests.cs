@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.NetworkInformation;
+using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Pritebex.DCWlan;
 using Xunit;
 
@@ -264,6 +267,43 @@ public class P2PJobTests
         Assert.Equal(DCP2PVInterface.P2PInvitationResult.InvitationAccepted, ev.First(e => e.type == DCEventType.DC_Event_P2P_INVITATION_RESULT).eventObj);
         Assert.Equal(ssid, ((P2PProfile)ev.Last(e => e.type == DCEventType.DC_Event_P2P_GROUP_STARTED_GO).eventObj).ssid);
         Assert.True(r.p2p.RemoveReconnectable(tv));
+    }
+
+    [Fact]
+    public void ReloadedGroupIsKnownToItsInvitingPeer()
+    {
+        r.Peers("name=Inviter; addr=02:00:00:00:00:37; request=invite");
+        DCHostProfile g = new DCHostProfile { profileName = "DIRECT-37", ssid = "DIRECT-37", wpapsk = "grouppass" };
+        g.bssid = PhysicalAddress.Parse("02-00-00-00-00-37");
+        WpaWlanAdapter a = (WpaWlanAdapter)r.p2p;
+        a.SaveP2pNetwork(g, new List<DCDevice>());
+        typeof(WpaWlanAdapter).GetMethod("_LoadP2pProfiles", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(a, null);
+        Assert.Equal(DCEventType.DC_Event_P2P_Invite_PersistedGroup, r.Last(() => r.p2p.StartDiscovery(), DCEventType.DC_Event_P2P_Invite_PersistedGroup, DCEventType.DC_Event_P2P_INVITATION_RECEIVED).type);
+    }
+
+    [Fact]
+    public void P2PStartsWithoutConfigOnItsOwnAdapter()
+    {
+        WpaWlanAdapter a = new WpaWlanAdapter(Guid.NewGuid());
+        Assert.True(a.UsingP2PInterface(true, null));
+        a.Dispose();
+    }
+
+    [Fact]
+    public void HostedNetworkEventWithoutOwnerAndAThrowingHandler()
+    {
+        FieldInfo owner = typeof(NativeWifi).GetField("m_hostedNetworkPhyId", BindingFlags.NonPublic | BindingFlags.Static);
+        object id = owner.GetValue(null);
+        owner.SetValue(null, null);
+        try { NativeWifi.RaiseDCEvent(Guid.Empty, DCEventType.DC_Event_HostUp, null); }
+        finally { owner.SetValue(null, id); }
+
+        DCEventHandler bad = (s, e) => { throw new InvalidOperationException(); };
+        r.wlan.ProcessEvent += bad;
+        try { Assert.Throws<InvalidOperationException>(() => NativeWifi.RaiseDCEvent(r.wlan.dcAdapterGuid, DCEventType.DC_Event_SignalChange, null)); }
+        finally { r.wlan.ProcessEvent -= bad; }
+        // the event lock is free for other threads again
+        Assert.True(Task.Run(() => NativeWifi.RegisterWlanEvents(r.manager)).Wait(2000));
     }
 }
 

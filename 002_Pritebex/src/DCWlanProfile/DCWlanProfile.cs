@@ -176,7 +176,7 @@ namespace DCWlanProfile
                 SSIDConfig[0].nonBroadcastSpecified = value.enableBroadcast;
                 SSIDConfig[0].nonBroadcast = value.enableBroadcast;
                 SSIDConfig[0].SSID[0].name = value.ssid;
-                connectionModeSpecified = (value.autoConnect == true) ? true : false;
+                connectionModeSpecified = true;
                 connectionMode = (value.autoConnect == true) ? WLANProfileConnectionMode.auto : WLANProfileConnectionMode.manual;
                 SetAuthentication(value);
                 SetEncryption(value);
@@ -201,7 +201,17 @@ namespace DCWlanProfile
                 case DCAuthMethod.DC_Auth_WPA2PSK:
                     this.MSM.security.authEncryption.authentication = WLANProfileMSMSecurityAuthEncryptionAuthentication.WPA2PSK;
                     break;
+                case DCAuthMethod.DC_Auth_WPA:
+                    this.MSM.security.authEncryption.authentication = WLANProfileMSMSecurityAuthEncryptionAuthentication.WPA;
+                    break;
+                case DCAuthMethod.DC_Auth_WPA2:
+                    this.MSM.security.authEncryption.authentication = WLANProfileMSMSecurityAuthEncryptionAuthentication.WPA2;
+                    break;
+                case DCAuthMethod.DC_Auth_OneX:
+                    this.MSM.security.authEncryption.authentication = WLANProfileMSMSecurityAuthEncryptionAuthentication.open;
+                    break;
                 case DCAuthMethod.DC_Auth_CCKM:
+                    IHV = new WLANProfileIHV();
                     IHV.OUIHeader.OUI = new byte[3];
                     IHV.OUIHeader.type = new byte[1];
                     IHV.OUIHeader.OUI[0] = 0x00;
@@ -212,6 +222,13 @@ namespace DCWlanProfile
                 default:
                     this.MSM.security.authEncryption.authentication = WLANProfileMSMSecurityAuthEncryptionAuthentication.open;
                     break;
+            }
+            // WPA, WPA2 and 802.1X authenticate through 802.1X with the profile's EAP method.
+            this.MSM.security.authEncryption.useOneX = dcProfile.authentication == DCAuthMethod.DC_Auth_WPA || dcProfile.authentication == DCAuthMethod.DC_Auth_WPA2 || dcProfile.authentication == DCAuthMethod.DC_Auth_OneX;
+            if (this.MSM.security.authEncryption.useOneX)
+            {
+                this.MSM.security.OneX = new WLANProfileMSMSecurityOneX();
+                SetEapType(dcProfile);
             }
         }
 

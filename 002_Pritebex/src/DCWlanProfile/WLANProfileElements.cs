@@ -3,7 +3,8 @@ using System.Xml.Serialization;
 namespace DCWlanProfile
 {
     // Elements of the Windows WLAN profile schema (profile/v1) that WLANProfile uses. Each
-    // constructor creates the sub-elements the Profile setter writes into.
+    // constructor creates the sub-elements the Profile setter writes into; the setter adds the
+    // IHV and 802.1X (OneX) sections itself when the authentication needs them.
 
     [System.SerializableAttribute()]
     [XmlType(AnonymousType = true, Namespace = "http://www.microsoft.com/networking/WLAN/profile/v1")]

@@ -281,7 +281,7 @@ namespace Pritebex.DCWiFiDisplay
         /// <summary>
         /// A server event: open, play, stop and close completions move the session state (when
         /// they succeeded) and reach ProcessDDEvent, on the dispatcher when there is one. The
-        /// session's handlers are dropped after its close.
+        /// session's handler is dropped after its close.
         /// </summary>
         private void _OnServerEvent(string bstrSessionId, tag_dds_event eventType, uint hresult)
         {
@@ -413,8 +413,8 @@ namespace Pritebex.DCWiFiDisplay
             DDState preState = _state;
             try
             {
-                //associate event handler:
-                ProcessDDEvent += hdl;
+                //associate event handler: the session's handler replaces those of earlier sessions
+                ProcessDDEvent = hdl;
 
                 // CommandPending stays set until an event reports completion. It is rolled back
                 // only when the call throws.

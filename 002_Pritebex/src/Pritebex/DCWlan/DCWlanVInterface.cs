@@ -236,6 +236,7 @@ namespace Pritebex.DCWlan
             }
             else
             {
+                pAdapter.Dispose();
                 m_pAdapter = null;
             }
             return dwResult;
@@ -260,6 +261,7 @@ namespace Pritebex.DCWlan
             }
             else
             {						
+                pAdapter.Dispose();
                 m_pAdapter = null;
             }
             return dwResult;
@@ -284,6 +286,7 @@ namespace Pritebex.DCWlan
             }
             else
             {
+                pAdapter.Dispose();
                 m_pAdapter = null;
             }
             return dwResult;
@@ -382,7 +385,7 @@ namespace Pritebex.DCWlan
                         // The block-multiple-connections setting is applied through a static
                         // member, so it affects every adapter and is set before P2P mode is
                         // changed.
-                        WpaWlanAdapter.BlockMultipleConnecReq(config.block_multi_conn_req);                        
+                        WpaWlanAdapter.BlockMultipleConnecReq(config != null && config.block_multi_conn_req);                        
                         if (pWpaAdapter.UsingP2PInterface(bP2PEnable, config))
                         {
                             // A successful disable clears the P2P interface but leaves _mode and
@@ -1120,8 +1123,7 @@ namespace Pritebex.DCWlan
                 ret = m_pAdapter.WlanConfigIHVSettings(pByte, length);
                 if (ret != 0)
                 {
-                    // This throw leaves before pByte is deleted, so the 240-byte buffer is freed
-                    // only on success.
+                    Module1.delete(pByte);
                     throw new DCException(new StringWlanError(ret));
                 }
 

@@ -187,7 +187,7 @@ namespace Pritebex.DCWlan
                     ret = 0;
                     ret = (int)_wpaAdapter.Start(level);
                     /* Backward compatible to older bug that supplicant usually return native thread (0 normally)*/
-                    _wpa_supplicant_running = (ret > 0);
+                    _wpa_supplicant_running = (ret >= 0);
 
                     {
                         object[] param = { ret };
@@ -446,18 +446,16 @@ namespace Pritebex.DCWlan
                 // multi-byte characters.
                 string utf8dev_name = StringToUTF8Octecs(my_config.devName);
 
-                 // This reads config, not my_config, so a null config throws here and the
-                 // exception is not caught by the try below. If no case matches, wps_method stays
-                 // null.
-                 if (config.wps_method == WPSMethod.WPS_PBC)
+                 // If no case matches, wps_method stays null.
+                 if (my_config.wps_method == WPSMethod.WPS_PBC)
                 {
                     wps_method = "push_button";
                 }
-                else if (config.wps_method == WPSMethod.WPS_PIN_DISPLAY)
+                else if (my_config.wps_method == WPSMethod.WPS_PIN_DISPLAY)
                 {
                     wps_method = "display";
                 }
-                else if (config.wps_method == WPSMethod.WPS_PIN_KEYPAD)
+                else if (my_config.wps_method == WPSMethod.WPS_PIN_KEYPAD)
                 {
                     wps_method = "keypad";
                 }
