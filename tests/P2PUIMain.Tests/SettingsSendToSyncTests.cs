@@ -139,9 +139,9 @@ namespace P2PUIMain.Tests
             Assert.True(FileSyncGlobalManager.Instance.OpenFileSyncWindow(dev));
             string[] args = WaitForArgs("0A1B2C3D4E5F");
 
-            // as 007's Program.Main reads them
+            // as 007's Program.Main reads them; the window the user opens is not silent
             Assert.Equal(5, args.Length);
-            Assert.True(bool.Parse(args[0]));
+            Assert.False(bool.Parse(args[0]));
             Assert.Equal(dev.macAddress, PhysicalAddress.Parse(args[1]));
             Assert.Equal(dev.ipAddress, IPAddress.Parse(args[2]));
             Assert.Equal(dev.name, args[3]);
@@ -158,7 +158,7 @@ namespace P2PUIMain.Tests
             FileSyncGlobalManager.Instance.AddAutoSyncCheckingrequest(second);
             Assert.False(FileSyncGlobalManager.Instance.OpenFileSyncWindow(second));
 
-            Assert.Equal("one", WaitForArgs("020000000001")[3]);
+            Assert.Equal(new[] { "True", "one" }, WaitForArgs("020000000001").Where((a, i) => i == 0 || i == 3));
             Assert.Equal("two", WaitForArgs("020000000002")[3]);
         }
 
@@ -243,6 +243,15 @@ namespace P2PUIMain.Tests
             Assert.True(rule.Validate(upload, CultureInfo.InvariantCulture).IsValid);
             Assert.Equal("upload", rule.Validate(elsewhere, CultureInfo.InvariantCulture).ErrorContent);
             Assert.Equal("upload", rule.Validate(Path.Combine(_home, "share", "none"), CultureInfo.InvariantCulture).ErrorContent);
+        }
+
+        [Fact]
+        public void TypeCheck_TakesTheTypeItself_ItsSubclassesAndInterfaces()
+        {
+            Assert.True(Tools.IsTypeCostable(typeof(ArgumentException), typeof(ArgumentException)));
+            Assert.True(Tools.IsTypeCostable(typeof(ArgumentNullException), typeof(ArgumentException)));
+            Assert.True(Tools.IsTypeCostable(typeof(string), typeof(IComparable)));
+            Assert.False(Tools.IsTypeCostable(typeof(ArgumentException), typeof(ArgumentNullException)));
         }
     }
 }

@@ -241,7 +241,10 @@ namespace Pritebex.DirectClient
 
         public void DetachPropertyChangedEventHandler()
         {
-            PropertyChanged -= OnPropertyChangedEvent;
+            if (_dcDevice != null)
+            {
+                _dcDevice.PropertyChanged -= OnPropertyChangedEvent;
+            }
         }
 
     }

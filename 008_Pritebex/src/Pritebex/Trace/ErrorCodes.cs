@@ -84,7 +84,7 @@ namespace Pritebex.Trace
         //---------Service Error---------
         SrvWarning = 0x012D,
         SrvServiceStart = 0x012E,
-        SrvServiceStop = 0x012E,
+        SrvServiceStop = 0x012F,
         SrvExcTimerhandler = 0x0130,          /* LogConsumer.LogError*/
 
         //DHCP Msg

@@ -89,9 +89,9 @@ namespace SimpleConnectWizard.Pages
                 }
             }
             
-            // This line reads parent without a null check, unlike the block above, so it needs the
-            // parent window to be set.
-            AthTrace.Debug("Wizard trace - Auth page, Reset function, BackButton = " + parent.BackButtonEnabledByUi + "NextBtn = " + parent.NextBtn);
+            // Like the block above, traced only with a parent window.
+            if (parent != null)
+                AthTrace.Debug("Wizard trace - Auth page, Reset function, BackButton = " + parent.BackButtonEnabledByUi + "NextBtn = " + parent.NextBtn);
         }
 
         void LinkQuick_Click(object sender, RoutedEventArgs e)

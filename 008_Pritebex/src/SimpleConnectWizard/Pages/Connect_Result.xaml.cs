@@ -55,8 +55,8 @@ namespace SimpleConnectWizard.Pages
                     SuccessDockPanel.Visibility = (ResultStates.Success == _state) ? Visibility.Visible : Visibility.Hidden;
                     TimeoutDockPanel.Visibility = (ResultStates.Timeout == _state) ? Visibility.Visible : Visibility.Hidden;
                     FailureDockPanel.Visibility = (ResultStates.Failure == _state) ? Visibility.Visible : Visibility.Hidden;
-                    // mw may be null here, and the switch checks for that; the result calls
-                    // further down do not, so reaching a final state needs a parent window.
+                    // mw may be null here; the switch and the result calls further down check for
+                    // that.
                     WzMainWindow mw = this.GetParentMainWindow();
                     // Navigation setup
                     switch(_state)
@@ -86,6 +86,7 @@ namespace SimpleConnectWizard.Pages
                             NextButtonCopy = StrRes.strRetry;
                             ShowNextButton = true;
                             if (mw != null) mw.BackButtonEnabledByUi = true;
+                            ConnectionInProgress = false;
                             break;
                         case ResultStates.Failure:
                             PageTitle = StrRes.strWizardTitleConnDevFail;
@@ -95,6 +96,7 @@ namespace SimpleConnectWizard.Pages
                             NextButtonCopy = StrRes.strRetry;
                             ShowNextButton = true;
                             if (mw != null) mw.BackButtonEnabledByUi = true;
+                            ConnectionInProgress = false;
                             break;
                         case ResultStates.Success:
                             PageTitle = StrRes.strWizardTitleConnDevSuccess;
@@ -103,6 +105,7 @@ namespace SimpleConnectWizard.Pages
                             CancelButtonCopy = StrRes.strFinish;
                             ShowNextButton = false;
                             if (mw != null) mw.BackButtonEnabledByUi = true;
+                            ConnectionInProgress = false;
                             break;
                         default:
                             break;
@@ -114,12 +117,12 @@ namespace SimpleConnectWizard.Pages
 
                     // Only the three final states report a result: true for Success, false for
                     // Timeout or Failure; the waiting states report nothing.
-                    if (_state == ResultStates.Success)
+                    if (mw != null && _state == ResultStates.Success)
                     {
                         mw.Configuration.FireWizardResulte(mw, true);
                     }
-                    else if (_state == ResultStates.Timeout ||
-                        _state == ResultStates.Failure)
+                    else if (mw != null && (_state == ResultStates.Timeout ||
+                        _state == ResultStates.Failure))
                     {
                         mw.Configuration.FireWizardResulte(mw, false);
                     }
@@ -179,9 +182,13 @@ namespace SimpleConnectWizard.Pages
             // Detached before every new attempt so an older attempt cannot still deliver events to
             // this page.
             DCMainObj.Instance.DetachWizardConnecitoneventHandler(Instance_P2PConnectionEventHandler);
-            // Reset does nothing while the page is hidden or the window has closed, so no
-            // connection starts from a page the user cannot see.
-            if (Visibility == Visibility.Visible && !mw.IsClosed)
+            // Next is likewise detached, and added again below only while the page shows, so a
+            // retry runs once and Next on another page does not reach this one.
+            if (mw != null)
+                mw.NextPageCalled -= this.HandleNextPage;
+            // Reset does nothing while the page is hidden, the window has closed or there is no
+            // window, so no connection starts from a page the user cannot see.
+            if (Visibility == Visibility.Visible && mw != null && !mw.IsClosed)
             {                
                 // Legacy wins over invite: with both set, the page waits for a legacy device.
                 State = (mw.ConnectMethod == ConnectionTypes.LegacyDevice) ? ResultStates.ConnectingLegacy :
@@ -193,11 +200,10 @@ namespace SimpleConnectWizard.Pages
                 OnPropertyChanged(@"SelectedDevice");
                 OnPropertyChanged(@"PinCode");
 
-                // mw was already used above, so this check cannot protect the earlier lines.
+                // Already checked above.
                 if (mw == null)
                     return;
-                // Each Reset that gets here adds the handler again and none of the shown code
-                // removes it, so HandleNextPage can run more than once per Next click.
+                // Removed again by the next Reset, so HandleNextPage runs once per Next click.
                 mw.NextPageCalled += this.HandleNextPage;
 
                 // start the connection
@@ -224,7 +230,7 @@ namespace SimpleConnectWizard.Pages
                         DCMainObj.Instance.IsPeerReconnectable(mw.SelectedDevice))
                     {
                         // use reconnect instruction
-                        DCMainObj.Instance.ReConnectPeer(mw.SelectedDevice, null);
+                        DCMainObj.Instance.ReConnectPeer(mw.SelectedDevice, Instance_P2PConnectionEventHandler);
                     }
                     else
                     {
@@ -359,7 +365,7 @@ namespace SimpleConnectWizard.Pages
                         PSK.Text = StripQuotes(DCMainObj.Instance.StrNetworkPSK);
                         AthTrace.Debug("Wizard trace - Instance_P2PConnectionEventHandler - NetworkUp event fired, will show SSID/PSK, " + SSIDText.Text);
                     }
-                    else if (this.GetParentMainWindow().SelectedDevice != null)
+                    else if (SelectedDevice != null)
                     {
                         AthTrace.Debug("Wizard trace - Instance_P2PConnectionEventHandler - Connection Success");
                         State = ResultStates.Success;

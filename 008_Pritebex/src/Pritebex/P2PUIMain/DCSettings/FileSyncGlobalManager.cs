@@ -72,9 +72,9 @@ namespace Pritebex.P2PUIMain.DCSettings
             // Exited starts the next queued device once this sync process ends.
             _FileSyncProcess.EnableRaisingEvents = true;
             _FileSyncProcess.StartInfo.FileName = "FolderSyncApp.exe";
-            // Arguments are a boolean flag, MAC, IP, the quoted name with inner quotes escaped,
+            // Arguments are the silent flag, MAC, IP, the quoted name with inner quotes escaped,
             // and the device type as an integer; a device named Bob "2" becomes "Bob \"2\"".
-            _FileSyncProcess.StartInfo.Arguments = true.ToString() + " " + device.macAddress.ToString()+ " " + device.ipAddress.ToString()+ " \"" + (device.name ?? "").Replace("\"", "\\\"") + "\" " + ((int)device.type).ToString();
+            _FileSyncProcess.StartInfo.Arguments = silent.ToString() + " " + device.macAddress.ToString()+ " " + device.ipAddress.ToString()+ " \"" + (device.name ?? "").Replace("\"", "\\\"") + "\" " + ((int)device.type).ToString();
             _FileSyncProcess.Start();
         }
 

@@ -68,7 +68,7 @@ namespace Pritebex.P2PUIMain.DCSettings
 
             if (this._ifWinShareEnabled != newWinShare) // check if this has been edited
             {
-                WinShare.EnableFileSharing(this._profile.fileSharingSettings.folderPath, this._profile.fileSharingSettings.folderName, "", this._ifWinShareEnabled);
+                WinShare.EnableFileSharing(this._profile.fileSharingSettings.folderPath, this._profile.fileSharingSettings.folderName, "", this._ifWinShareEnabled, this._profile.fileSharingSettings.@readonly);
             }
 
             return result;
@@ -368,7 +368,7 @@ namespace Pritebex.P2PUIMain.DCSettings
         #region private function
         private static class WinShare
         {
-            public static bool EnableFileSharing(string folderPath, string shareName, string description, bool enable)
+            public static bool EnableFileSharing(string folderPath, string shareName, string description, bool enable, bool readOnly)
             {
                 try
                 {
@@ -377,7 +377,7 @@ namespace Pritebex.P2PUIMain.DCSettings
                         // Let's enable file and printer sharing
                         bool fileprintErr = false;
                         AthTrace.Debug((enable ? "Enable" : "Disable") + "File and Printer Sharing as Admin");
-                        bool shareErr = EnableShare(folderPath, shareName, description, enable);
+                        bool shareErr = EnableShare(folderPath, shareName, description, enable, readOnly);
                         if (enable)
                         {
                             if (new DCFWHelper.FWConfig().IsFileAndPrinterSharingEnabled() == enable)
@@ -419,7 +419,7 @@ namespace Pritebex.P2PUIMain.DCSettings
                 }
             }
 
-            public static bool EnableShare(string folderPath, string shareName, string description, bool enable)
+            public static bool EnableShare(string folderPath, string shareName, string description, bool enable, bool readOnly)
             {
                 try
                 {
@@ -428,7 +428,8 @@ namespace Pritebex.P2PUIMain.DCSettings
                     {
                         // Note: SecurityDescriptor
                         // ControlFlags 0x004 SE_DACL_PRESENT
-                        // DACL : ACE AccessMask 2032127 granted to Everyone (S-1-1-0)
+                        // DACL : ACE AccessMask 2032127 (full control), or 1179817 (read) when uploads
+                        // are read-only, granted to Everyone (S-1-1-0)
                         ManagementClass mc = new ManagementClass("Win32_Share");
                         ManagementBaseObject inParams = mc.GetMethodParameters(enable ? "Create": "Delete");
                         inParams["Description"] = description;
@@ -448,7 +449,7 @@ namespace Pritebex.P2PUIMain.DCSettings
                         Trustee["SID"] = SIDArray;
 
                         ManagementObject ACE = new ManagementClass(new ManagementPath("Win32_Ace"), null);
-                        ACE["AccessMask"] = 2032127 ;
+                        ACE["AccessMask"] = readOnly ? 1179817 : 2032127 ;
                         ACE["AceFlags"] = 3;
                         ACE["AceType"] = 0;
                         ACE["Trustee"] = Trustee;
@@ -472,8 +473,13 @@ namespace Pritebex.P2PUIMain.DCSettings
                         if (exeResult != 0)
                         {
                             AthTrace.Debug("Unable to " + (enable ? "" : "remove") + "share " + shareName);
-                            ManagementObject theShare = new ManagementObject(@"\\.\root\cimv2", @"Win32_Share.Name='" + EscapeWmiValue(shareName) + @"'", null);
-                            result = theShare.InvokeMethod("delete", null, null);
+                            // A failed Create made no share, so a share of that name is not ours to
+                            // delete.
+                            if (!enable)
+                            {
+                                ManagementObject theShare = new ManagementObject(@"\\.\root\cimv2", @"Win32_Share.Name='" + EscapeWmiValue(shareName) + @"'", null);
+                                result = theShare.InvokeMethod("delete", null, null);
+                            }
                             return false;
                         }
                     }

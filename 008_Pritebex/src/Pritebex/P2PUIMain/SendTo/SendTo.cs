@@ -43,7 +43,7 @@ namespace Pritebex.P2PUIMain.SendTo
         RESOURCETYPE_ANY = 0x00000000,
         RESOURCETYPE_DISK = 0x00000001,
         RESOURCETYPE_PRINT = 0x00000002,
-        RESOURCETYPE_RESERVED = 0x00000003
+        RESOURCETYPE_RESERVED = 0x00000008
     }
     public enum ResourceUsage
     {

@@ -392,7 +392,7 @@ namespace Pritebex.P2PUIMain.UILib
 			{
                 // Compares the dotted text rather than the object references, so an equal address
                 // parsed again from the boxes doesn't raise a property change.
-                if (((IPAddress)GetValue(IPAddreProperty)).ToString() != value.ToString())
+                if (Convert.ToString(GetValue(IPAddreProperty)) != value.ToString())
                 {
                     SetValue(IPAddreProperty, value);
                 }
@@ -417,9 +417,9 @@ namespace Pritebex.P2PUIMain.UILib
             CtrlIPAddressBox ctrl = (CtrlIPAddressBox)d;
 			IPAddress newValue = (IPAddress)e.NewValue;
 
-			// Only 4-byte IPv4 addresses update the boxes. For example, a 16-byte IPv6 address
-			// leaves them unchanged.
-			byte[] temp = newValue.GetAddressBytes();
+			// Only 4-byte IPv4 addresses update the boxes. For example, a null or a 16-byte IPv6
+			// address leaves them unchanged.
+			byte[] temp = (newValue != null) ? newValue.GetAddressBytes() : new byte[0];
 			if (temp.Length == 4)
 			{
                 // The flag is static, so it is shared by all instances. While it is true, the four

@@ -68,7 +68,7 @@ namespace Pritebex.P2PUIMain.Utils
                     "\nSupportHDCP:" + info.supportHDCP.ToString() +
                     "\nSupportSync:" + info.supportSync.ToString() +
                     "\ntcp port:" + info.tcpPortNumber +
-                    "\nMax throughput:" + info.tcpPortNumber;
+                    "\nMax throughput:" + info.maxAverageThroughput;
             }
 
             // Null when nothing matched, so the element gets no tooltip rather than an empty one.

@@ -62,7 +62,7 @@ namespace Pritebex.P2PUIMain.Utils
                 return true;
             }
 
-            if (a.IsSubclassOf(b))          // check if "a" is a subclass of "b" that user defined
+            if (a == b || a.IsSubclassOf(b))          // check if "a" is "b" or a subclass of "b" that user defined
             {
                 return true;
             }
@@ -177,6 +177,7 @@ namespace Pritebex.P2PUIMain.Utils
             {
                 if (!bool.TryParse(str, out value))
                 {
+                    value = def;
                     AthTrace.Debug("type error when GetAppSettings on " + name);
                 }
             }
@@ -209,6 +210,7 @@ namespace Pritebex.P2PUIMain.Utils
             {
                 if (!int.TryParse(str, out value))
                 {
+                    value = def;
                     AthTrace.Debug("type error when GetAppSettings on " + name);
                 }
             }

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 namespace Pritebex.P2PUIMain.Utils
 {
     /// <summary>
-    /// Accepts an existing folder whose path starts with the configured HTTP download path.
+    /// Accepts an existing folder that is the configured HTTP download folder or lies inside it.
     /// </summary>
     public class UploadPathValidationRule : ValidationRule
     {
@@ -60,9 +60,9 @@ namespace Pritebex.P2PUIMain.Utils
             if (!Directory.Exists(path))
                 return new ValidationResult(false, ErrorMessage);
 
-            // Prefix test only; the download folder itself passes, and so does a sibling sharing
-            // its name prefix.
-            if (!path.StartsWith(_sharedFolderName, StringComparison.OrdinalIgnoreCase))
+            // Prefix test on whole folder names; the download folder itself passes, a sibling
+            // sharing its name prefix does not.
+            if (!(path + Path.DirectorySeparatorChar).StartsWith(_sharedFolderName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
             {
                 return new ValidationResult(false, ErrorMessage);
             }

@@ -80,7 +80,7 @@ namespace Pritebex.P2PUIMain.SendTo.Pages
 
                 if (sendToMain != null)
                 {
-                    sendToMain.Glyph = new System.Windows.Media.Imaging.BitmapImage(new Uri("", UriKind.RelativeOrAbsolute));
+                    sendToMain.Glyph = null;
                     // Back and Next are turned off and Cancel reads "Finish", so once the transfer
                     // page shows, the user can only close the wizard.
                     sendToMain.BlockDefaultNextPage = true;
@@ -106,12 +106,16 @@ namespace Pritebex.P2PUIMain.SendTo.Pages
         }
 
         /// <summary>
-        /// Runs on the UI thread after the transfer; the window closes only when the transfer
-        /// manager asks for it.
+        /// Runs on the UI thread after the transfer; a failure stays shown in the status line, else
+        /// the window closes only when the transfer manager asks for it.
         /// </summary>
         private void ConnectAndTransfer_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (_ftMngr.CloseAfterTransfer)
+            if (e.Error != null)
+            {
+                txtStatus.Text = "File transfer failed: " + e.Error.Message;
+            }
+            else if (_ftMngr.CloseAfterTransfer)
             {
                 ParentMainWindow.Close();
             }

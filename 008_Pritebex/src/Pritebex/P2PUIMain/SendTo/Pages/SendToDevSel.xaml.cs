@@ -39,7 +39,7 @@ namespace Pritebex.P2PUIMain.SendTo.Pages
                 SendToMain mainWindow = ParentMainWindow;
                 if (mainWindow != null)
                 {
-                    mainWindow.Glyph = new BitmapImage(new Uri(string.Empty, UriKind.RelativeOrAbsolute));
+                    mainWindow.Glyph = null;
                     mainWindow.MainInstruction = "Select to where to send the file(s)";
                     mainWindow.BlockDefaultNextPage = false;
                     mainWindow.NextBtnVisible = true;
