@@ -40,11 +40,16 @@ namespace WiFiDirectApplication
             string strID = "";
 
             string strQuery = "SELECT ProcessorId FROM Win32_Processor";
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(strQuery);
-            ManagementObjectCollection outData = searcher.Get();
-            foreach( ManagementObject vBObject in outData)
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(strQuery))
+            using (ManagementObjectCollection outData = searcher.Get())
             {
-                strID = (string)vBObject["ProcessorId"];
+                foreach( ManagementObject vBObject in outData)
+                {
+                    using (vBObject)
+                    {
+                        strID = (string)vBObject["ProcessorId"];
+                    }
+                }
             }
 
             return strID;

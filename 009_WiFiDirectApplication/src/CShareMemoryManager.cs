@@ -36,13 +36,13 @@ namespace WiFiDirectApplication
         #region Declare functions
 
         [DllImport("Kernel32.dll", CharSet = CharSet.Auto)]
-        private static extern IntPtr CreateFileMapping(Int32 hFile, IntPtr lpAttributes, Int32 flProtect, Int32 dwMaxSizeHi, Int32 dwMaxSizeLow, string lpName);
+        private static extern IntPtr CreateFileMapping(IntPtr hFile, IntPtr lpAttributes, Int32 flProtect, Int32 dwMaxSizeHi, Int32 dwMaxSizeLow, string lpName);
 
         [DllImport("Kernel32.dll", CharSet = CharSet.Auto)]
         private static extern IntPtr OpenFileMapping(int dwDesiredAccess, [MarshalAs(UnmanagedType.Bool)] bool bInheritHandle, string lpName);
 
         [DllImport("Kernel32.dll", CharSet = CharSet.Auto)]
-        private static extern IntPtr MapViewOfFile(IntPtr hFileMapping, uint dwDesiredAccess, uint dwFileOffsetHigh, uint dwFileOffsetLow, uint dwNumberOfBytesToMap);
+        private static extern IntPtr MapViewOfFile(IntPtr hFileMapping, uint dwDesiredAccess, uint dwFileOffsetHigh, uint dwFileOffsetLow, UIntPtr dwNumberOfBytesToMap);
 
         [DllImport("kernel32.dll", EntryPoint = "CopyMemory")]
         private static extern void CopyMemory(IntPtr Destination, Byte[] Source, Int32 Length); 
@@ -64,7 +64,7 @@ namespace WiFiDirectApplication
         [DllImport("Kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern IntPtr OpenMutex(uint dwDesiredAccess, [MarshalAs(UnmanagedType.Bool)] bool bInheritHandle, string lpName);
         [DllImport("Kernel32.dll", CharSet = CharSet.Auto)]
-        public static extern uint WaitForSingleObject(IntPtr hHandle, ulong dwMilliseconds);
+        public static extern uint WaitForSingleObject(IntPtr hHandle, uint dwMilliseconds);
         [DllImport("Kernel32.dll", CharSet = CharSet.Auto)]
         public static extern bool ReleaseMutex(IntPtr hMutex);
         #endregion
@@ -94,11 +94,11 @@ namespace WiFiDirectApplication
             m_pSharedMemoryFile = OpenFileMapping(FILE_MAP_ALL_ACCESS, false, strShareMemName);
             if (m_pSharedMemoryFile == IntPtr.Zero)
             {
-                m_pSharedMemoryFile = CreateFileMapping(INVALID_HANDLE_VALUE, IntPtr.Zero, PAGE_READWRITE, 0, lngSize, strShareMemName);
+                m_pSharedMemoryFile = CreateFileMapping(new IntPtr(INVALID_HANDLE_VALUE), IntPtr.Zero, PAGE_READWRITE, 0, lngSize, strShareMemName);
             }
             if (m_pSharedMemoryFile != IntPtr.Zero)
             {
-                m_pDataRet = MapViewOfFile(m_pSharedMemoryFile, FILE_MAP_WRITE, 0, 0,(uint)lngSize);//read and write to share memory
+                m_pDataRet = MapViewOfFile(m_pSharedMemoryFile, FILE_MAP_WRITE, 0, 0,(UIntPtr)(uint)lngSize);//read and write to share memory
                 m_iMemSize = lngSize;
 
                 if (m_pDataRet == IntPtr.Zero)
@@ -133,7 +133,7 @@ namespace WiFiDirectApplication
             dwWaitResult = WaitForSingleObject(m_hMutex, 1000);
             if (WAIT_OBJECT_0 == dwWaitResult)
             {
-                Byte[] buffer = (new UnicodeEncoding()).GetBytes(strDeviceName);//将字符串进行UCS编码分解为字节array
+                Byte[] buffer = (new UnicodeEncoding()).GetBytes(strDeviceName + "\0");//将字符串进行UCS编码分解为字节array
                 Marshal.Copy(buffer, 0, m_pDataRet, buffer.Length);
                 ReleaseMutex(m_hMutex);
             }                       
@@ -141,8 +141,8 @@ namespace WiFiDirectApplication
 
         public void ClearShareMemory()
         {
-            Byte[] ret = new Byte[1024];
-            Marshal.Copy(m_pDataRet, ret, 0, m_iMemSize);
+            Byte[] ret = new Byte[m_iMemSize];
+            Marshal.Copy(ret, 0, m_pDataRet, m_iMemSize);
         }
 
         public bool OpenMemory()
@@ -161,7 +161,7 @@ namespace WiFiDirectApplication
         public string ReadFromShareMemory()
         {
             string strRet = "";
-            byte[] ret = new byte[800];
+            byte[] ret = new byte[m_iMemSize];
 
             if (m_bInitShareMem == true && m_pDataRet != IntPtr.Zero)
             {

@@ -134,4 +134,15 @@ public class ControllerTests
         Discover();
         Assert.False(controller.ConnectDeviceDirect("Nobody"));
     }
+
+    [Fact]
+    public void SharedMemoryOfTheControllersSizeReadsBackTheLastNameAndClears()
+    {
+        var memory = new CShareMemoryManager("SHAREDMEMTEST", WM_USER);
+        memory.WriteToShareMemory("Living Room TV,Camera,");
+        memory.WriteToShareMemory("Camera,");
+        Assert.Equal("Camera,", memory.ReadFromShareMemory());
+        memory.ClearShareMemory();
+        Assert.Equal("", memory.ReadFromShareMemory());
+    }
 }
