@@ -132,6 +132,7 @@ namespace FileSharingWebSite
                         return defvalue;
                     }
                 }
+                reg.Close();
             }
             catch
             {

@@ -96,7 +96,7 @@ namespace FileSharingWebSite
                     return true;
                 }
             
-                string url = Request.Url + "?JScript=1";
+                string url = Request.Url + (Request.Url.Query.Length > 0 ? "&" : "?") + "JScript=1";
 
                     Page.ClientScript.RegisterStartupScript(
                         this.GetType(),

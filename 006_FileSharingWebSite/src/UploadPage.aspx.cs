@@ -25,7 +25,7 @@ namespace FileSharingWebSite
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!Page.IsPostBack) {
+            if (!Page.IsPostBack || UploadEnabled == false) {
                 Trace.Write("Upload page is called");
                 if (UploadEnabled == false)
                 {
@@ -87,8 +87,9 @@ namespace FileSharingWebSite
                             userPostedFile.SaveAs(UploadPath + "\\" + Path.GetFileName(userPostedFile.FileName));
                             UploadResultTxt.Visible = true;
                             UploadResultLbl.Visible = true;
-                            UploadResultTxt.ForeColor = System.Drawing.Color.Green;
-                            UploadResultTxt.Text = uploadRes + " " + success + Environment.NewLine + fileName + " " + userPostedFile.FileName + Environment.NewLine + fileSize + " " + GetFileSizeAsString(postedSize);
+                            if (i == 0)
+                                UploadResultTxt.ForeColor = System.Drawing.Color.Green;
+                            UploadResultTxt.Text = (i > 0 ? UploadResultTxt.Text + Environment.NewLine : "") + uploadRes + " " + success + Environment.NewLine + fileName + " " + userPostedFile.FileName + Environment.NewLine + fileSize + " " + GetFileSizeAsString(postedSize);
                         } else
                         {
                             UploadResultTxt.Visible = true;
@@ -124,6 +125,10 @@ namespace FileSharingWebSite
             catch (Exception exp)
             {
                 Trace.Write("Exception while uploading file exception description = \"" + exp.Message.ToString() + "\"");
+                UploadResultTxt.Visible = true;
+                UploadResultLbl.Visible = true;
+                UploadResultTxt.ForeColor = System.Drawing.Color.Red;
+                UploadResultTxt.Text = uploadRes + " " + failure;
             }
         }
 

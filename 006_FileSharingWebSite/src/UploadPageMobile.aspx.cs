@@ -25,7 +25,7 @@ namespace FileSharingWebSite
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!Page.IsPostBack) {
+            if (!Page.IsPostBack || UploadEnabled == false) {
                 Trace.Write("Upload page for mobile called");
                 if (UploadEnabled == false)
                 {
@@ -95,8 +95,9 @@ namespace FileSharingWebSite
                         if (MaxUploadSize >= fileSize) {
                             userPostedFile.SaveAs(UploadPath + "\\" + Path.GetFileName(userPostedFile.FileName));
                             UploadSummary.Visible = true;
-                            UploadSummary.ForeColor = System.Drawing.Color.Green;
-                            UploadSummary.Text = uploadSucceeded;
+                            if (i == 0)
+                                UploadSummary.ForeColor = System.Drawing.Color.Green;
+                            UploadSummary.Text = (i > 0 ? UploadSummary.Text + "<br />" : "") + uploadSucceeded;
 
                             // Refreshes page after 5 seconds
                             Response.Expires = 0;
@@ -121,6 +122,9 @@ namespace FileSharingWebSite
                 }
             } catch (Exception exp) {
                 Trace.Write("Exception while uploading file exception description = \"" + exp.Message.ToString() + "\"");
+                UploadSummary.Visible = true;
+                UploadSummary.ForeColor = System.Drawing.Color.Red;
+                UploadSummary.Text = uploadRes + " " + failure;
             }
         }
         private ResourceManager rm;

@@ -136,10 +136,15 @@ namespace NetFwTypeLib
             File.WriteAllLines(StateFile, lines.ToArray());
         }
 
-        /// <summary>Linux has no network location profiles; its networks count as public.</summary>
+        /// <summary>Linux has no network location profiles; its networks count as public unless
+        /// NETFW_PROFILE_TYPES gives the bit set (domain 1, private 2, public 4).</summary>
         public int CurrentProfileTypes
         {
-            get { return (int)NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PUBLIC; }
+            get
+            {
+                string types = Environment.GetEnvironmentVariable("NETFW_PROFILE_TYPES");
+                return string.IsNullOrEmpty(types) ? (int)NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PUBLIC : int.Parse(types);
+            }
         }
 
         public INetFwRules Rules

@@ -121,6 +121,23 @@ namespace DCAdmin.Tests
         }
 
         [Fact]
+        public void DomainProfile_RuleAndFileSharingGroupKeepIt()
+        {
+            Environment.SetEnvironmentVariable("NETFW_PROFILE_TYPES", "1");
+            try
+            {
+                Run("-fw", "-http", "8080");
+                Run("-fps", Directory.CreateDirectory(Path.Combine(dir, "pub")).FullName, "Public", "My files", "enable");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("NETFW_PROFILE_TYPES", null);
+            }
+            Assert.Equal("1", Rules.Single()[7]);
+            Assert.Equal("1", Lines("rules.txt").Single(f => f[0] == "group")[1]);
+        }
+
+        [Fact]
         public void Fps_TooFewWords_DoesNothing()
         {
             Run("-fps", dir, "Public", "My files");

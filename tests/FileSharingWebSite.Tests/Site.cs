@@ -125,10 +125,10 @@ namespace FileSharingWebSite.Tests
             return Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(fields) });
         }
 
-        /// <summary>Posts the page's upload form with one file of the given size.</summary>
-        public string Upload(string page, string fileName, int size, string userAgent = Desktop)
+        /// <summary>Posts the page's upload form (from formFrom when given) with one file of the given size.</summary>
+        public string Upload(string page, string fileName, int size, string userAgent = Desktop, Site formFrom = null)
         {
-            string html = Get(page, userAgent);
+            string html = (formFrom ?? this).Get(page, userAgent);
             var form = new MultipartFormDataContent();
             foreach (var f in Fields(html))
                 form.Add(new StringContent(f.Value), f.Key);

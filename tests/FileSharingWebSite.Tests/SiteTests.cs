@@ -22,6 +22,8 @@ namespace FileSharingWebSite.Tests
             string first = site.Get("");
             Assert.Contains("SharedFiles.aspx?JScript=1';", first);
             Assert.Contains("visible.txt", site.Get("SharedFiles.aspx?JScript=1"));
+            Assert.Contains("SharedFiles.aspx?a=1&JScript=1';", site.Get("SharedFiles.aspx?a=1"));
+            Assert.Contains("visible.txt", site.Get("SharedFiles.aspx?a=1&JScript=1"));
         }
 
         [Fact]
@@ -103,13 +105,16 @@ namespace FileSharingWebSite.Tests
         }
 
         [Fact]
-        public void Upload_DisabledShowsTheDisabledPage()
+        public void Upload_DisabledShowsTheDisabledPageAndSavesNoPostedFile()
         {
             using (var disabled = new Site("no"))
             {
                 string html = disabled.Get("UploadPage.aspx");
                 Assert.Contains("Upload disabled", html);
                 Assert.DoesNotContain("type=\"file\"", html);
+                Assert.Contains("Upload disabled", disabled.Upload("UploadPage.aspx", "posted.bin", 10, formFrom: site));
+                Assert.Contains("Upload disabled", disabled.Upload("UploadPage.aspx", "mobile.bin", 10, Site.Mobile, site));
+                Assert.Empty(Directory.GetFiles(disabled.Uploads));
             }
         }
     }

@@ -59,6 +59,7 @@ namespace DCAdmin
                         return defvalue;
                     }
                 }
+                rkey.Close();
             }
             catch
             {

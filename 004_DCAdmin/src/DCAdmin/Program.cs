@@ -337,13 +337,13 @@ namespace DCAdmin
         }
 
         /// <summary>
-        /// Appends a suffix of two-digit year, month, day, 12-hour hour and minute, so two
+        /// Appends a suffix of two-digit year, month, day, 24-hour hour and minute, so two
         /// rotations within one minute map to the same name.
         /// </summary>
         private static string BackFileName()
         {
             DateTime dt = DateTime.Now;
-            string dt1 = dt.ToString("yy-MM-dd-hh-mm");
+            string dt1 = dt.ToString("yy-MM-dd-HH-mm");
             return logFileName + "." + dt1;
         }
 

@@ -69,8 +69,8 @@ namespace DCFWHelper
             CurrentProfilesBitMask = fwPolicy2.CurrentProfileTypes;
             // Windows VISTA - by default(@OS install) current profile returns 2 or 4, which is not acceptable while creating firewall rules,
             //so reset CurrentProfilesBitMask to Private(2) & Public(4) profiles
-            if (((CurrentProfilesBitMask & ((int)NetFwTypeLib.NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PUBLIC))
-                | ((int)NetFwTypeLib.NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PRIVATE)) != 0)
+            if ((CurrentProfilesBitMask & (((int)NetFwTypeLib.NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PUBLIC)
+                | ((int)NetFwTypeLib.NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PRIVATE))) != 0)
             {
                 if( CurrentProfilesBitMask != 6)
                     CurrentProfilesBitMask = 6;
