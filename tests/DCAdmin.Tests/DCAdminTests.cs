@@ -118,6 +118,9 @@ namespace DCAdmin.Tests
             Run("-fps", folder, "Public", "My files", "disable");
             Assert.Empty(Lines("shares.txt"));
             Assert.Contains("Unsharing the folder", Log);
+
+            Run("-fps", folder, "Public", "My files", "enable", "readonly");
+            Assert.Equal("Everyone:1179817", Lines("shares.txt").Single()[4]);
         }
 
         [Fact]

@@ -155,7 +155,8 @@ namespace DCAdmin
                             _traceSource.TraceInformation("Entering -fps index = " + args.Length);
 
                             // -fps takes four following words: folder path, share name,
-                            // description and 'enable' or 'disable'; with fewer, the switch is
+                            // description and 'enable' or 'disable', and an optional 'readonly'
+                            // that shares the folder for reading only; with fewer, the switch is
                             // logged and skipped.
                             if (i + 4 >= args.Length)
                             {
@@ -177,11 +178,11 @@ namespace DCAdmin
 								if (args[i + 4] == "enable")
 								{
 									fwHelper.EnableFilePrinterSharing(true);
-									EnableShare(args[i+1], args[i+2], args[i+3], true);
+									EnableShare(args[i+1], args[i+2], args[i+3], true, i + 5 < args.Length && args[i + 5] == "readonly");
 								}
 								else if (args[i + 4] == "disable")
 								{
-									EnableShare(args[i+1], args[i+2], args[i+3],false);
+									EnableShare(args[i+1], args[i+2], args[i+3], false, false);
 								}
 							}
 							catch(Exception e) 
@@ -352,7 +353,7 @@ namespace DCAdmin
 		/// also when disabling a folder that isn't shared; returns false when WMI reports a nonzero
 		/// ReturnValue or anything throws.
 		/// </summary>
-		private static bool EnableShare(string folderPath, string shareName, string description, bool enable)
+		private static bool EnableShare(string folderPath, string shareName, string description, bool enable, bool readOnly)
 		{
             try
             {
@@ -387,7 +388,8 @@ namespace DCAdmin
 
                     // A single allow ACE (AceType 0) for that trustee makes up the whole DACL.
                     ManagementClass userace = new ManagementClass(new ManagementPath("Win32_Ace"), null);
-                    userace["AccessMask"] = 2032127;
+                    // Full control (2032127), or read (1179817) for a read-only share.
+                    userace["AccessMask"] = readOnly ? 1179817 : 2032127;
                     userace["AceFlags"] = 3;
                     userace["AceType"] = 0;
                     userace["Trustee"] = trustee;

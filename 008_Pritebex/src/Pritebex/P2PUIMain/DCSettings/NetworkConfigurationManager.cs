@@ -404,7 +404,7 @@ namespace Pritebex.P2PUIMain.DCSettings
                                 )
                         {
                             AthTrace.Debug((enable ? "Enable" : "Disable") + "File and Printer Sharing is not invoked with admin. Launching DCAdmin...");
-                            Process p = AdminUtility.LaunchDcAdmin("\"-fps\" \"" + folderPath + "\" \"" + shareName + "\" \"" + description + "\" \"" + (enable ? "enable\"" : "disable\""));
+                            Process p = AdminUtility.LaunchDcAdmin("\"-fps\" \"" + folderPath + "\" \"" + shareName + "\" \"" + description + "\" \"" + (enable ? "enable\"" : "disable\"") + (readOnly ? " \"readonly\"" : ""));
                             if (p != null)
                             {
                                 return true;
