@@ -104,7 +104,7 @@ namespace Pritebex.FolderSyncApp
         // Srv Control
         SrvWarning = 12 + 289,
         SrvServiceStart = 13 + 289,
-		SrvServiceStop = 13 + 289,
+		SrvServiceStop = 14 + 289,
         SrvExcTimerhandler = 15 + 289,
         SrvExcGetDHCPObject = 16 + 289,
         SrvExcRegDHCPObject = 17 + 289,

@@ -234,7 +234,8 @@ namespace Pritebex.FolderSyncApp
 			{
 				if (_traceSource == null)
 					return;
-				msg = AddMsgInfo(msg);
+				// Braces in the message are doubled so that they print as written.
+				msg = AddMsgInfo(msg).Replace("{", "{{").Replace("}", "}}");
 				// The exception is passed as a format argument, so TraceEvent writes it in place
 				// of {0} on a new line.
 				msg += " \n{0}";

@@ -185,7 +185,7 @@ namespace Pritebex.FolderSyncApp
                         string[] remoteSubDirs = Directory.GetDirectories(remoteFolder);
                         foreach (string rsf in remoteSubDirs)
                         {
-                            _filter.SubdirectoryExcludes.Add(rsf);
+                            _filter.SubdirectoryExcludes.Add(Path.GetFileName(rsf));
                         }
                     }
                     if ((_syncDirection == DCFileSycDirection.Fully) ||
@@ -194,7 +194,7 @@ namespace Pritebex.FolderSyncApp
                         string[] locSubDirs = Directory.GetDirectories(_device.FileSyncCfg._localFolderToSyncWith);
                         foreach (string lsf in locSubDirs)
                         {
-                            _filter.SubdirectoryExcludes.Add(lsf);
+                            _filter.SubdirectoryExcludes.Add(Path.GetFileName(lsf));
                         }
                     }
                 }
@@ -622,6 +622,14 @@ namespace Pritebex.FolderSyncApp
                         AthTrace.Error(LogCategory.None, AthErr.UIExcFileSyncCancel, "Exception on CancelSync", e);
                     }
                 }
+                if ((_syncStatus.State == FileSyncState.Syncing) ||
+                    (_syncStatus.State == FileSyncState.Previewing))
+                {
+                    // No session is running (changes are being detected, or between passes); the
+                    // working thread sees Cancelling before its next step and stops there.
+                    _syncStatus.State = FileSyncState.Cancelling;
+                    _syncStatus.SaveAll(ConnMgrResource.strCancelled);
+                }
             }
         }
         private void LogStatisticsInfo(string source, string dest, SyncOperationStatistics stats)
@@ -647,6 +655,10 @@ namespace Pritebex.FolderSyncApp
         }
         private void UpdateStatus(FileSyncOperation status, bool mainStatus)
         {
+            if (mainStatus == false)
+            {
+                _syncStatus.LastDetailStatus = status;
+            }
             if (SyncStateChangeEventHandler != null)
             {
                 SyncStateChangeEventHandler(status, mainStatus, "");

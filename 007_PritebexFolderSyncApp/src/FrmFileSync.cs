@@ -22,14 +22,18 @@ namespace Pritebex.FolderSyncApp
 		DCFileSyncEngine _eng;
 
 		/// <summary>
-		/// Passes a new device on to the engine as well, so the form and the engine keep working on
-		/// the same device.
+		/// Passes a new device on to the child controls and the engine as well, so the form, its
+		/// controls and the engine keep working on the same device.
 		/// </summary>
 		public UIDCDevice Device
 		{
 			set
 			{
 				_device = value;
+				this.userControlSyncHeader1.Device = value;
+				this.userControlSyncOptions1.Device = value;
+				this.userControlSyncDirection1.Device = value;
+				this.userControlSynResult1.Device = value;
 				if (_eng != null)
 				{
 					_eng.Device = value;
@@ -90,8 +94,6 @@ namespace Pritebex.FolderSyncApp
 
 		private void btnCancel_Click(object sender, EventArgs e)
 		{
-			this.DialogResult = DialogResult.Cancel;
-
 			// Only a running preview or sync needs confirmation; any answer other than Yes leaves
 			// the form open and the engine running.
 			if (_eng.Status.State == FileSyncState.Previewing ||
@@ -102,6 +104,7 @@ namespace Pritebex.FolderSyncApp
 					return;
 			}
 
+			this.DialogResult = DialogResult.Cancel;
 			_eng.CancelSync();
 			Close();
 		}

@@ -4,6 +4,7 @@ namespace Pritebex.FolderSyncApp
     using System.IO;
     using System.Net;
     using System.Net.NetworkInformation;
+    using System.Net.Sockets;
     using System.Runtime.InteropServices;
     using System.Text;
 
@@ -132,9 +133,18 @@ namespace Pritebex.FolderSyncApp
                     return true;
                 }
                 string hostName = null;
-                // Dns.GetHostEntry throws when resolution fails, so that ends the search with an
-                // exception instead of returning false.
-                IPHostEntry hostEntry = Dns.GetHostEntry(ipAddress);
+                // Dns.GetHostEntry throws when the address has no reverse DNS entry; no form is
+                // left to try then, so the search ends with false.
+                IPHostEntry hostEntry;
+                try
+                {
+                    hostEntry = Dns.GetHostEntry(ipAddress);
+                }
+                catch (SocketException)
+                {
+                    successQuerypath = "";
+                    return false;
+                }
                 if (hostEntry != null)
                 {
                     hostName = hostEntry.HostName;

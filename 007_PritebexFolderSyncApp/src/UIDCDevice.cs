@@ -407,8 +407,10 @@ namespace Pritebex.FolderSyncApp
                             }
                             catch
                             {
+                                continue;
                             }
-                            // Stops after the first matching line, even one that failed to parse.
+                            // Stops after the first matching line that loads; malformed lines are
+                            // skipped and the search continues.
                             break;
                         }
                     }
@@ -455,6 +457,7 @@ namespace Pritebex.FolderSyncApp
                                 string str5 = strArray[6];
                                 string str6 = strArray[7];
                                 UIDCDevice device = new UIDCDevice();
+                                device.APIMac = address;
                                 device.UIImageIndex = num2;
                                 device.UIDescription = str4;
                                 device.UILastSee = new DateTime(num3);
@@ -535,6 +538,7 @@ namespace Pritebex.FolderSyncApp
                                 string str5 = strArray[6];
                                 string str6 = strArray[7];
                                 UIDCDevice device = new UIDCDevice();
+                                device.APIMac = address;
                                 device.UIImageIndex = num2;
                                 device.UIDescription = str4;
                                 device.UILastSee = new DateTime(num3);
@@ -630,10 +634,6 @@ namespace Pritebex.FolderSyncApp
                         }
                     }
                     reader.Close();
-                    // The original file is deleted before the move because File.Move fails if the
-                    // destination exists. A failure between the two steps leaves only the temp
-                    // file.
-                    File.Delete(folderPath);
                 }
                 if (!flag)
                 {
@@ -641,6 +641,10 @@ namespace Pritebex.FolderSyncApp
                     writer.WriteLine(str2);
                 }
                 writer.Close();
+                // The original file is deleted only once the temp file is complete, and before the
+                // move because File.Move fails if the destination exists. A failure between the two
+                // steps leaves only the temp file.
+                File.Delete(folderPath);
                 File.Move(path, folderPath);
             }
             catch
@@ -665,12 +669,18 @@ namespace Pritebex.FolderSyncApp
                 folderPath = folderPath + @"dcDeviceHistory.txt";
                 try
                 {
+                    // Every line is built before the file is opened, so a device whose line fails
+                    // leaves the existing file as it was.
+                    ArrayList lines = new ArrayList();
+                    foreach (UIDCDevice device in list.Values)
+                    {
+                        lines.Add(BuildDevString(device));
+                    }
                     StreamWriter writer = new StreamWriter(folderPath);
                     if (writer != null)
                     {
-                        foreach (UIDCDevice device in list.Values)
+                        foreach (string str2 in lines)
                         {
-                            string str2 = BuildDevString(device);
                             writer.WriteLine(str2);
                         }
                         writer.Close();

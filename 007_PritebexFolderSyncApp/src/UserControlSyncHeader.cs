@@ -181,6 +181,7 @@ namespace Pritebex.FolderSyncApp
                     }
                 }
             }
+            folderDlg.Dispose();
             // Runs even after a cancel, so the captions always match the labels.
             SetControl();
         }
@@ -250,6 +251,7 @@ namespace Pritebex.FolderSyncApp
                     }
                 }
             }
+            folderDlg.Dispose();
             SetControl(); 
         }
 

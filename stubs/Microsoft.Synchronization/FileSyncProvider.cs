@@ -41,7 +41,7 @@ namespace Microsoft.Synchronization.Files
             FileNameExcludes = new List<string>();
         }
         public FileAttributes AttributeExcludeMask { get; set; }
-        /// <summary>Folders left out, each relative to the replica root or a full path.</summary>
+        /// <summary>Folders left out, each relative to the replica root.</summary>
         public ICollection<string> SubdirectoryExcludes { get; private set; }
         /// <summary>Wildcard file names; when any is given, only matching files are synced.</summary>
         public ICollection<string> FileNameIncludes { get; private set; }
@@ -155,7 +155,7 @@ namespace Microsoft.Synchronization.Files
             {
                 string rel = Norm(Relative(sub));
                 if ((File.GetAttributes(sub) & _filter.AttributeExcludeMask) != 0 ||
-                    _filter.SubdirectoryExcludes.Any(x => Norm(x) == rel || Norm(x) == Norm(sub)))
+                    _filter.SubdirectoryExcludes.Any(x => Norm(x) == rel))
                 {
                     continue;
                 }

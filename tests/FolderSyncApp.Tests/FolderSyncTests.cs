@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -123,6 +124,31 @@ namespace FolderSyncApp.Tests
         }
 
         [Fact]
+        public void SavingADeviceWithoutMacKeepsTheSettingsFile()
+        {
+            Configured(DCFileSycDirection.Fully).SaveDevSyncSettings();
+            new UIDCDevice().SaveDevSyncSettings();
+            Assert.Equal(_local, NewDevice().FileSyncCfg._localFolderToSyncWith);
+        }
+
+        [Fact]
+        public void HistoryIsSavedAndLoadedBackByMac()
+        {
+            UIDCDevice device = Configured(DCFileSycDirection.UpdateLocal);
+            UIDCDevice.SaveHistory(new Hashtable { { device.APIMac.ToString(), device } });
+            Hashtable loaded = UIDCDevice.LoadHistory();
+            ((UIDCDevice)loaded[device.APIMac.ToString()]).UIDescription = "edited";
+            UIDCDevice.SaveHistory(loaded);
+            loaded.Add("nomac", new UIDCDevice());
+            UIDCDevice.SaveHistory(loaded);
+
+            UIDCDevice back = UIDCDevice.LoadHistory(device.APIMac);
+            Assert.Equal("edited", back.UIDescription);
+            Assert.Equal(device.APIMac, back.APIMac);
+            Assert.Equal(_local, back.FileSyncCfg._localFolderToSyncWith);
+        }
+
+        [Fact]
         public void DialogShowsSavedSettingsAndEnablesPreviewOnlyWithAnAddress()
         {
             Configured(DCFileSycDirection.Fully).SaveDevSyncSettings();
@@ -140,6 +166,55 @@ namespace FolderSyncApp.Tests
                     Assert.Equal(ip != IPAddress.Any, form.Controls.Find("btnSyncnow", true)[0].Enabled);
                 }
             }
+        }
+
+        [Fact]
+        public void DialogEditsTheDeviceSetAfterConstruction()
+        {
+            UIDCDevice device = Configured(DCFileSycDirection.Fully);
+            using (FrmFileSync form = new FrmFileSync(NewDevice("AA-BB-CC-DD-EE-FF"), device._syncEngine))
+            {
+                form.Device = device;
+                form.Show();
+                ((CheckBox)form.Controls.Find("checkBoxExcludeSubfolder", true)[0]).Checked = true;
+                ((Button)form.Controls.Find("btnApply", true)[0]).PerformClick();
+                Assert.Contains(form.Controls.Find("lblLocalFolder", true), c => c.Text == _local);
+            }
+            Assert.True(NewDevice().FileSyncCfg._excludeSubFolder);
+        }
+
+        [Fact]
+        public void CancelAnsweredNoDuringASyncKeepsTheDialogOpen()
+        {
+            UIDCDevice device = Configured(DCFileSycDirection.Fully);
+            bool answeredNo = false, closedByTest = false;
+            using (FrmFileSync form = new FrmFileSync(device, device._syncEngine))
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 })
+            {
+                // Clicks Cancel during a sync, answers the confirmation with No, then closes the form itself.
+                timer.Tick += (s, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form);
+                    if (box != null) { box.Controls.OfType<Button>().First(b => b.Text == "No").PerformClick(); answeredNo = true; }
+                    else if (!answeredNo) form.BeginInvoke((Action)(() => ((Button)form.Controls.Find("btnCancel", true)[0]).PerformClick()));
+                    else { timer.Stop(); closedByTest = true; form.Close(); }
+                };
+                form.Load += (s, e) => { device._syncEngine.Status.State = FileSyncState.Syncing; timer.Start(); };
+                form.ShowDialog();
+            }
+            Assert.True(answeredNo);
+            Assert.True(closedByTest);
+        }
+
+        [Fact]
+        public void DeviceSubFoldersAreExcludedWhenSet()
+        {
+            Write(_remote, "sub/in.txt", "s");
+            Write(_remote, "top.txt", "t");
+            UIDCDevice device = Configured(DCFileSycDirection.UpdateLocal);
+            device.FileSyncCfg._excludeSubFolder = true;
+            Run(device, false);
+            Assert.Equal(new[] { "/top.txt=t" }, Tree(_local));
         }
 
         [Fact]
