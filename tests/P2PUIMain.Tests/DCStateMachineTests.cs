@@ -1,4 +1,8 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Windows.Threading;
 using Pritebex.P2PUIMain.ObjLib;
 using Pritebex.P2PUIMain.Utils;
 using Xunit;
@@ -49,6 +53,31 @@ namespace P2PUIMain.Tests
             m.Cancel();
             Assert.Equal(DCStates.P2PConnected, m.State);
             Assert.Equal("P2PWaitingDeviceConnect>P2PConnected:StopWaitConnect", m.Changes[m.Changes.Count - 1]);
+        }
+
+        /// <summary>Lets the timer the machine keeps for the state expire now and runs the dispatcher a while.</summary>
+        static void Expire(Machine m, DCStates tag)
+        {
+            object timers = typeof(DCStateMachine).GetField("timerManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m);
+            DispatcherTimer t = (DispatcherTimer)((Hashtable)typeof(DCTimerManager).GetField("myTimers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timers))[tag];
+            t.Interval = TimeSpan.FromMilliseconds(10);
+            DispatcherFrame frame = new DispatcherFrame();
+            DispatcherTimer end = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(300) };
+            end.Tick += (s, e) => { end.Stop(); frame.Continue = false; };
+            end.Start();
+            Dispatcher.PushFrame(frame);
+        }
+
+        [Fact]
+        public void ReinvokeTimerEndsTheInvite()
+        {
+            Machine m = new Machine();
+            m.Fire(DCStateTrigger.AdapterFound);
+            m.Fire(DCStateTrigger.EnableP2P);
+            m.Fire(DCStateTrigger.P2PInvite);
+            Expire(m, DCStates.P2PReinvoke);
+            Assert.Equal(DCStates.P2PEnabled, m.State);
+            Assert.Equal("P2PReinvoke>P2PEnabled:P2PInviteTimeout", m.Changes[m.Changes.Count - 1]);
         }
 
         [Fact]

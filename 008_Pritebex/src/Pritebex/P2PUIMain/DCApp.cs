@@ -147,7 +147,7 @@ namespace Pritebex.P2PUIMain
         private void DC_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
             // Only ArgumentNullException ends the program; every other exception, including divide
-            // by zero, is logged or ignored and the app keeps running.
+            // by zero, is logged and the app keeps running.
             bool bFatal = false;
 
             if (e.Exception is DivideByZeroException)
@@ -158,6 +158,10 @@ namespace Pritebex.P2PUIMain
             else if (e.Exception is ArgumentNullException)
             {
                 bFatal = true;
+            }
+            else
+            {
+                AthTrace.Error("DC Unhandled Exception: ", e.Exception);
             }
 
             if (bFatal)

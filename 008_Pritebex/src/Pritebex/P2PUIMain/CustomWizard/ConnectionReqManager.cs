@@ -102,11 +102,10 @@ namespace Pritebex.P2PUIMain.CustomWizard
 
         void OnNewConnReqQuickConnectFinish(object sender, ConnectionReqStatus status)
         {
-            // Clearing the request type first reopens the manager for new requests and stops
-            // AdapterEventHandler from routing events to this sub-manager.
-            m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
 
+            // The cancel runs while the request type is still set, so CancelConnect does its
+            // teardown.
             if (status == DirectClient.ConnectionReqStatus.ConnectFail
                 || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
                 || status == DirectClient.ConnectionReqStatus.Timeout
@@ -114,16 +113,17 @@ namespace Pritebex.P2PUIMain.CustomWizard
             {
                 this.CancelConnect(false);
             }
+            // Clearing the request type reopens the manager for new requests and stops
+            // AdapterEventHandler from routing events to this sub-manager.
+            m_connectionRequestType = ConnectionRequestType.None;
 
             // Unlike FireConnectionReqStatusChangeEvent, this does no null check and throws if no
-            // subscriber is attached. The request type is reset before the cancel above, so
-            // CancelConnect sees None and skips its teardown.
+            // subscriber is attached.
             ConnectionReqStatusChangeHandler(status, m_currentDevice);
         }
 
         void OnNewConnReqPinConnectFinish(object sender, ConnectionReqStatus status)
         {
-            m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
             if (status == DirectClient.ConnectionReqStatus.ConnectFail
                 || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
@@ -132,13 +132,13 @@ namespace Pritebex.P2PUIMain.CustomWizard
             {
                 this.CancelConnect(false);
             }
+            m_connectionRequestType = ConnectionRequestType.None;
 
             ConnectionReqStatusChangeHandler(status, m_currentDevice);
         }
 
         void OnNewConnReqInviteDeviceFinish(object sender, ConnectionReqStatus status)
         {
-            m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
             if (status == DirectClient.ConnectionReqStatus.ConnectFail
                 || status == DirectClient.ConnectionReqStatus.DeviceCapabilityMissMatch
@@ -147,13 +147,13 @@ namespace Pritebex.P2PUIMain.CustomWizard
             {
                 this.CancelConnect(false);
             }
+            m_connectionRequestType = ConnectionRequestType.None;
 
             ConnectionReqStatusChangeHandler(status, m_currentDevice);
         }
 
         void OnNewConnReqGODevicePinFinish(object sender, ConnectionReqStatus status)
         {
-            m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
 
             if (status == DirectClient.ConnectionReqStatus.ConnectFail
@@ -165,13 +165,13 @@ namespace Pritebex.P2PUIMain.CustomWizard
                 // the other request types cancel without disconnecting.
                 this.CancelConnect(true);
             }
+            m_connectionRequestType = ConnectionRequestType.None;
 
             ConnectionReqStatusChangeHandler(status, m_currentDevice);
         }
 
         void OnReconnectionRequestFinish(object sender, ConnectionReqStatus status)
         {
-            m_connectionRequestType = ConnectionRequestType.None;
             DCTrayWindow.Instance.AcceptConnectionReq = true;
           
             if (status == DirectClient.ConnectionReqStatus.ConnectFail
@@ -181,6 +181,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             {
                 this.CancelConnect(false);
             }
+            m_connectionRequestType = ConnectionRequestType.None;
 
             ConnectionReqStatusChangeHandler(status, m_currentDevice);
         }
@@ -269,9 +270,10 @@ namespace Pritebex.P2PUIMain.CustomWizard
                 AthTrace.Debug("Get Event to resume system");
                 // Blocks the SystemEvents thread for one second before the reconnect is issued.
                 Thread.Sleep(1000);//wait for 1s to allow acknowledgement to go out.
-                // If another request is still in process, ReconnectionRequest returns false and
-                // nothing is retried.
-                this.ReconnectionRequest(m_lastConnectedDeviceMac, m_lastConnectedDeviceName);
+                // If another request is still in process, nothing is issued and nothing is
+                // retried; a reconnection that fails to issue is cancelled, as in ConnectDevice.
+                if (!IsInProcess && !this.ReconnectionRequest(m_lastConnectedDeviceMac, m_lastConnectedDeviceName))
+                    this.CancelConnect(false);
                 AthTrace.Debug("Get Event to resume system done");
             }
         }
@@ -475,6 +477,9 @@ namespace Pritebex.P2PUIMain.CustomWizard
         public bool ConnectDevice(DirectDevice device, ConnectionScenario scenario, bool persist)
         {
             bool ret = false;
+            // A request still in process is refused as busy and left running.
+            if (IsInProcess)
+                return false;
             // A null device, a null Tag, or a Tag not castable to DCP2PDevice leaves ret false, so
             // the cancel below still runs.
             if (device != null && device.Tag != null)
@@ -483,8 +488,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
                 bool identical = Pritebex.P2PUIMain.Utils.Tools.IsTypeCostable(devtype, typeof(DCP2PDevice));
                 if (identical == true)
                 {
-                    // Incoming requests stay blocked until a finish handler sets this back to
-                    // true. This path never restores it, even when ret ends up false.
+                    // Incoming requests stay blocked until a finish handler, or the cancel below
+                    // when ret ends up false, sets this back to true.
                     DCTrayWindow.Instance.AcceptConnectionReq = false;
                     DCP2PDevice dev = device.Tag as DCP2PDevice;
 
@@ -538,6 +543,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             if (ret == false)
             {
                 this.CancelConnect(false);
+                DCTrayWindow.Instance.AcceptConnectionReq = true;
             }
 
             return ret;

@@ -189,7 +189,7 @@ namespace Pritebex.P2PUIMain.CustomWizard {
 					m_p2pConnecitonCore.SaveDeviceNetworkInfo(dev);
 					if (dev.name != "")
 						name = dev.name;
-					if (dev.ipAddress.ToString() != "" && dev.ipAddress.ToString() != "0.0.0.0") {
+					if (dev.ipAddress != null && dev.ipAddress.ToString() != "" && dev.ipAddress.ToString() != "0.0.0.0") {
 						ip = dev.ipAddress.ToString();
 					}
 					break;

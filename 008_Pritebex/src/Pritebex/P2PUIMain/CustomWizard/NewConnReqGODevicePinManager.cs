@@ -140,10 +140,10 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     }
                     break;
                 case NewConnReqGODevicePinStates.Connected:
-                    // Success is reported before the device details are saved, so the OnFinish
-                    // handler runs before SaveDeviceNetworkInfo.
-                    FirstFinishEvent(ConnectionReqStatus.Connected);
+                    // The device details are saved before success is reported, so the OnFinish
+                    // handler runs after SaveDeviceNetworkInfo.
                     AddDirectDisplayDevice();
+                    FirstFinishEvent(ConnectionReqStatus.Connected);
                     break;
                 case NewConnReqGODevicePinStates.Timeout:
                     // Only a timeout while still Discovering is reported as a discovery timeout. A
@@ -181,7 +181,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     {
                         pName = device.name;
                     }
-                    if ((device.ipAddress.ToString() != "") && (device.ipAddress.ToString() != "0.0.0.0"))
+                    if ((device.ipAddress != null) && (device.ipAddress.ToString() != "") && (device.ipAddress.ToString() != "0.0.0.0"))
                     {
                         pIPAddress = device.ipAddress.ToString();
                     }

@@ -222,7 +222,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
 
                     if (dev.name != "")
                         name = dev.name;
-                    if (dev.ipAddress.ToString() != "" && dev.ipAddress.ToString() != "0.0.0.0")
+                    if (dev.ipAddress != null && dev.ipAddress.ToString() != "" && dev.ipAddress.ToString() != "0.0.0.0")
                         ip = dev.ipAddress.ToString();
 
                     if (dev.p2pDevice != null && dev.p2pDevice.UpnpServices != null && dev.p2pDevice.UpnpServices.Count > 0)

@@ -429,11 +429,11 @@ namespace Pritebex.P2PUIMain.CustomWizard
 
                     break;
                 case NewConnReqQuickConnectStates.Connected:
-                    // The finish event runs before the device lookup. AddDirectDisplayDevice can
-                    // still use the pending device, because Reset does not clear it.
-                    FirstFinishEvent(ConnectionReqStatus.Connected);
-
+                    // The device details are saved before the finish event, whose handler may
+                    // already issue a new request and replace the pending device.
                     AddDirectDisplayDevice();
+
+                    FirstFinishEvent(ConnectionReqStatus.Connected);
 
                     break;
                 case NewConnReqQuickConnectStates.Timeout:
@@ -476,7 +476,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     if (devInfo.name != "")
                         devName = devInfo.name;
 
-                    if (devInfo.ipAddress.ToString() != "" && devInfo.ipAddress.ToString() != "0.0.0.0")
+                    if (devInfo.ipAddress != null && devInfo.ipAddress.ToString() != "" && devInfo.ipAddress.ToString() != "0.0.0.0")
                     {
                         ip = devInfo.ipAddress.ToString();
                         break;
@@ -669,8 +669,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.PinEntry);
                     break;
                 case NewConnReqPinConnectStates.Connected:
-                    FirstFinishEvent(ConnectionReqStatus.Connected);
                     AddDirectDisplayDevice();
+                    FirstFinishEvent(ConnectionReqStatus.Connected);
                     break;
                 case NewConnReqPinConnectStates.Timeout:
                     // Only a timeout during discovery counts as DevNotFound. Timeouts while
@@ -710,7 +710,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     if (devInfo.name != "")
                         devName = devInfo.name;
 
-                    if (devInfo.ipAddress.ToString() != "" && devInfo.ipAddress.ToString() != "0.0.0.0")
+                    if (devInfo.ipAddress != null && devInfo.ipAddress.ToString() != "" && devInfo.ipAddress.ToString() != "0.0.0.0")
                     {
                         ip = devInfo.ipAddress.ToString();
                         break;

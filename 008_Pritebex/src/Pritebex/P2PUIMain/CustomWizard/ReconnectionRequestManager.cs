@@ -288,10 +288,10 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     }
                     break;
                 case ReconnectionRequestStates.Failed:
-                    // Finish is fired before disconnecting, so listeners see the result while the
-                    // link state is still unchanged; a failure is reported as Timeout.
-                    this.FireFinishEvent(ConnectionReqStatus.Timeout);
+                    // The link is dropped before finish is fired, so a request that a listener
+                    // issues from OnFinish is not torn down; a failure is reported as Timeout.
                     m_p2pConnecitonCore.P2PDisconnect();
+                    this.FireFinishEvent(ConnectionReqStatus.Timeout);
                     break;
             }
 

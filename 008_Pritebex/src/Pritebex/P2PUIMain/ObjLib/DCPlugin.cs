@@ -47,8 +47,12 @@ namespace Pritebex.P2PUIMain.ObjLib
 
             m_devices = new ReadOnlyDirectDeviceList(_devicesOfMyService);
 
+            // Routes connection request status changes to OnConnectionReqStatusChange, which
+            // forwards them to the sink.
+            ConnectionReqManager.Instance.ConnectionReqStatusChangeHandler += OnConnectionReqStatusChange;
+
             // With no neighbors collection the constructor stops here, so peers are not loaded and
-            // neither the peers handler nor the ConnectionReqManager handler is attached.
+            // the peers handler is not attached.
             if (null == m_server.appObj.neighbors)
             {
                 return;
@@ -78,10 +82,6 @@ namespace Pritebex.P2PUIMain.ObjLib
             }
 
             ((INotifyCollectionChanged)this.m_server.appObj.peers).CollectionChanged += new NotifyCollectionChangedEventHandler(dcPeers_CollectionChanged);
-
-            // Routes connection request status changes to OnConnectionReqStatusChange, which
-            // forwards them to the sink.
-            ConnectionReqManager.Instance.ConnectionReqStatusChangeHandler += OnConnectionReqStatusChange;
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace Pritebex.P2PUIMain.ObjLib
 
             // Reached after auto-GO, after an accepted connect request, or when initialization did
             // not return true.
-            return DCResult.OperationCanceled;
+            return DCResult.OperationSuccessful;
         }
 
         private bool AutoGOEnabled

@@ -286,13 +286,12 @@ namespace Pritebex.P2PUIMain.ObjLib
         /// <param name="e"></param>
         private void TimeoutEventHandler(Object sender, EventArgs e)
         {          
-            // Maps the state at expiry to its timeout trigger; P2PReinvoke gets none, so its timer
-            // leaves it unchanged.
+            // Maps the state at expiry to its timeout trigger; both invite states share one.
             if (_currentState == DCStates.P2PConnecting)
             {
                 UpdateState(DCStateTrigger.P2PConnectionTimeout);
             }
-            else if (_currentState == DCStates.P2PInviting)
+            else if (_currentState == DCStates.P2PInviting || _currentState == DCStates.P2PReinvoke)
             {
                 UpdateState(DCStateTrigger.P2PInviteTimeout);
             }

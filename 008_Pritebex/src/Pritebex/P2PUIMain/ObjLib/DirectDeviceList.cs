@@ -120,7 +120,7 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             foreach (DirectDevice p in this)
             {
-                if (p.address == dev.Address)
+                if (p.address.Equals(dev.Address))
                 {
                     this.Remove(p);
                     // Leaving the loop right after Remove matters, because the enumerator throws
@@ -134,7 +134,7 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             foreach (DirectDevice p in this)
             {
-                if (p.address == dev.Address)
+                if (p.address.Equals(dev.Address))
                 {
                     this.Remove(p);
                     break;
