@@ -51,7 +51,7 @@ namespace Pritebex.DCWlan
         /// supplicant as stopped and disposes the adapter. This runs only while _wpaAdapter is set,
         /// so a second call does nothing.
         /// </summary>
-        private void tv()
+        private void ReleaseSupplicant()
         {
             NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::~WpaWlanAdapter: ");
 
@@ -2489,14 +2489,14 @@ namespace Pritebex.DCWlan
         /// A managed dispose tears down the supplicant first. The finally block makes sure the base
         /// class is disposed even if teardown throws.
         /// </summary>
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool a)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (a)
+            if (disposing)
             {
 
                 try
                 {
-                    tv();
+                    ReleaseSupplicant();
                 }
                 finally
                 {
