@@ -139,15 +139,13 @@ internal class NativeWFDAdapter : DCWFDInterface
     /// </summary>
     public virtual List<DCRawDevice> GetPairedDisplays()
     {
-        List<DCRawDevice> lst = null;
-        return lst;
+        return null;
     }
     /// <summary>
     /// Always reports failure for any device.
     /// </summary>
     public virtual bool ConnectDisplay(DCRawDevice dev)
     {
-        bool bSuccess = false;
-        return bSuccess;
+        return false;
     }
 }

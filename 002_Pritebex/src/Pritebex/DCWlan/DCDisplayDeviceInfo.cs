@@ -71,12 +71,11 @@ namespace Pritebex.DCWlan
 
         public ushort SwapWORDBytes(ushort w)
         {
-            ushort a, b;
+            ushort a;
             a = (ushort)(w >> 8);
             w = (ushort)(w << 8);
             a = (ushort)(a|w);
-            b = (ushort)a;
-            return b;
+            return a;
         }
 
         public String FormatToDisplayIECmd()

@@ -379,7 +379,7 @@ namespace Pritebex.DCWlan
                     // The adapter is cast to the wpa_supplicant type. If the cast fails, it lands
                     // in the catch below and is logged as the supplicant not running, and the call
                     // returns the current _p2pInterface.
-                    pWpaAdapter = (WpaWlanAdapter)(object)m_pAdapter;
+                    pWpaAdapter = (WpaWlanAdapter)m_pAdapter;
                     if (pWpaAdapter != null)
                     {
                         // The block-multiple-connections setting is applied through a static
@@ -431,7 +431,7 @@ namespace Pritebex.DCWlan
                 {
                     try
                     {
-                        pWpaAdapter = (WpaWlanAdapter)(object)m_pAdapter;
+                        pWpaAdapter = (WpaWlanAdapter)m_pAdapter;
                         if (pWpaAdapter != null)
                         {                            
                             pWfdIntf = pWpaAdapter;                            
@@ -487,9 +487,7 @@ namespace Pritebex.DCWlan
         {
             get
             {
-                Guid guid;
-                ValueType noValue = default(Guid);
-                guid = (Guid)noValue;
+                Guid guid = default(Guid);
                 if (m_pAdapter != null)
                     return m_pAdapter.m_intfGuid;
                 else
@@ -503,10 +501,8 @@ namespace Pritebex.DCWlan
             {
                 ValueType guid;
                 ValueType virtGuid;
-                Guid retVal;
 
-                ValueType noValue = default(Guid);
-                guid = (Guid)noValue;
+                guid = default(Guid);
                 if(_win7Support)
                 {
                     virtGuid = m_pAdapter.GetHostedNetworkInterfaceId();
@@ -522,8 +518,7 @@ namespace Pritebex.DCWlan
                     guid = m_pAdapter.m_intfGuid;
                 }
 
-                retVal = (Guid)guid;
-                return retVal;
+                return (Guid)guid;
             }
         }
 
@@ -568,8 +563,7 @@ namespace Pritebex.DCWlan
         {
             get
             {				
-                string ssid = m_pAdapter.GetCurrentSsid();
-                return ssid;
+                return m_pAdapter.GetCurrentSsid();
             }
         }
 
@@ -607,8 +601,7 @@ namespace Pritebex.DCWlan
         {
             get
             {
-                DCWirelessBand result = WlanAdapter.ConvertPhyTypeToBand(m_pAdapter.GetCurrentPhyType());
-                return result;
+                return WlanAdapter.ConvertPhyTypeToBand(m_pAdapter.GetCurrentPhyType());
             }
         }
 
@@ -619,9 +612,7 @@ namespace Pritebex.DCWlan
         {
             get
             {
-                uint uCh = 0;
-                uCh = m_pAdapter.GetCurrentChannel();
-                return uCh;
+                return m_pAdapter.GetCurrentChannel();
             }
         }
 
@@ -781,8 +772,7 @@ namespace Pritebex.DCWlan
                 throw new DCException("Cannot open adapter interface");
             }
 
-            string profileName = m_pAdapter.GetCurrentProfileName();
-            return profileName;
+            return m_pAdapter.GetCurrentProfileName();
         }
 
         /// <summary>

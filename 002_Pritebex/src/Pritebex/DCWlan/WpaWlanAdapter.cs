@@ -653,8 +653,7 @@ namespace Pritebex.DCWlan
         /// </summary>
         public override UInt32 CreateNewProfile(DCProfile profile)
         {
-            UInt32 retval = base.CreateNewProfile(profile);
-            return retval;
+            return base.CreateNewProfile(profile);
         }
 
         /// <summary>
@@ -662,8 +661,7 @@ namespace Pritebex.DCWlan
         /// </summary>
         public override unsafe UInt32 EditProfileUI(String name, HWND__* hWnd)
         {
-            UInt32 retval = base.EditProfileUI(name, hWnd);
-            return retval;
+            return base.EditProfileUI(name, hWnd);
         }
 
         /// <summary>
@@ -671,8 +669,7 @@ namespace Pritebex.DCWlan
         /// </summary>
         public override UInt32 DeleteProfile(String name)
         {
-            UInt32 retval = base.DeleteProfile(name);
-            return retval;
+            return base.DeleteProfile(name);
         }
 
         public override UInt32 ConnectProfile(String name)
@@ -718,8 +715,7 @@ namespace Pritebex.DCWlan
 
         public override UInt32 RenameProfile(String oldname, String newname)
         {
-            UInt32 retval = base.RenameProfile(oldname, newname);
-            return retval;
+            return base.RenameProfile(oldname, newname);
         }
 
         public override UInt32 SetProfilePosition(String profileName, UInt32 pos)
@@ -729,21 +725,17 @@ namespace Pritebex.DCWlan
 
         public override String ExportProfile(String name)
         {
-            String xmlProfile = base.ExportProfile(name);
-
-            return xmlProfile;
+            return base.ExportProfile(name);
         }
 
         public override UInt32 ImportProfile(String xmlProfile, [MarshalAs(UnmanagedType.U1)] Boolean overWrite)
         {
-            UInt32 retval = base.ImportProfile(xmlProfile, overWrite);
-            return retval;
+            return base.ImportProfile(xmlProfile, overWrite);
         }
 
         public override DCProfile GetProfile(String profileName)
         {
-            DCProfile profile = base.GetProfile(profileName);
-            return profile;
+            return base.GetProfile(profileName);
         }
 
 
@@ -798,8 +790,7 @@ namespace Pritebex.DCWlan
 
         public override String[] GetProfiles()
         {
-            String[] prof = base.GetProfiles();
-            return prof;
+            return base.GetProfiles();
         }
 
         public override DCNetwork[] GetNetworkList()
@@ -955,8 +946,7 @@ namespace Pritebex.DCWlan
 
         public virtual string ConnectPeerUsingRandomPin(DCP2PDevice peer)
         {
-            string outPin = _ConnectPeer(peer.p2pDeviceAddress, null, DCWpaSupplicantLib.tag_p2p_wps_method.P2P_PIN_DISPLAY);
-            return outPin;
+            return _ConnectPeer(peer.p2pDeviceAddress, null, DCWpaSupplicantLib.tag_p2p_wps_method.P2P_PIN_DISPLAY);
         }
 
         public virtual void ConnectPeerUsingPeerPin(DCP2PDevice peer, string pin)
@@ -1465,8 +1455,7 @@ namespace Pritebex.DCWlan
         {
             get
             {
-                ReadOnlyObservableCollection<DCP2PDevice> ro = _rpeers;
-                return (ro);
+                return _rpeers;
             }
         }
 
