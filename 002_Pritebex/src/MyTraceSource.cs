@@ -43,9 +43,9 @@ class MyTraceSource : TraceSource
    /// </summary>
    protected override string[] GetSupportedAttributes()
    {
-      string[] mystrs = null;
-      mystrs = new string[1];
-      mystrs[0] = "UseSeperatedLogFileAttribute";
-      return mystrs;
+      string[] attributes = null;
+      attributes = new string[1];
+      attributes[0] = "UseSeperatedLogFileAttribute";
+      return attributes;
    }
 }

@@ -74,14 +74,14 @@ using Pritebex.DCWlan;
 
         }
 
-        public static void UnRegisterAdapterEvents(DCWlanVInterface a)
+        public static void UnRegisterAdapterEvents(DCWlanVInterface adapter)
         {
 
-            traceSrc.TraceInformation("Adapter Interface Unregistered for events - " + a.dcAdapterGuid.ToString("B"));
+            traceSrc.TraceInformation("Adapter Interface Unregistered for events - " + adapter.dcAdapterGuid.ToString("B"));
             m_mut.WaitOne();
-            if (m_interfaces.Contains(a) == true)
+            if (m_interfaces.Contains(adapter) == true)
             {
-                m_interfaces.Remove(a);
+                m_interfaces.Remove(adapter);
             }
             m_mut.ReleaseMutex();
         }
@@ -111,11 +111,11 @@ using Pritebex.DCWlan;
         /// </summary>
         public static void RaiseDCEvent(Guid intf, DCEventType e, Object desc)
         {
-            System.ValueType v2 = null;
+            System.ValueType adapterId = null;
             DCEventArgs arg = null;
             arg = new DCEventArgs(e, desc);
 
-            v2 = null;
+            adapterId = null;
             m_mut.WaitOne();
             try
             {
@@ -123,19 +123,19 @@ using Pritebex.DCWlan;
                 // adapter recorded by RegisterAdapterHostedNetworkEvents (to none while none is).
                 if (intf.ToString("N") == "00000000000000000000000000000000")
                 {        // event of the hosted network
-                    v2 = m_hostedNetworkPhyId;
+                    adapterId = m_hostedNetworkPhyId;
                 }
                 else
                 {
-                    v2 = intf;
+                    adapterId = intf;
                 }
 
-                foreach (DCWlanVInterface entry2 in m_interfaces)
+                foreach (DCWlanVInterface adapter in m_interfaces)
                 {
                     // Auto-scan failures are never passed to adapter interfaces.
-                    if (entry2.dcAdapterGuid.Equals(v2) && e != DCEventType.DC_Event_Auto_Scan_Fail)
+                    if (adapter.dcAdapterGuid.Equals(adapterId) && e != DCEventType.DC_Event_Auto_Scan_Fail)
                     {
-                        entry2.RaiseDCEvent(e, desc);
+                        adapter.RaiseDCEvent(e, desc);
                     }
                 }
 

@@ -1328,26 +1328,26 @@ namespace Pritebex.DCWlan
         #endregion
         #region event stuff
         public virtual event PropertyChangedEventHandler PropertyChanged;
-        protected virtual void raise_PropertyChanged(object value0, PropertyChangedEventArgs value1)
+        protected virtual void raise_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // The delegate is copied before the null test, so a handler removed on another thread
             // cannot cause a null call.
             PropertyChangedEventHandler eh = PropertyChanged;
             if (null != eh)
                 eh(
-                    value0,
-                    value1
+                    sender,
+                    e
                 );
         }
 
         public event DCEventHandler ProcessEvent;
-        protected void raise_ProcessEvent(object value0, DCEventArgs value1)
+        protected void raise_ProcessEvent(object sender, DCEventArgs e)
         {
             DCEventHandler eh = ProcessEvent;
             if (null != eh)
                 eh(
-                    value0,
-                    value1
+                    sender,
+                    e
                 );
         }
         internal void OnPropertyChanged(string name)

@@ -80,7 +80,7 @@ namespace Pritebex.DCWlan
             if (w.Length == 0) return;
             Dictionary<string, string> a = Args(w);
             DCEventType e = DCEventType.DC_Event_None;
-            object obj = null;
+            object eventObj = null;
             bool request = false;
             try
             {
@@ -88,23 +88,23 @@ namespace Pritebex.DCWlan
                 {
                     case "P2P-DEVICE-FOUND":
                         e = DCEventType.DC_Event_P2P_Device_Discovered;
-                        obj = new DCP2PDeviceImpl(Mac(a.ContainsKey("p2p_dev_addr") ? a["p2p_dev_addr"] : w[1]));
+                        eventObj = new DCP2PDeviceImpl(Mac(a.ContainsKey("p2p_dev_addr") ? a["p2p_dev_addr"] : w[1]));
                         break;
                     case "P2P-GO-NEG-REQUEST":
                         e = DCEventType.DC_Event_P2P_Connection_Request;
-                        obj = new DCP2PConnectionRequest { deviceAddr = Mac(w[1]), connMethod = (DCP2PDevicePasswordType)int.Parse(a["dev_passwd_id"]) };
+                        eventObj = new DCP2PConnectionRequest { deviceAddr = Mac(w[1]), connMethod = (DCP2PDevicePasswordType)int.Parse(a["dev_passwd_id"]) };
                         request = true;
                         break;
                     case "P2P-GO-NEG-SUCCESS":
                         e = DCEventType.DC_Event_P2P_Connection_SUCCESS;
-                        obj = DCP2PVInterface.P2PConnectionResult.Success;
+                        eventObj = DCP2PVInterface.P2PConnectionResult.Success;
                         break;
                     case "P2P-GO-NEG-FAILURE":
                     case "P2P-GROUP-FORMATION-FAILURE":
                         e = DCEventType.DC_Event_P2P_Connection_FAILURE;
                         // P2P status codes from 7 on are one below their P2PConnectionResult (UnknownError is 7)
                         int st = a.ContainsKey("status") ? int.Parse(a["status"]) : -2;
-                        obj = st == -2 ? DCP2PVInterface.P2PConnectionResult.UnknownError : (DCP2PVInterface.P2PConnectionResult)(st >= 7 ? st + 1 : st);
+                        eventObj = st == -2 ? DCP2PVInterface.P2PConnectionResult.UnknownError : (DCP2PVInterface.P2PConnectionResult)(st >= 7 ? st + 1 : st);
                         _pendingConnectionReq = false;
                         break;
                     case "P2P-GROUP-STARTED":
@@ -115,45 +115,45 @@ namespace Pritebex.DCWlan
                         p.psk = a.ContainsKey("passphrase") ? a["passphrase"] : "";
                         p.goMode = go;
                         p.bssidStr = a.ContainsKey("go_dev_addr") ? Mac(a["go_dev_addr"]).ToString() : "";
-                        obj = p;
+                        eventObj = p;
                         _pendingConnectionReq = false;
                         break;
                     case "P2P-GROUP-REMOVED":
                         e = DCEventType.DC_Event_P2P_GROUP_REMOVED;
-                        obj = w[1];
+                        eventObj = w[1];
                         break;
                     case "P2P-PROV-DISC-SHOW-PIN":
                         e = DCEventType.DC_Event_P2P_PROV_DISC_SHOW_PIN;
-                        obj = new DCP2PProvDiscRequest { deviceAddr = Mac(w[1]), connMethod = DCP2PDevicePasswordType.ShowPin, _pin = w[2] };
+                        eventObj = new DCP2PProvDiscRequest { deviceAddr = Mac(w[1]), connMethod = DCP2PDevicePasswordType.ShowPin, _pin = w[2] };
                         request = true;
                         break;
                     case "P2P-PROV-DISC-ENTER-PIN":
                         e = DCEventType.DC_Event_P2P_PROV_DISC_ENTER_PIN;
-                        obj = new DCP2PProvDiscRequest { deviceAddr = Mac(w[1]), connMethod = DCP2PDevicePasswordType.EnterPin };
+                        eventObj = new DCP2PProvDiscRequest { deviceAddr = Mac(w[1]), connMethod = DCP2PDevicePasswordType.EnterPin };
                         request = true;
                         break;
                     case "P2P-PROV-DISC-PBC-REQ":
                         e = DCEventType.DC_Event_P2P_PROV_DISC_PBC_REQ;
-                        obj = new DCP2PProvDiscRequest { deviceAddr = Mac(w[1]), connMethod = DCP2PDevicePasswordType.PBC };
+                        eventObj = new DCP2PProvDiscRequest { deviceAddr = Mac(w[1]), connMethod = DCP2PDevicePasswordType.PBC };
                         request = true;
                         break;
                     case "P2P-PROV-DISC-PBC-RESP":
                         e = DCEventType.DC_Event_P2P_PROV_DISC_PBC_RESP;
-                        obj = new DCP2PProvDiscRequest { deviceAddr = Mac(w[1]), connMethod = DCP2PDevicePasswordType.PBC };
+                        eventObj = new DCP2PProvDiscRequest { deviceAddr = Mac(w[1]), connMethod = DCP2PDevicePasswordType.PBC };
                         break;
                     case "P2P-PROV-DISC-FAILURE":
                         e = DCEventType.DCEVENT_TYPE_P2P_PROV_DISC_FAILURE;
-                        obj = new DCP2PProvDiscRequest { deviceAddr = Mac(a["p2p_dev_addr"]) };
+                        eventObj = new DCP2PProvDiscRequest { deviceAddr = Mac(a["p2p_dev_addr"]) };
                         break;
                     case "P2P-INVITATION-RECEIVED":
                         e = a.ContainsKey("persistent") ? DCEventType.DC_Event_P2P_Invite_PersistedGroup : DCEventType.DC_Event_P2P_INVITATION_RECEIVED;
-                        obj = new DCP2PConnectionRequest { deviceAddr = Mac(a["sa"]) };
+                        eventObj = new DCP2PConnectionRequest { deviceAddr = Mac(a["sa"]) };
                         request = true;
                         break;
                     case "P2P-INVITATION-RESULT":
                         e = DCEventType.DC_Event_P2P_INVITATION_RESULT;
                         int status = int.Parse(a["status"]);
-                        obj = status == 0 ? DCP2PVInterface.P2PInvitationResult.InvitationAccepted : (DCP2PVInterface.P2PInvitationResult)status;
+                        eventObj = status == 0 ? DCP2PVInterface.P2PInvitationResult.InvitationAccepted : (DCP2PVInterface.P2PInvitationResult)status;
                         break;
                     case "P2P-SERV-DISC-RESP":
                         foreach (DCP2PServiceDiscResp r in ParseServiceTlvs(Mac(w[1]), w.Length > 3 ? w[3] : ""))
@@ -163,11 +163,11 @@ namespace Pritebex.DCWlan
                         break;
                     case "AP-STA-CONNECTED":
                         e = DCEventType.DC_Event_DeviceAuthenticated;
-                        obj = Mac(w[1]);
+                        eventObj = Mac(w[1]);
                         break;
                     case "AP-STA-DISCONNECTED":
                         e = DCEventType.DC_Event_DeviceLeft;
-                        obj = Mac(w[1]);
+                        eventObj = Mac(w[1]);
                         break;
                     case "CTRL-EVENT-CONNECTED": e = DCEventType.DC_Event_ConnectedToNetwork; break;
                     case "CTRL-EVENT-DISCONNECTED": e = DCEventType.DC_Event_DisconnectedFromNetwork; break;
@@ -181,7 +181,7 @@ namespace Pritebex.DCWlan
                     case "WPS-CRED-RECEIVED": e = DCEventType.DC_Event_WPS_ProfileCreated; break;
                     case "WPS-REG-SUCCESS":
                         e = DCEventType.DC_Event_WPS_DeviceEnrolled;
-                        obj = Mac(w[1]);
+                        eventObj = Mac(w[1]);
                         break;
                 }
             }
@@ -197,7 +197,7 @@ namespace Pritebex.DCWlan
                 if (block_multi_conn_req && _pendingConnectionReq) return;
                 _pendingConnectionReq = true;
             }
-            NativeWifi.RaiseDCEvent(_wpa_adapter_id, e, obj);
+            NativeWifi.RaiseDCEvent(_wpa_adapter_id, e, eventObj);
         }
 
         /// <summary>

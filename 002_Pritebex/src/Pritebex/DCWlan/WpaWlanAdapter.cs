@@ -2321,7 +2321,7 @@ namespace Pritebex.DCWlan
         {
             string path = null;
             int i = 0;
-            ValueType obj = null;
+            P2PProfile profile;
 
             Stream stream = null;
             try
@@ -2364,17 +2364,17 @@ namespace Pritebex.DCWlan
                 // text address. A failure on one entry is logged and the rest continue.
                 foreach (KeyValuePair<string, P2PProfile> entry in _p2pProfiles)
                 {
-                    obj = entry.Value;
+                    profile = entry.Value;
                     try
                     {
 
-                        byte[] tmp = PhysicalAddress.Parse(((P2PProfile)obj).bssidStr).GetAddressBytes();
+                        byte[] bssid = PhysicalAddress.Parse(profile.bssidStr).GetAddressBytes();
 
                         _wpaAdapter.P2PConfigPersistedGroup(
-                            ((P2PProfile)obj).ssid,
-                            ((P2PProfile)obj).psk,
-                            ((P2PProfile)obj).goMode,
-                            tmp);
+                            profile.ssid,
+                            profile.psk,
+                            profile.goMode,
+                            bssid);
 
                     }
                     catch (Exception exp)
