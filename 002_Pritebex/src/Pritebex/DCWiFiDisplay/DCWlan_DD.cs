@@ -562,12 +562,12 @@ namespace Pritebex.DCWiFiDisplay
 
             try
             {
-                tag_dds_rect temp = new tag_dds_rect();
-                temp.top = (int)rect.Top;
-                temp.left = (int)rect.Left;
-                temp.right = (int)rect.Right;
-                temp.bottom = (int)rect.Bottom;
-                _displayServer.CaptureRect = temp;
+                tag_dds_rect captureRect = new tag_dds_rect();
+                captureRect.top = rect.Top;
+                captureRect.left = rect.Left;
+                captureRect.right = rect.Right;
+                captureRect.bottom = rect.Bottom;
+                _displayServer.CaptureRect = captureRect;
             }
             catch (Exception e)
             {
