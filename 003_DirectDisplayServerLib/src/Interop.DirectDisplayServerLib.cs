@@ -38,9 +38,9 @@ namespace DirectDisplayServerLib
     /// it must match the server's outgoing interface exactly.
     /// </summary>
     [ComImport()]
-    [InterfaceTypeAttribute((short)2)]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     [GuidAttribute("5F81178F-AEE0-46FC-8B80-F2C191AE73E2")]
-    [TypeLibTypeAttribute((short)4096)]
+    [TypeLibTypeAttribute(TypeLibTypeFlags.FDispatchable)]
     public interface _IDirectDisplaySinkEvents
     {
         /// <summary>
@@ -66,8 +66,8 @@ namespace DirectDisplayServerLib
     /// </summary>
     [ComImport()]
     [GuidAttribute("C0A8C21D-861C-481D-866D-DBDF0C9ACD3D")]
-    [InterfaceTypeAttribute((short)2)]
-    [TypeLibTypeAttribute((short)4096)]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
+    [TypeLibTypeAttribute(TypeLibTypeFlags.FDispatchable)]
     public interface _IDirectDisplaySourceEvents
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
