@@ -279,7 +279,7 @@ namespace DirectDisplayServerLib
             System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = null;
             System.Guid g = typeof(_IDirectDisplaySinkEvents).GUID;
             m_ConnectionPointContainer.FindConnectionPoint(ref g, out pCP);
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(pCP));
+            this.m_ConnectionPoint = pCP;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
@@ -429,7 +429,7 @@ namespace DirectDisplayServerLib
             // point.
             System.Guid g = typeof(_IDirectDisplaySourceEvents).GUID;
             m_ConnectionPointContainer.FindConnectionPoint(ref g, out pCP);
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(pCP));
+            this.m_ConnectionPoint = pCP;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
