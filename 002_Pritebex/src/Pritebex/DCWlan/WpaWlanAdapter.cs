@@ -803,16 +803,7 @@ namespace Pritebex.DCWlan
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool IsSoftAPRunning()
         {
-            string ssid = null;
-            byte[] passphrase = null;
-
-            passphrase = null;
-            bool is_go = false;
-
-            ssid = null;
-            passphrase = null;
-
-            return is_go;
+            return false;
         }
 
         public override string GetAPssid()
@@ -887,9 +878,7 @@ namespace Pritebex.DCWlan
         //
         public virtual void StartDiscovery()
         {
-            DCP2PVInterface.P2PDiscoveryType t = DCP2PVInterface.P2PDiscoveryType.Full;
-
-            StartDiscovery(0, t);
+            StartDiscovery(0, DCP2PVInterface.P2PDiscoveryType.Full);
         }
 
         public virtual void StartDiscovery(uint timeout, DCP2PVInterface.P2PDiscoveryType t)
@@ -937,11 +926,7 @@ namespace Pritebex.DCWlan
 
         public virtual void ConnectPeer(DCP2PDevice peer)
         {
-            string outPin = null;
-
-            outPin = "";
-
-            _ConnectPeer(peer.p2pDeviceAddress, outPin, DCWpaSupplicantLib.tag_p2p_wps_method.P2P_PBC);
+            _ConnectPeer(peer.p2pDeviceAddress, "", DCWpaSupplicantLib.tag_p2p_wps_method.P2P_PBC);
         }
 
         public virtual string ConnectPeerUsingRandomPin(DCP2PDevice peer)
@@ -1345,10 +1330,7 @@ namespace Pritebex.DCWlan
         public virtual void JoinPeerGroup(DCP2PDevice peer)
         {
 
-            string pin = null;
-            pin = "";
-
-            JoinPeerGroup(peer, pin);
+            JoinPeerGroup(peer, "");
         }
 
         public virtual string JoinPeerGroupUsingRandomPin(DCP2PDevice peer)
@@ -1395,15 +1377,11 @@ namespace Pritebex.DCWlan
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool InvitePeer(DCP2PDevice peer)
         {
-            bool ret = false;
-
             // Always returns true, whatever the invite's result, because InvitePeerToGroup logs
             // errors instead of throwing.
             InvitePeerToGroup("wi1", peer.p2pDeviceAddress, PhysicalAddress.None);
 
-            ret = true;
-
-            return ret;
+            return true;
         }
 
         public virtual void SendP2PDiscProvRequest(PhysicalAddress peerAddr, WPSMethod method)
