@@ -14,7 +14,7 @@ namespace FileSharingWebSite
     /// Tree view of the shared folder that fills one level per expand and streams a file when it is
     /// selected.
     /// </summary>
-    public class WebForm11 : BasePage
+    public class SharedFilesTreeView : BasePage
     {
         private ResourceManager rm;
         private string HostConfigChangedPageWillRefresh = "";
