@@ -135,12 +135,12 @@ namespace FileSharingWebSite
                 }
                 else
                 {
-                    string tempNode = nodeVal.Remove(nodeVal.IndexOf("\\\\"));
+                    string nodeRoot = nodeVal.Remove(nodeVal.IndexOf("\\\\"));
                     nodeVal = nodeVal.Replace("\\\\", "\\");
 
                     // Same root as now, so expand normally; otherwise the host changed the folder
                     // since the tree was built.
-                    if (tempNode.Equals(ConfigurationSettings.SharedFolderPath))
+                    if (nodeRoot.Equals(ConfigurationSettings.SharedFolderPath))
                     {
                         RecurseDirectories(e.Node.Value,e.Node);
                     }
@@ -183,9 +183,9 @@ namespace FileSharingWebSite
                     {
 
                    
-                        string tempNode = selected.Remove(selected.IndexOf("\\\\"));
+                        string nodeRoot = selected.Remove(selected.IndexOf("\\\\"));
 
-                        if (tempNode.Equals(ConfigurationSettings.SharedFolderPath))
+                        if (nodeRoot.Equals(ConfigurationSettings.SharedFolderPath))
                         {
 
                             selected = selected.Replace("\\\\", "\\");
@@ -193,17 +193,16 @@ namespace FileSharingWebSite
                             // does nothing here.
                             if (IsUnderSharedFolder(selected) && System.IO.File.Exists(selected))
                             {
-                                string path = selected;
-                                string[] fileName = path.Split('\\');
-                                int count = fileName.Length;
+                                string[] pathParts = selected.Split('\\');
+                                int count = pathParts.Length;
                                 //we need to get the last split string which is the filename
-                                String filePath = fileName[count - 1];
-                                string contentDetails = "attachment; filename=" + filePath;
+                                String fileName = pathParts[count - 1];
+                                string contentDetails = "attachment; filename=" + fileName;
 
-                                int fileindex = filePath.LastIndexOf('.');
+                                int fileindex = fileName.LastIndexOf('.');
                                 // With no dot LastIndexOf gives -1, so the whole name is used as
                                 // the type.
-                                String formatType = filePath.Substring(fileindex + 1);
+                                String formatType = fileName.Substring(fileindex + 1);
 
                                 Response.ContentType = "application/" + formatType;
                                 Response.AppendHeader("Content-Disposition", contentDetails);
