@@ -86,7 +86,7 @@ namespace FileSharingWebSite
                         // Doubles the separator right after the root, e.g. root C:\Share and child
                         // C:\Share\a becomes C:\Share\\a, so later handlers can split out and
                         // compare the root.
-                        directoryNode.Value = directoryNode.Value.Replace(ConfigurationSettings.SharedFolderPath.ToString(), ConfigurationSettings.SharedFolderPath.ToString() + "\\");
+                        directoryNode.Value = directoryNode.Value.Replace(ConfigurationSettings.SharedFolderPath, ConfigurationSettings.SharedFolderPath + "\\");
                         directoryNode.Collapse();
                         directoryNode.PopulateOnDemand = true;
                         directoryNode.SelectAction = TreeNodeSelectAction.SelectExpand;
@@ -104,7 +104,7 @@ namespace FileSharingWebSite
                         fileNode.Text = " <img alt='' src='../../FS_Web_Supporting_Files/doc.ico' width=16px height=16px style='border-width:0px'/>" + file.Name;
                         fileNode.Value = path + "\\" + file.Name;
                         fileNode.ToolTip = fileNode.Value;
-                        fileNode.Value = fileNode.Value.Replace(ConfigurationSettings.SharedFolderPath.ToString(), ConfigurationSettings.SharedFolderPath.ToString() + "\\");
+                        fileNode.Value = fileNode.Value.Replace(ConfigurationSettings.SharedFolderPath, ConfigurationSettings.SharedFolderPath + "\\");
                         fileNode.SelectAction = TreeNodeSelectAction.SelectExpand;
                         parent.ChildNodes.Add(fileNode);
                     }
@@ -148,7 +148,7 @@ namespace FileSharingWebSite
                     {
                         // A stale node whose path still exists gets a refresh prompt node instead
                         // of children.
-                        if (System.IO.Directory.Exists(nodeVal.ToString()))
+                        if (System.IO.Directory.Exists(nodeVal))
                         {
                             TreeNode node = new TreeNode();
                             if (HostConfigChangedClickToRefresh.Length == 0)
