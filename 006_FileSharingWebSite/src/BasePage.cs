@@ -20,17 +20,17 @@ namespace FileSharingWebSite
 		/// </summary>
 		private void BasePage_Init(object sender, EventArgs e)
 		{
-			System.Web.UI.HtmlControls.HtmlMeta meta = new System.Web.UI.HtmlControls.HtmlMeta();
-			meta.Name = "DCVersion";
-			meta.Content = "1.1";
-			Header.Controls.Add(meta);
+			System.Web.UI.HtmlControls.HtmlMeta versionMeta = new System.Web.UI.HtmlControls.HtmlMeta();
+			versionMeta.Name = "DCVersion";
+			versionMeta.Content = "1.1";
+			Header.Controls.Add(versionMeta);
 
-			System.Web.UI.HtmlControls.HtmlMeta meta2 = new System.Web.UI.HtmlControls.HtmlMeta();
-			meta2.Name = "DCHostName";
+			System.Web.UI.HtmlControls.HtmlMeta hostNameMeta = new System.Web.UI.HtmlControls.HtmlMeta();
+			hostNameMeta.Name = "DCHostName";
 			// Reading this property first touches ConfigurationSettings and triggers its static
 			// load; the content is empty when the config read failed.
-			meta2.Content = ConfigurationSettings.ServerName; 
-			Header.Controls.Add(meta2);
+			hostNameMeta.Content = ConfigurationSettings.ServerName; 
+			Header.Controls.Add(hostNameMeta);
 		}
 
         /// <summary>

@@ -24,9 +24,9 @@ namespace FileSharingWebSite
         /// </summary>
         public static string GetWebConfigFilePath()
         {
-            string xmlFilePath, commonAppFolder;
-            commonAppFolder = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            xmlFilePath = commonAppFolder+@"\Pritebex\DirectConnect";
+            string xmlFilePath, localAppFolder;
+            localAppFolder = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            xmlFilePath = localAppFolder+@"\Pritebex\DirectConnect";
             xmlFilePath += @"\data\HostConfiguration.config";
 
             return xmlFilePath;

@@ -91,8 +91,8 @@ namespace FileSharingWebSite
                     HttpPostedFile userPostedFile = uploadedFiles[i];
                     // Check if file is empty or not uploaded from browser
                     if (userPostedFile.ContentLength > 0) {
-                        int fileSize = userPostedFile.ContentLength;
-                        if (MaxUploadSize >= fileSize) {
+                        int postedSize = userPostedFile.ContentLength;
+                        if (MaxUploadSize >= postedSize) {
                             userPostedFile.SaveAs(UploadPath + "\\" + Path.GetFileName(userPostedFile.FileName));
                             UploadSummary.Visible = true;
                             if (i == 0)

@@ -41,9 +41,9 @@ internal class WebConfigReadWrite
 
         if (aSection != null)
         {
-            foreach (string value in aSection.Settings.AllKeys)
+            foreach (string settingKey in aSection.Settings.AllKeys)
             {
-                if (string.Compare(value, key) == 0)
+                if (string.Compare(settingKey, key) == 0)
                 {
                     return aSection.Settings[key].Value;
                 }
