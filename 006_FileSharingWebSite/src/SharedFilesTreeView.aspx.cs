@@ -46,10 +46,9 @@ namespace FileSharingWebSite
         }
         
        /// <summary>
-       /// Despite the name, this lists one level only; deeper levels load when their node is
-       /// expanded.
+       /// Lists one level only; deeper levels load when their node is expanded.
        /// </summary>
-       private void RecurseDirectories(String path, TreeNode parent)
+       private void LoadDirectoryLevel(String path, TreeNode parent)
        {
            try
            {
@@ -125,13 +124,13 @@ namespace FileSharingWebSite
         /// </summary>
         protected void TreeView1_TreeNodePopulate(object sender, TreeNodeEventArgs e)
         {
-            // Call the RecurseDirectories method to load the next level
+            // Call the LoadDirectoryLevel method to load the next level
             String nodeVal = e.Node.Value;
             if(nodeVal.Length != 0)
             {
                 if(nodeVal.IndexOf("\\\\") < 0)
                 {
-                    RecurseDirectories(e.Node.Value,e.Node);
+                    LoadDirectoryLevel(e.Node.Value,e.Node);
                 }
                 else
                 {
@@ -142,7 +141,7 @@ namespace FileSharingWebSite
                     // since the tree was built.
                     if (nodeRoot.Equals(ConfigurationSettings.SharedFolderPath))
                     {
-                        RecurseDirectories(e.Node.Value,e.Node);
+                        LoadDirectoryLevel(e.Node.Value,e.Node);
                     }
                     else
                     {
