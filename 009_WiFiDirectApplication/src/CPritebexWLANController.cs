@@ -106,7 +106,7 @@ namespace WiFiDirectApplication
         /// Exact model string a peer must report for the NFC auto-join to pick it. The comparison
         /// is case-sensitive.
         /// </summary>
-        private readonly string                             m_strBRAVIAModeName = "Sony BRAVIA";
+        private readonly string                             m_strBRAVIAModelName = "Sony BRAVIA";
 
         public CPritebexWLANController()
         {          
@@ -707,7 +707,7 @@ namespace WiFiDirectApplication
         /// <returns>true: success, false: failed</returns>
         public bool ConnectPeerUsingPeerPin(string strDevName, string strPin)
         {
-            bool   bFlag = false;      
+            bool   bRtn = false;      
             try
             {
                 if (null != m_p2pInf && null != m_P2PPeers)
@@ -720,7 +720,7 @@ namespace WiFiDirectApplication
                        if ( p2pDevice.name == strDevName )
                        {
                               m_p2pInf.ConnectPeerUsingPeerPin(p2pDevice, strPin);                          
-                               bFlag = true;
+                               bRtn = true;
                                break;                           
                        }
                    }
@@ -730,7 +730,7 @@ namespace WiFiDirectApplication
             {            
             }
 
-            return bFlag;
+            return bRtn;
         }
       
         /// <summary>
@@ -1579,7 +1579,7 @@ namespace WiFiDirectApplication
             {
                 foreach (DCP2PDevice p2pDevice in m_P2PPeers)
                 {
-                    if ( m_strBRAVIAModeName == p2pDevice.model )  // find BRAVIA type and check whether it is a GO 
+                    if ( m_strBRAVIAModelName == p2pDevice.model )  // find BRAVIA type and check whether it is a GO 
                                                                    // true means it's GO , so to connect . 
                     {
                         // CheckDeviceGO also posts a GO or not-GO dialog message for each matching

@@ -72,8 +72,8 @@ namespace WiFiDirectApplication
         {
             //one instance principle
             bool bAppIsUncaught;
-            String m_AppGUID = "WiFiDirectApplication";
-            m_InstallMutex = new Mutex(true, m_AppGUID, out bAppIsUncaught);
+            String strMutexName = "WiFiDirectApplication";
+            m_InstallMutex = new Mutex(true, strMutexName, out bAppIsUncaught);
             if (!bAppIsUncaught)//application has lunched as a process except current one
             {
                 App.Current.Shutdown();
