@@ -79,7 +79,7 @@ namespace WiFiDirectApplication
 
         /// <summary>
         /// Set while this side is tearing down its own client link so it can answer a peer request.
-        /// When the P2PAP_STOP event arrives with this set, the saved request is replayed.
+        /// When the group-removed event arrives with this set, the saved request is replayed.
         /// </summary>
         private bool                                        m_bForSTAConnectRequest; // Judge ConnectAct Button display in some case .
         private bool                                        m_bNoHostProfile;
@@ -312,7 +312,7 @@ namespace WiFiDirectApplication
                         // confirm get request just when send request in connectAct .
                         SetRequsetFlagStatus( true );
 
-                        // Saved for later use. StartWPSPushButtonMode and the P2PAP_STOP replay
+                        // Saved for later use. StartWPSPushButtonMode and the group-removed replay
                         // read connMethod from it.
                         m_P2PConnectionRequest = (DCP2PConnectionRequest)clEvent.eventObj;
                            
@@ -371,7 +371,7 @@ namespace WiFiDirectApplication
                             SetRequsetFlagStatus( false );
                         }
 
-                        // For P2PAP_START, eventObj carries the new group's P2PProfile, which
+                        // For this event, eventObj carries the new group's P2PProfile, which
                         // includes its SSID and PSK.
                         p2pProfile = (P2PProfile)clEvent.eventObj;
                       
