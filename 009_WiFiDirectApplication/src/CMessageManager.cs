@@ -37,7 +37,7 @@ namespace WiFiDirectApplication
         /// <summary>
         /// send message to LogUI window
         /// </summary>
-        public void SendMessageToWIFIWindow(int iMsg)
+        public void SendMessageToLogWindow(int iMsg)
         {
             IntPtr iWndHandle = IntPtr.Zero;
             iWndHandle = FindWindow(null, "VSN LogicUIWnd");
