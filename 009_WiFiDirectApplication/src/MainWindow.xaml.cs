@@ -391,12 +391,12 @@ namespace WiFiDirectApplication
 
             if (!string.IsNullOrEmpty(m_strConnectDeviceName) && m_clRegisterManager != null)
             {
-                string strMyPin = "";
-                strMyPin = m_clRegisterManager.GetConnectPinCode();                
+                string strPeerPin = "";
+                strPeerPin = m_clRegisterManager.GetConnectPinCode();                
 
                 if (m_clPritebexWLANController != null && m_clPritebexWLANController.IsOrNotUseConnectFunc())
                 {
-                    m_clPritebexWLANController.ConnectPeerUsingPeerPin(m_strConnectDeviceName, strMyPin);
+                    m_clPritebexWLANController.ConnectPeerUsingPeerPin(m_strConnectDeviceName, strPeerPin);
                 }
             }			
         }               
