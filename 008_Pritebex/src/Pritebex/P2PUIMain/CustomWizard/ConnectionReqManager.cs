@@ -356,8 +356,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             try
             {
-                PhysicalAddress mac22 = PhysicalAddress.Parse(mac2);
-                return IfMacAddressMatch(mac1, mac22);
+                PhysicalAddress parsedMac2 = PhysicalAddress.Parse(mac2);
+                return IfMacAddressMatch(mac1, parsedMac2);
             }
             catch
             {
@@ -367,15 +367,15 @@ namespace Pritebex.P2PUIMain.CustomWizard
         }
         public static bool IfMacAddressMatch(PhysicalAddress mac1, PhysicalAddress mac2)
         {
-            byte[] mac11 = mac1.GetAddressBytes();
-            byte[] mac22 = mac2.GetAddressBytes();
+            byte[] mac1Bytes = mac1.GetAddressBytes();
+            byte[] mac2Bytes = mac2.GetAddressBytes();
 
             // Byte 0 is never compared, so two addresses differing only in their first byte count
             // as a match. Both arrays must hold at least 6 bytes, otherwise indexing throws
             // IndexOutOfRangeException.
             for (int i = 1; i < 6; i++)
             {
-                if (mac11[i] != mac22[i])
+                if (mac1Bytes[i] != mac2Bytes[i])
                     return false;
             }
 
@@ -485,8 +485,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
             if (device != null && device.Tag != null)
             {
                 Type devtype = device.Tag.GetType();
-                bool identical = Pritebex.P2PUIMain.Utils.Tools.IsTypeCostable(devtype, typeof(DCP2PDevice));
-                if (identical == true)
+                bool isP2PDevice = Pritebex.P2PUIMain.Utils.Tools.IsTypeCostable(devtype, typeof(DCP2PDevice));
+                if (isP2PDevice == true)
                 {
                     // Incoming requests stay blocked until a finish handler, or the cancel below
                     // when ret ends up false, sets this back to true.

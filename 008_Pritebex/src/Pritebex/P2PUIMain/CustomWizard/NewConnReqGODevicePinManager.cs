@@ -114,7 +114,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         #region private function
         private void OnMyStateChanged(NewConnReqGODevicePinStates currState, NewConnReqGODevicePinStates lastState, NewConnReqGODevicePinTriggers trigger)
         {
-            string err = "";
+            string generatedPin = "";
             switch (currState)
             {
                 case NewConnReqGODevicePinStates.WaitForGOReady:
@@ -134,7 +134,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Connecting);
                     // This flow always connects with UseTheirPin, using the PIN that
                     // OnDisplayPinReturned stored.
-                    if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out err, null))
+                    if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out generatedPin, null))
                     {
                         FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }

@@ -139,7 +139,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         /// </summary>
         private void OnMyStateChanged(NewConnReqInviteDeviceStates currState, NewConnReqInviteDeviceStates lastState, NewConnReqInviteDeviceTriggers trigger)
         {
-            string err = "";
+            string generatedPin = "";
             bool ret = false;
             switch (currState)
             {
@@ -156,11 +156,11 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // used.
                     if (m_pin != "")
                     {
-                        ret = m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out err, null);
+                        ret = m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out generatedPin, null);
                     }
                     else
                     {
-                        ret = m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, SimpleConnectWizard.ConnectionTypes.QuickConnect, m_pin, out err, null);
+                        ret = m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, SimpleConnectWizard.ConnectionTypes.QuickConnect, m_pin, out generatedPin, null);
                     }
                     // A failed call finishes the request at once instead of waiting for the
                     // Connecting timer.

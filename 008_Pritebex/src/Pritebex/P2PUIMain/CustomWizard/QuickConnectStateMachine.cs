@@ -402,18 +402,18 @@ namespace Pritebex.P2PUIMain.CustomWizard
        
         private void OnMyStateChanged(NewConnReqQuickConnectStates currState, NewConnReqQuickConnectStates lastState, NewConnReqQuickConnectTriggers trigger)
         {
-            string unpnpManufactureName = "";
+            string generatedPin = "";
 
             switch (currState)
             {
                 case NewConnReqQuickConnectStates.Connecting:
                     m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Connecting);
 
-                    bool specifiedNetworkPath = false;
+                    bool joinNetwork = false;
                     if (m_currPendingDevice.isNetworkHost)
                     {
                         AthTrace.Debug("Call P2PConnectPeer to join a network") ;
-                        specifiedNetworkPath = true;                    
+                        joinNetwork = true;                    
                     }else
                     {
                         AthTrace.Debug("Call P2PConnectPeer not for joining a network") ;
@@ -422,7 +422,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // If the connect call fails right away, the request is finished here. The
                     // Connecting timer is still armed after this handler returns, but any tick it
                     // produces carries a stale tag and is ignored.
-                    if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, specifiedNetworkPath, SimpleConnectWizard.ConnectionTypes.QuickConnect, "",out unpnpManufactureName, null))
+                    if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, joinNetwork, SimpleConnectWizard.ConnectionTypes.QuickConnect, "",out generatedPin, null))
                     {
                         FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }                    
@@ -634,18 +634,18 @@ namespace Pritebex.P2PUIMain.CustomWizard
 
         private void OnMyStateChanged(NewConnReqPinConnectStates currState, NewConnReqPinConnectStates lastState, NewConnReqPinConnectTriggers trigger)
         {
-            string unpnpManufactureName = "";
+            string generatedPin = "";
 
             switch (currState)
             {
                 case NewConnReqPinConnectStates.Connecting:
                     m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Connecting);
 
-                    bool specifiedNetworkPath = false;
+                    bool joinNetwork = false;
                     if (m_currPendingDevice.isNetworkHost)
                     {
                         AthTrace.Debug("Call P2PConnectPeer to join a network");
-                        specifiedNetworkPath = true;
+                        joinNetwork = true;
                     }
                     else
                     {
@@ -653,7 +653,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     }
 
                     // The stored PIN is passed to the connect call.
-                    if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, specifiedNetworkPath, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out unpnpManufactureName, null))
+                    if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, joinNetwork, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out generatedPin, null))
                     {
                         FirstFinishEvent(ConnectionReqStatus.ConnectFail);
                     }

@@ -77,11 +77,11 @@ namespace Pritebex.P2PUIMain.CustomWizard
         /// </summary>
         bool ReconnectDisplayDevice(DCP2PDevice dev)
         {
-            string errorMsg;
+            string generatedPin;
             if (dev.isNetworkHost)
             {
                 AthTrace.Debug("Network host");
-                return this.m_p2pConnecitonCore.P2PConnectPeer(dev, true, SimpleConnectWizard.ConnectionTypes.QuickConnect, "", out errorMsg, null);
+                return this.m_p2pConnecitonCore.P2PConnectPeer(dev, true, SimpleConnectWizard.ConnectionTypes.QuickConnect, "", out generatedPin, null);
             }
             else
             {
@@ -309,8 +309,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
                 AthTrace.Debug("Re-ConnectionRequestState:" + this.State.ToString());
                 if (devInf != null)
                 {
-                    string errorMsg;
-                    return m_p2pConnecitonCore.P2PConnectPeer(devInf, SimpleConnectWizard.ConnectionTypes.UseTheirPin, pin, out errorMsg, null);
+                    string generatedPin;
+                    return m_p2pConnecitonCore.P2PConnectPeer(devInf, SimpleConnectWizard.ConnectionTypes.UseTheirPin, pin, out generatedPin, null);
                 }
             }
             return false;

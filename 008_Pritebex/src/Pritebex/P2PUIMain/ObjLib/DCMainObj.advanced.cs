@@ -134,7 +134,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             {
                 P2PProfile p2pgroup = _p2pInf.AcceptReconnect(device);
 
-                bool legacy = IsPeerReconnectable(device); ;
+                bool reconnectable = IsPeerReconnectable(device);
 
 
                 // A group with an SSID and goMode set means this side hosts it, so the state moves

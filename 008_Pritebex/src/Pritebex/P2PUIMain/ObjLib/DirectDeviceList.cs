@@ -180,14 +180,14 @@ namespace Pritebex.P2PUIMain.ObjLib
 
         public static bool IfMacAddressMatch(PhysicalAddress mac1, PhysicalAddress mac2)
         {
-            byte[] array1 = mac1.GetAddressBytes();
-            byte[] array2 = mac2.GetAddressBytes();
+            byte[] mac1Bytes = mac1.GetAddressBytes();
+            byte[] mac2Bytes = mac2.GetAddressBytes();
 
 			// Byte 0 is never compared, so two addresses that differ only in their first byte
 			// count as a match. Both addresses need at least six bytes, or indexing throws.
 			for(int index=1;index<6;++index)
 			{
-				if(array1[index]!=array2[index])
+				if(mac1Bytes[index]!=mac2Bytes[index])
 				{
 					return false;
 				}
