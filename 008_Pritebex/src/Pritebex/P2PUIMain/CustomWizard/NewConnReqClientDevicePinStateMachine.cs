@@ -104,7 +104,7 @@ namespace Pritebex.P2PUIMain.CustomWizard {
 			UpdateState(NewConnReqClientDevicePinTriggers.RequestShowPin);
 			return true;
 		}
-		new protected void FirstFinishEvent() {
+		new protected void FireFinishEvent() {
 			this.Reset();
 			if (this.OnFinish != null)
 				this.OnFinish(this, null);
@@ -154,7 +154,7 @@ namespace Pritebex.P2PUIMain.CustomWizard {
 				case NewConnReqClientDevicePinStates.Connected:
 					m_mainManager.FireConnectionReqStatusChangeEvent(DirectClient.ConnectionReqStatus.CONNREQ_CONNECTED);
 					this.AddDirectDisplayDevice();
-					this.FirstFinishEvent();
+					this.FireFinishEvent();
 					break;
 
 				case NewConnReqClientDevicePinStates.Timeout:
@@ -166,12 +166,12 @@ namespace Pritebex.P2PUIMain.CustomWizard {
 							m_mainManager.FireConnectionReqStatusChangeEvent(DirectClient.ConnectionReqStatus.CONNREQ_FAILED);
 							break;
 					}
-					this.FirstFinishEvent();
+					this.FireFinishEvent();
 					break;
 
 				case NewConnReqClientDevicePinStates.Failed:
 					m_mainManager.FireConnectionReqStatusChangeEvent(DirectClient.ConnectionReqStatus.CONNREQ_FAILED);
-					this.FirstFinishEvent();
+					this.FireFinishEvent();
 					break;
 
 				default:
@@ -208,7 +208,7 @@ namespace Pritebex.P2PUIMain.CustomWizard {
 		}
 		public void CancelConnectionRequest() {
 			if (this.State != NewConnReqClientDevicePinStates.NotInited) {
-				this.FirstFinishEvent();
+				this.FireFinishEvent();
 			}
 		}
 	}

@@ -63,7 +63,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             return true;
         }
         
-        protected void FirstFinishEvent(ConnectionReqStatus status)
+        protected void FireFinishEvent(ConnectionReqStatus status)
         {
             this.Reset();
             if (OnFinish != null)
@@ -136,29 +136,29 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // OnDisplayPinReturned stored.
                     if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out generatedPin, null))
                     {
-                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                        FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
                     break;
                 case NewConnReqGODevicePinStates.Connected:
                     // The device details are saved before success is reported, so the OnFinish
                     // handler runs after SaveDeviceNetworkInfo.
                     AddDirectDisplayDevice();
-                    FirstFinishEvent(ConnectionReqStatus.Connected);
+                    FireFinishEvent(ConnectionReqStatus.Connected);
                     break;
                 case NewConnReqGODevicePinStates.Timeout:
                     // Only a timeout while still Discovering is reported as a discovery timeout. A
                     // timeout in any later state is reported as a plain failure.
                     if (lastState == NewConnReqGODevicePinStates.Discovering)
                     {
-                        FirstFinishEvent(ConnectionReqStatus.DiscoverFail);
+                        FireFinishEvent(ConnectionReqStatus.DiscoverFail);
                     }
                     else
                     {
-                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                        FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
                     break;
                 case NewConnReqGODevicePinStates.Failed:
-                    FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                    FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     break;
                 default:
                     break;
@@ -214,7 +214,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             if (State != NewConnReqGODevicePinStates.NotInited)
             {
-                FirstFinishEvent(ConnectionReqStatus.Canceled);
+                FireFinishEvent(ConnectionReqStatus.Canceled);
             }
         }
         #endregion

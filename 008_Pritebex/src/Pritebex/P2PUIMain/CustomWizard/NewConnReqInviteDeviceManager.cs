@@ -74,7 +74,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         /// Resets before notifying, so the OnFinish handler sees NotInited and can issue a new
         /// request right away.
         /// </summary>
-        protected void FirstFinishEvent(ConnectionReqStatus status)
+        protected void FireFinishEvent(ConnectionReqStatus status)
         {
             this.Reset();
             if (OnFinish != null)
@@ -135,7 +135,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         #region private function
         /// <summary>
         /// Runs on each state entry and performs that state's side effect. Terminal states end by
-        /// calling FirstFinishEvent, which resets the machine.
+        /// calling FireFinishEvent, which resets the machine.
         /// </summary>
         private void OnMyStateChanged(NewConnReqInviteDeviceStates currState, NewConnReqInviteDeviceStates lastState, NewConnReqInviteDeviceTriggers trigger)
         {
@@ -166,29 +166,29 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // Connecting timer.
                     if (!ret)
                     {
-                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                        FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
                     break;
                 case NewConnReqInviteDeviceStates.Connected:
                     // The device details are saved before success is reported, so the OnFinish
                     // handler runs after SaveDeviceNetworkInfo.
                     AddDirectDisplayDevice();
-                    FirstFinishEvent(ConnectionReqStatus.Connected);
+                    FireFinishEvent(ConnectionReqStatus.Connected);
                     break;
                 case NewConnReqInviteDeviceStates.Timeout:
                     // Only a timeout while still Discovering is reported as a discovery timeout. A
                     // timeout in any later state is reported as a plain failure.
                     if (lastState == NewConnReqInviteDeviceStates.Discovering)
                     {
-                        FirstFinishEvent(ConnectionReqStatus.DiscoverFail);
+                        FireFinishEvent(ConnectionReqStatus.DiscoverFail);
                     }
                     else
                     {
-                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                        FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
                     break;
                 case NewConnReqInviteDeviceStates.Failed:
-                    FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                    FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     break;
                 default:
                     break;
@@ -247,7 +247,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             if (State != NewConnReqInviteDeviceStates.NotInited)
             {
-                FirstFinishEvent(ConnectionReqStatus.Canceled);
+                FireFinishEvent(ConnectionReqStatus.Canceled);
             }
         }
 

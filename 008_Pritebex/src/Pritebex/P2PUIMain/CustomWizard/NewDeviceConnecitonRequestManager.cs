@@ -124,7 +124,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
 
             return true;
         }
-        protected void FirstFinishEvent()
+        protected void FireFinishEvent()
         {
             base.Reset();
             if (OnFinish != null)
@@ -186,7 +186,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                 case NewConnectionRequestStates.Connected:
                     m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.Connected);
                     AddDirectDisplayDevice();
-                    FirstFinishEvent();
+                    FireFinishEvent();
                     break;
 
                 case NewConnectionRequestStates.Timeout:
@@ -194,12 +194,12 @@ namespace Pritebex.P2PUIMain.CustomWizard
                         m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.ErrorDiscover);
                     else
                         m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.ErrorConnection);
-                    FirstFinishEvent();
+                    FireFinishEvent();
                     break;
 
                 case NewConnectionRequestStates.Failed:
                     m_mainManager.FireConnectionReqStatusChangeEvent(ConnectionReqStatus.ErrorConnection);
-                    FirstFinishEvent();
+                    FireFinishEvent();
                     break;
 
                 default:
@@ -285,7 +285,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         public void CancelConnectionRequest()
         {
             if (NewConnectionRequestStates.NotInited != State)
-                FirstFinishEvent();
+                FireFinishEvent();
         }
     }
 }

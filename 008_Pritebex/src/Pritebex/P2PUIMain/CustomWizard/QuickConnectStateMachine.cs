@@ -369,7 +369,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         /// Resets the machine before notifying, so an OnFinish handler can issue a new request
         /// straight away. The pending device fields are not cleared.
         /// </summary>
-        protected void FirstFinishEvent(ConnectionReqStatus status)
+        protected void FireFinishEvent(ConnectionReqStatus status)
         {
             base.Reset();
             if (OnFinish != null)
@@ -424,7 +424,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // produces carries a stale tag and is ignored.
                     if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, joinNetwork, SimpleConnectWizard.ConnectionTypes.QuickConnect, "",out generatedPin, null))
                     {
-                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                        FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     }                    
 
                     break;
@@ -433,7 +433,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // already issue a new request and replace the pending device.
                     AddDirectDisplayDevice();
 
-                    FirstFinishEvent(ConnectionReqStatus.Connected);
+                    FireFinishEvent(ConnectionReqStatus.Connected);
 
                     break;
                 case NewConnReqQuickConnectStates.Timeout:
@@ -441,17 +441,17 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // reported as DevNotFound instead of Failed.
                     if (lastState == NewConnReqQuickConnectStates.Discovering)
                     {
-                        FirstFinishEvent(ConnectionReqStatus.DiscoverFail);
+                        FireFinishEvent(ConnectionReqStatus.DiscoverFail);
                     }
                     else
                     {
-                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                        FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
 
                     break;
 
                 case NewConnReqQuickConnectStates.Failed:
-                    FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                    FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     break;
                 default:
                     break;
@@ -495,7 +495,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             if (State != NewConnReqQuickConnectStates.NotInited)
             {
-                FirstFinishEvent(ConnectionReqStatus.Canceled);
+                FireFinishEvent(ConnectionReqStatus.Canceled);
             }
         }
     }
@@ -593,7 +593,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             
         }
 
-        protected void FirstFinishEvent(ConnectionReqStatus status)
+        protected void FireFinishEvent(ConnectionReqStatus status)
         {
             base.Reset();
             if (OnFinish != null)
@@ -655,7 +655,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     // The stored PIN is passed to the connect call.
                     if (!m_p2pConnecitonCore.P2PConnectPeer(m_currPendingDevice, joinNetwork, SimpleConnectWizard.ConnectionTypes.UseTheirPin, m_pin, out generatedPin, null))
                     {
-                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                        FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
                     
                     break;
@@ -670,24 +670,24 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     break;
                 case NewConnReqPinConnectStates.Connected:
                     AddDirectDisplayDevice();
-                    FirstFinishEvent(ConnectionReqStatus.Connected);
+                    FireFinishEvent(ConnectionReqStatus.Connected);
                     break;
                 case NewConnReqPinConnectStates.Timeout:
                     // Only a timeout during discovery counts as DevNotFound. Timeouts while
                     // waiting for a PIN or while connecting are reported as Failed.
                     if (lastState == NewConnReqPinConnectStates.Discovering)
                     {
-                        FirstFinishEvent(ConnectionReqStatus.DiscoverFail);
+                        FireFinishEvent(ConnectionReqStatus.DiscoverFail);
                     }
                     else
                     {
-                        FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                        FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     }
 
                     break;
 
                 case NewConnReqPinConnectStates.Failed:
-                    FirstFinishEvent(ConnectionReqStatus.ConnectFail);
+                    FireFinishEvent(ConnectionReqStatus.ConnectFail);
                     break;
                 default:
                     break;
@@ -726,7 +726,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             if( State != NewConnReqPinConnectStates.NotInited)
             {
-                FirstFinishEvent(ConnectionReqStatus.Canceled);
+                FireFinishEvent(ConnectionReqStatus.Canceled);
             }
         }
     }
