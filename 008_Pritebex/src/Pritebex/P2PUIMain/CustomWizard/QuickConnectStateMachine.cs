@@ -74,7 +74,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         {
             States _fromState;
             States _toState;
-            int _timeOutInSec;
+            int _timeOutInMs;
 
             List<Triggers> _trigers;
 
@@ -82,7 +82,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             {
                 _fromState = fromState;
                 _toState = toState;
-                _timeOutInSec = timerInMs;
+                _timeOutInMs = timerInMs;
 
                 _trigers = new List<Triggers>();
 
@@ -111,7 +111,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
 
             public int  TimeOut
             {
-                get { return _timeOutInSec; }
+                get { return _timeOutInMs; }
             }
 
             public States FromState
