@@ -342,9 +342,7 @@ namespace SimpleConnectWizard.Pages
         }
         void Instance_P2PConnectionEventHandler(DCMainObj.WizardConnectionEvents evt, string msg)
         {
-            // The cast does nothing because evt already has this type.
-            DCMainObj.WizardConnectionEvents current = (DCMainObj.WizardConnectionEvents)evt;
-            switch (current)
+            switch (evt)
             {
                 case DCMainObj.WizardConnectionEvents.P2PGroupStartedPre:
                     // The cursor is saved here and put back on P2PGroupStarted; if the start event

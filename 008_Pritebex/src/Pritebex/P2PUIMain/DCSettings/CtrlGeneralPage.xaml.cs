@@ -49,7 +49,7 @@ namespace Pritebex.P2PUIMain.DCSettings
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            NetworkConfigurationManager cfgMgr = (NetworkConfigurationManager)ConfigurationManager.Instance.NetworkConfigurationManager;
+            NetworkConfigurationManager cfgMgr = ConfigurationManager.Instance.NetworkConfigurationManager;
             // iterate throu all items in listen combo box.
             foreach (Object item in ListenSelector.Items)
             {
@@ -105,7 +105,7 @@ namespace Pritebex.P2PUIMain.DCSettings
         {
             StringIntPair li = ListenSelector.SelectedItem as StringIntPair;
             // No selection writes channel 0 to the configuration.
-            int val = li == null ? 0 : (int)li.Value;
+            int val = li == null ? 0 : li.Value;
 
             ConfigurationManager.Instance.NetworkConfigurationManager.ListenChannel = val;
         }
@@ -113,7 +113,7 @@ namespace Pritebex.P2PUIMain.DCSettings
         private void OperationSelector_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             StringIntPair oi = OperationSelector.SelectedItem as StringIntPair;
-            int val = oi == null ? 0 : (int)oi.Value;
+            int val = oi == null ? 0 : oi.Value;
 
             ConfigurationManager.Instance.NetworkConfigurationManager.OperationChannel = val;
         }

@@ -188,20 +188,20 @@ namespace Pritebex.P2PUIMain.DCSettings
 
         public string NetworkName
         {
-            get { return ((DCWlan.DCProfile)_profile).ssid; }
+            get { return _profile.ssid; }
             set
             {
-                ((DCWlan.DCProfile)_profile).ssid = value;
+                _profile.ssid = value;
                 OnPropertyChanged(new PropertyChangedEventArgs("NetworkName"));
             }
         }
 
         public string Passphrase
         {
-            get { return ((DCWlan.DCProfile)_profile).wpapsk; }
+            get { return _profile.wpapsk; }
             set
             {
-                ((DCWlan.DCProfile)_profile).wpapsk = value;
+                _profile.wpapsk = value;
                 OnPropertyChanged(new PropertyChangedEventArgs("Passphrase"));
             }
         }

@@ -43,8 +43,6 @@ namespace Pritebex.P2PUIMain.UILib
             // pile up.
             DisplayText.TextDecorations.Add( 
                 new TextDecoration(TextDecorationLocation.Underline, null, (double)0, TextDecorationUnit.FontRecommended, TextDecorationUnit.FontRecommended ));
-            var destiny = DisplayText.TextDecorations;
-            var pen = destiny[0];
             this.Cursor = Cursors.Hand;            
         }
 
