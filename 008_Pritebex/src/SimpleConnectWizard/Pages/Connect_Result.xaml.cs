@@ -407,7 +407,7 @@ namespace SimpleConnectWizard.Pages
         private void SetFailureReason(string msg)
         {
             FailureReason.Visibility = Visibility.Visible;
-            string sField = String.Empty;
+            string failureCode = String.Empty;
             // Expects text such as "code=9": the part after a single '=' picks the reason. With no
             // '=', more than one '=', or an unlisted code the reason text is hidden.
             if (msg.Contains('='))
@@ -415,11 +415,11 @@ namespace SimpleConnectWizard.Pages
                 string[] results = msg.Split('=');
                 if (results.Length == 2)
                 {
-                    sField = results[1];
+                    failureCode = results[1];
                 }
 
             }
-            switch (sField)
+            switch (failureCode)
             {
                 case @"10":
                     FailureReason.Text = StrRes.strConnectionFailedCode10;

@@ -375,19 +375,19 @@ namespace Pritebex.P2PUIMain.DCSettings
                     if (AdminUtility.IsAdmin())
                     {
                         // Let's enable file and printer sharing
-                        bool fileprintErr = false;
+                        bool filePrintSharingOk = false;
                         AthTrace.Debug((enable ? "Enable" : "Disable") + "File and Printer Sharing as Admin");
-                        bool shareErr = EnableShare(folderPath, shareName, description, enable, readOnly);
+                        bool shareOk = EnableShare(folderPath, shareName, description, enable, readOnly);
                         if (enable)
                         {
                             if (new DCFWHelper.FWConfig().IsFileAndPrinterSharingEnabled() == enable)
                             {
-                                return shareErr;
+                                return shareOk;
                             }
 
-                            fileprintErr = new DCFWHelper.FWConfig().EnableFilePrinterSharing(enable);
+                            filePrintSharingOk = new DCFWHelper.FWConfig().EnableFilePrinterSharing(enable);
                         }
-                        return fileprintErr && shareErr;
+                        return filePrintSharingOk && shareOk;
                     }
                     else
                     {
