@@ -113,8 +113,7 @@ namespace Pritebex.P2PUIMain.UILib
         {
             get
             {
-                bool bHide = MainMenuBar.Visibility == Visibility.Collapsed;
-                return bHide;
+                return MainMenuBar.Visibility == Visibility.Collapsed;
             }
             set
             {
@@ -222,22 +221,22 @@ namespace Pritebex.P2PUIMain.UILib
                             // A missing icon resource only logs through the catch. The view change
                             // below still runs because it is outside the try.
                             case viewStrExtraLarge:
-                                ViewMenu.Icon = (Object)(FindResource("viewExtra16"));
+                                ViewMenu.Icon = FindResource("viewExtra16");
                                 break;
                             case viewStrLarge:
-                                ViewMenu.Icon = (Object)(FindResource("viewLarge16"));
+                                ViewMenu.Icon = FindResource("viewLarge16");
                                 break;
                             case viewStrMedium:
-                                ViewMenu.Icon = (Object)(FindResource("viewMediu16"));
+                                ViewMenu.Icon = FindResource("viewMediu16");
                                 break;
                             case viewStrSmall:
-                                ViewMenu.Icon = (Object)(FindResource("viewSmall16"));
+                                ViewMenu.Icon = FindResource("viewSmall16");
                                 break;
                             case viewStrDetails:
-                                ViewMenu.Icon = (Object)(FindResource("viewDetai16"));
+                                ViewMenu.Icon = FindResource("viewDetai16");
                                 break;
                             case viewStrTiles:
-                                ViewMenu.Icon = (Object)(FindResource("viewTiles16"));
+                                ViewMenu.Icon = FindResource("viewTiles16");
                                 break;
                         }
                     }
