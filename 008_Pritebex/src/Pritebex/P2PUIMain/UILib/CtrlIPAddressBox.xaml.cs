@@ -419,17 +419,17 @@ namespace Pritebex.P2PUIMain.UILib
 
 			// Only 4-byte IPv4 addresses update the boxes. For example, a null or a 16-byte IPv6
 			// address leaves them unchanged.
-			byte[] temp = (newValue != null) ? newValue.GetAddressBytes() : new byte[0];
-			if (temp.Length == 4)
+			byte[] addressBytes = (newValue != null) ? newValue.GetAddressBytes() : new byte[0];
+			if (addressBytes.Length == 4)
 			{
                 // The flag is static, so it is shared by all instances. While it is true, the four
                 // writes below raise TextChanged without rebuilding IP from half-updated boxes.
                 updateUIOnly = true;
 				//update the UI
-				ctrl.txtBox1.Text = temp[0].ToString();
-				ctrl.txtBox2.Text = temp[1].ToString();
-				ctrl.txtBox3.Text = temp[2].ToString();
-				ctrl.txtBox4.Text = temp[3].ToString();
+				ctrl.txtBox1.Text = addressBytes[0].ToString();
+				ctrl.txtBox2.Text = addressBytes[1].ToString();
+				ctrl.txtBox3.Text = addressBytes[2].ToString();
+				ctrl.txtBox4.Text = addressBytes[3].ToString();
                 updateUIOnly = false;
 			}
 		}
