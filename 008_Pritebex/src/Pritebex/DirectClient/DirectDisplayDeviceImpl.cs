@@ -30,7 +30,7 @@ namespace Pritebex.DirectClient
                 if (_resolutionState.HasValue)
                     return _resolutionState.Value;
                 // DDState and DisplayDeviceState list the same states in the same order.
-                return Display == null ? DisplayDeviceState.NotInited : (DisplayDeviceState)(int)Display.CurrentState;
+                return Display == null ? DisplayDeviceState.NotInited : (DisplayDeviceState)Display.CurrentState;
             }
         }
 

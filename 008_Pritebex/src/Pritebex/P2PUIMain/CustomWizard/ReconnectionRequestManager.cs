@@ -6,10 +6,8 @@ using Pritebex.Trace;
 using Pritebex.DirectClient;
 using System.Windows;
 using System.Windows.Controls;
-using Pritebex.P2PUIMain.ObjLib;
 using System.Threading;
 using System.Windows.Threading;
-using Pritebex.DirectClient;
 
 namespace Pritebex.P2PUIMain.CustomWizard
 {
