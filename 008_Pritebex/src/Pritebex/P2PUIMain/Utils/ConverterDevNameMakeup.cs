@@ -50,9 +50,9 @@ namespace Pritebex.P2PUIMain.Utils
                     }
                 }
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
-                AthTrace.Debug("Exception occurred in ConverterDevNameMakeup" + msg.Message);
+                AthTrace.Debug("Exception occurred in ConverterDevNameMakeup" + ex.Message);
             }
 
             // For all the other "none" case

@@ -51,9 +51,9 @@ namespace Pritebex.P2PUIMain.Utils
                     }
                 }
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
-                AthTrace.Debug("Exception2 occurred in ConverterDevTypeToString" + msg.Message);
+                AthTrace.Debug("Exception2 occurred in ConverterDevTypeToString" + ex.Message);
             }
 
             // For all the other "none" case
