@@ -408,8 +408,6 @@ namespace Pritebex.DCWiFiDisplay
             captureRect.top = config.DisplayCaptureRect.Top;
             _displayServer.CaptureRect = captureRect;
 
-            Exception err = null;
-
             DDState preState = _state;
             try
             {
@@ -422,9 +420,8 @@ namespace Pritebex.DCWiFiDisplay
                 // com interface start session call. and event informs us when its done
                 _displayServer.StartSession();
             }
-            catch (Exception e)
+            catch (Exception err)
             {
-                err = e;
                 // After a start failure the server counts as not initialised, so every later
                 // command fails its server check.
                 _serverState = DDServerState.DD_ServerState_ServerNotInited;
@@ -441,7 +438,6 @@ namespace Pritebex.DCWiFiDisplay
         public DDStatus StopSession(DCDisplayDevice dev)
         {
             DDStatus retStatus = DDStatus.DD_Success;
-            Exception err = null;
             DDState preState = _state;
 
             if (_serverState != DDServerState.DD_ServerState_ServerInited || _displayServer == null)
@@ -464,9 +460,8 @@ namespace Pritebex.DCWiFiDisplay
 
                 _displayServer.StopSession();
             }
-            catch (Exception e)
+            catch (Exception err)
             {
-                err = e;
                 _state = preState;
                 retStatus = DDStatus.DD_Error;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, err.Message);
@@ -478,7 +473,6 @@ namespace Pritebex.DCWiFiDisplay
         public DDStatus StartStream(DCDisplayDevice dev)
         {
             DDStatus retStatus = DDStatus.DD_Success;
-            Exception err = null;
             DDState preState = _state;
 
             if (_serverState != DDServerState.DD_ServerState_ServerInited || _displayServer == null)
@@ -497,9 +491,8 @@ namespace Pritebex.DCWiFiDisplay
 
                 _displayServer.Play();
             }
-            catch (Exception e)
+            catch (Exception err)
             {
-                err = e;
                 retStatus = DDStatus.DD_Error;
                 _state = preState;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, err.Message);
@@ -511,7 +504,6 @@ namespace Pritebex.DCWiFiDisplay
         public DDStatus StopStream(DCDisplayDevice dev)
         {
             DDStatus retStatus = DDStatus.DD_Success;
-            Exception err = null;
             DDState preState = _state;
 
             if (_serverState != DDServerState.DD_ServerState_ServerInited || _displayServer == null)
@@ -530,9 +522,8 @@ namespace Pritebex.DCWiFiDisplay
 
                 _displayServer.Stop();
             }
-            catch (Exception e)
+            catch (Exception err)
             {
-                err = e;
                 retStatus = DDStatus.DD_Error;
                 _state = preState;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, err.Message);
@@ -548,7 +539,6 @@ namespace Pritebex.DCWiFiDisplay
         public DDStatus SetCapRect(DCDisplayCapRect rect, DCDisplayDevice dev)
         {
             DDStatus retStatus = DDStatus.DD_Success;
-            Exception err = null;
 
             if (_serverState != DDServerState.DD_ServerState_ServerInited || _displayServer == null)
             {
@@ -569,9 +559,8 @@ namespace Pritebex.DCWiFiDisplay
                 captureRect.bottom = rect.Bottom;
                 _displayServer.CaptureRect = captureRect;
             }
-            catch (Exception e)
+            catch (Exception err)
             {
-                err = e;
                 retStatus = DDStatus.DD_Error;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, err.Message);
             }
@@ -581,8 +570,6 @@ namespace Pritebex.DCWiFiDisplay
 
         public DDStatus OpenFilterGraphView()
         {
-            Exception err = null;
-
             try
             {
 
@@ -601,9 +588,8 @@ namespace Pritebex.DCWiFiDisplay
             {
                 _displayServer.CreateFilterGraphView();
             }
-            catch (Exception e)
+            catch (Exception err)
             {
-                err = e;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, err.Message);
             }
             // Creation failures are only traced. The result is success whenever the server check

@@ -368,7 +368,6 @@ namespace Pritebex.DCWlan
         public DCP2PVInterface EnableP2PMode(bool bP2PEnable, DCP2PConfig config)
         {
             WpaWlanAdapter pWpaAdapter = null;
-            System.Exception exp = null;
 
             NativeWifi.traceSrc.TraceInformation("Pritebex::DCWlan::DCWlanVInterface::EnableP2PMode:  {0}  {1} ", bP2PEnable, config);
 
@@ -407,9 +406,8 @@ namespace Pritebex.DCWlan
                         }
                     }
                 }
-                catch (System.Exception e)
+                catch (System.Exception exp)
                 {
-                    exp = e;
                     NativeWifi.traceSrc.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, "Wpa supplicant not running {0}", exp.Message);
                 }
             }
@@ -420,7 +418,6 @@ namespace Pritebex.DCWlan
         {
             DCWFDInterface pWfdIntf = null;
             WpaWlanAdapter pWpaAdapter = null;
-            System.Exception exp = null;
 
             NativeWifi.traceSrc.TraceInformation("Pritebex::DCWlan::DCWlanVInterface::EnableDisplay:  {0} ", bEnable);
 
@@ -437,9 +434,8 @@ namespace Pritebex.DCWlan
                             pWfdIntf = pWpaAdapter;                            
                         }
                     }
-                    catch (System.Exception e)
+                    catch (System.Exception exp)
                     {
-                        exp = e;
                         NativeWifi.traceSrc.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, "Wpa supplicant not running {0}", exp.Message);
                     }
                 }

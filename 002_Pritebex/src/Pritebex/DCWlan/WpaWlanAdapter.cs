@@ -57,8 +57,6 @@ namespace Pritebex.DCWlan
 
             if (_wpaAdapter != null)
             {
-                Exception exp = null;
-
                 try
                 {
                     _wpaCtl.WpaCtlEvent -= _eventHandler;
@@ -77,9 +75,8 @@ namespace Pritebex.DCWlan
                     _wpaAdapter.Stop();
 
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
 
                     // When stopping fails in P2P mode, the virtual station port is removed
@@ -127,8 +124,6 @@ namespace Pritebex.DCWlan
         [return: MarshalAs(UnmanagedType.U1)]
         public bool UsingP2PInterface([MarshalAs(UnmanagedType.U1)] bool bStartP2P, DCP2PConfig config)
         {
-            Exception exp = null;
-
             {
                 object[] param = { bStartP2P, config };
                 NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::UsingP2PInterface:  {0}  {1} ", param);
@@ -231,10 +226,9 @@ namespace Pritebex.DCWlan
                     }
 
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
                     _wpa_supplicant_running = false;
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
 
@@ -274,16 +268,14 @@ namespace Pritebex.DCWlan
                     {
 
                         DCP2PDeviceImpl peer = null;
-                        Exception exp;
 
                         try
                         {
                             DCWpaSupplicantLib.tag_p2p_device d = _wpaAdapter.get_p2pPeerDevice(addr.GetAddressBytes());
                             peer = new DCP2PDeviceImpl(d);
                         }
-                        catch (Exception exp1)
+                        catch (Exception exp)
                         {
-                            exp = exp1;
                             NativeWifi.traceSrc.TraceInformation(exp.Message);
                         }
 
@@ -340,8 +332,6 @@ namespace Pritebex.DCWlan
             byte[] realBssid = new byte[0];
             string newPin = "";
 
-            Exception exp = null;
-
             try
             {
                 if (bssid != null)
@@ -359,9 +349,8 @@ namespace Pritebex.DCWlan
                 }
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
@@ -382,8 +371,6 @@ namespace Pritebex.DCWlan
 
             _p2pProfiles[host] = persisted;
 
-            Exception exp = null;
-
             try
             {
 
@@ -395,9 +382,8 @@ namespace Pritebex.DCWlan
                            
             }
 
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
@@ -492,8 +478,6 @@ namespace Pritebex.DCWlan
                     my_config.op_class = 81;
                 }
 
-                Exception exp = null;
-
                 try
                 {
                     _wpaAdapter.P2PConfig(
@@ -509,11 +493,10 @@ namespace Pritebex.DCWlan
 
                     bRet = true;
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
                     _wpa_supplicant_running = false;
                     bRet = false;
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
             }
@@ -524,8 +507,6 @@ namespace Pritebex.DCWlan
         public override string GetCurrentSsid()
         {
             string name = null;
-
-            Exception exp = null;
 
             name = "";
 
@@ -542,9 +523,8 @@ namespace Pritebex.DCWlan
                         name = "";
                     }
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
             }
@@ -555,8 +535,6 @@ namespace Pritebex.DCWlan
         public override byte[] GetCurrentBssid()
         {
             byte[] bssid = null;
-
-            Exception exp = null;
 
             bssid = null;
 
@@ -571,9 +549,8 @@ namespace Pritebex.DCWlan
                         bssid = PhysicalAddress.None.GetAddressBytes();
                     }
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
             }
@@ -584,7 +561,6 @@ namespace Pritebex.DCWlan
         public override UInt32 GetCurrentChannel()
         {
             UInt32 freq = 0;
-            Exception exp = null;
 
             freq = 0;
 
@@ -595,9 +571,8 @@ namespace Pritebex.DCWlan
                     DCWpaSupplicantLib.tag_WPA_BSS p2p_bss = _wpaAdapter.current_bss;
                     freq = (UInt32)p2p_bss.freq;
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
             }
@@ -622,7 +597,6 @@ namespace Pritebex.DCWlan
         public override UInt32 GetCurrentSignal()
         {
             UInt32 qual = 0;
-            Exception exp = null;
 
             qual = 0;
 
@@ -633,9 +607,8 @@ namespace Pritebex.DCWlan
                     DCWpaSupplicantLib.tag_WPA_BSS p2p_bss = _wpaAdapter.current_bss;
                     qual = (UInt32)p2p_bss.qual;
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
             }
@@ -692,8 +665,6 @@ namespace Pritebex.DCWlan
             }
 
 
-            Exception exp = null;
-
             try
             {
                 // load given profile
@@ -701,9 +672,8 @@ namespace Pritebex.DCWlan
 
                 _wpaAdapter.ConnectNetwork(0);
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 // Supplicant failures are reported as a nonzero code instead of an exception.
                 result = 0x54f;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
@@ -744,16 +714,13 @@ namespace Pritebex.DCWlan
 
             NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::DisconnectNetwork: ");
 
-            Exception exp = null;
-
             UInt32 result = 0;
             try
             {
                 _wpaAdapter.Disconnect();
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 result = 0x54f;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 // User might have removed wi0 already
@@ -769,16 +736,13 @@ namespace Pritebex.DCWlan
 
             NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::Scan: ");
 
-            Exception exp = null;
-
             UInt32 result = 0;
             try
             {
                 _wpaAdapter.Scan();
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 result = 0x54f;
 
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
@@ -810,7 +774,6 @@ namespace Pritebex.DCWlan
         {
             bool is_go;
             string ssid = null;
-            Exception exp = null;
             byte[] passphrase = null;
 
             NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::GetAPssid: ");
@@ -827,9 +790,8 @@ namespace Pritebex.DCWlan
 
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 is_go = false;
             }
@@ -844,7 +806,6 @@ namespace Pritebex.DCWlan
 
             NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::GetAPDeviceList: ");
 
-            Exception exp1 = null;
             WlanSta[] stations = null;
 
             stations = null;
@@ -865,8 +826,7 @@ namespace Pritebex.DCWlan
             }
             catch (Exception exp)
             {
-                exp1 = exp;
-                NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp1.Message);
+                NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
             return stations;
@@ -907,17 +867,14 @@ namespace Pritebex.DCWlan
                 wpaType = DCWpaSupplicantLib.tag_p2p_discovery_type.P2P_FIND_TYPE_FULL;
             }
 
-            Exception exp = null;
-
             try
             {
                 // return immediately; events (P2P_FIND_STOPPED, P2P_DEVICE_FOUND) are sent to listeners
                 _wpaAdapter.P2PDiscover(timeout, wpaType);
  
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
   
             }
@@ -953,8 +910,6 @@ namespace Pritebex.DCWlan
             NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::GetPeerInfo: {0}", param);
 
 
-            Exception exp = null;
-
             peer = null;
 
             try
@@ -968,9 +923,8 @@ namespace Pritebex.DCWlan
                     peer = new DCP2PDeviceImpl(d);
                 }
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
@@ -984,8 +938,6 @@ namespace Pritebex.DCWlan
 
             NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::GetPeerList: ");
 
-
-            Exception exp1 = null;
 
             DCP2PDeviceImpl[] pv = null;
             pv = null;
@@ -1036,8 +988,7 @@ namespace Pritebex.DCWlan
             }
             catch (Exception exp)
             {
-                exp1 = exp;
-                NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp1.Message);
+                NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
             return pv;
@@ -1048,16 +999,13 @@ namespace Pritebex.DCWlan
         {
             NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::StopDiscovery: ");
 
-            Exception exp = null;
-
             try
             {
                 _wpaAdapter.P2PStopDiscover();
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
         }
@@ -1070,15 +1018,12 @@ namespace Pritebex.DCWlan
                 NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::StartNewGroup:  {0} ", param);
             }
 
-            Exception exp = null;
-
             try
             {
                 _wpaAdapter.P2PAddGroup(persistent, freq);
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
         }
@@ -1091,17 +1036,14 @@ namespace Pritebex.DCWlan
                 NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::StartNewGroup:  {0} ", param);
             }
 
-            Exception exp = null;
-
             try
             {
                 int freq = 0;
                 _wpaAdapter.P2PAddGroup(persistent, freq);
             }
 
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
         }
@@ -1116,8 +1058,6 @@ namespace Pritebex.DCWlan
                 NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::StartPersistedGroup:  {0} ", param);
             }
 
-            Exception exp = null;
-
             ret = false;
 
             try
@@ -1125,9 +1065,8 @@ namespace Pritebex.DCWlan
                 ret = _wpaAdapter.P2PStartPersitedGroup(name, freq);
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 // User might have removed wi0 already
             }
@@ -1146,8 +1085,6 @@ namespace Pritebex.DCWlan
                 NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::StartPersistedGroup:  {0} ", param);
             }
 
-            Exception exp = null;
-
             ret = false;
 
             try
@@ -1157,9 +1094,8 @@ namespace Pritebex.DCWlan
                 ret = _wpaAdapter.P2PStartPersitedGroup(ssidName, freq);
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
 
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                // User might have removed wi0 already
@@ -1179,8 +1115,6 @@ namespace Pritebex.DCWlan
                 NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::StartPersistedGroup:  {0} ", param);
             }
 
-            Exception exp = null;
-
             ret = false;
 
             try
@@ -1197,9 +1131,8 @@ namespace Pritebex.DCWlan
                 ret = _wpaAdapter.P2PStartPersitedGroup(myProfile.ssid, freq);
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 // User might have removed wi0 already
             }
@@ -1217,8 +1150,6 @@ namespace Pritebex.DCWlan
                 NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::StartPersistedGroup:   ");
             }
 
-            Exception exp = null;
-
             ret = false;
 
             try
@@ -1229,9 +1160,8 @@ namespace Pritebex.DCWlan
                 ret = _wpaAdapter.P2PStartPersitedGroup("", freq);
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
 
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                  // User might have removed wi0 already
@@ -1245,17 +1175,14 @@ namespace Pritebex.DCWlan
         {
             NativeWifi.traceSrc.TraceInformation("[ender]Pritebex::DCWlan::DCP2PVInterface::CancelConnecting: ");
 
-            Exception exp = null;
-
             try
             {
                 _pendingConnectionReq = false;
                 _wpaAdapter.P2PCancelConnecting();
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 // User might have removed wi0 already
             }
@@ -1264,16 +1191,13 @@ namespace Pritebex.DCWlan
         public virtual void EnableHT40Mode([MarshalAs(UnmanagedType.U1)] bool enable)
         {
 
-            Exception exp = null;
-
             try
             {
                 _wpaAdapter.EnableHT40Mode(enable);
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
         }
@@ -1304,7 +1228,6 @@ namespace Pritebex.DCWlan
             }
 
             int result = -1;
-            Exception exp = null;
             string outPin = null;
 
             {
@@ -1312,9 +1235,8 @@ namespace Pritebex.DCWlan
                 {
                     result = _wpaAdapter.P2PConnectPeer(peer.p2pDeviceAddress.GetAddressBytes(), pin, method, true, out outPin);
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
                 // If the call throws, result stays at -1, so the failure still surfaces as a
@@ -1342,7 +1264,6 @@ namespace Pritebex.DCWlan
             }
 
             int result = -1;
-            Exception exp = null;
             string retPin = null;
 
             string outPin = null;
@@ -1359,9 +1280,8 @@ namespace Pritebex.DCWlan
                     result = _wpaAdapter.P2PConnectPeer(peer.p2pDeviceAddress.GetAddressBytes(), outPin, method, true, out retPin);
 
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
 
@@ -1408,16 +1328,13 @@ namespace Pritebex.DCWlan
                 wpaMethod = DCWpaSupplicantLib.tag_p2p_wps_method.P2P_PIN_KEYPAD;
             }
 
-            Exception exp = null;
-
             try
             {
                 _wpaAdapter.P2PSendProvReq(peerAddr.GetAddressBytes(), wpaMethod);
                 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
         }
@@ -1442,15 +1359,12 @@ namespace Pritebex.DCWlan
             object[] param = { timeoutSec };
             NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::StartListen: {0}", param);
 
-            Exception exp = null;
-
             try
             {
                 _wpaAdapter.P2PListen(timeoutSec);
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
         }
@@ -1512,8 +1426,6 @@ namespace Pritebex.DCWlan
                     my_config.op_class = 124;
                 }
 
-                Exception exp = null;
-
                 try
                 {
                     _wpaAdapter.P2PConfigOperation(
@@ -1526,9 +1438,8 @@ namespace Pritebex.DCWlan
 
                     bRet = true;
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
             }
@@ -1544,8 +1455,6 @@ namespace Pritebex.DCWlan
         {
             P2PProfile reprofile = new P2PProfile();
 
-            Exception exp = null;
-
             try
             {
                 P2PProfile profile = _GetSavedP2pProfile(d);
@@ -1558,9 +1467,8 @@ namespace Pritebex.DCWlan
                 }
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
@@ -1579,8 +1487,6 @@ namespace Pritebex.DCWlan
             P2PProfile reprofile = new P2PProfile();
 
 
-            Exception exp = null;
-
             try
             {
                 P2PProfile profile = _GetSavedP2pProfile(peer);
@@ -1591,9 +1497,8 @@ namespace Pritebex.DCWlan
                     if (_wpaAdapter.P2PStartPersitedGroup(profile.ssid, 0)) return profile;
                 }
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
@@ -1680,8 +1585,6 @@ namespace Pritebex.DCWlan
             int index = 0;
             byte[] multipleQuery = null;
 
-            Exception exp = null;
-
             try
             {
                 // Only one discovery request id is tracked. Any earlier request is cancelled
@@ -1752,9 +1655,8 @@ namespace Pritebex.DCWlan
                 }
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
@@ -1770,8 +1672,6 @@ namespace Pritebex.DCWlan
 
             int index = 0;
             byte[] multipleQuery = null;
-
-            Exception exp = null;
 
             retVal = false;
             byte[] serviceData = null;
@@ -1830,9 +1730,8 @@ namespace Pritebex.DCWlan
                 }
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
@@ -1847,8 +1746,6 @@ namespace Pritebex.DCWlan
 
             int index = 0;
             byte[] dnssdQuery = null;
-
-            Exception exp = null;
 
             retVal = false;
             byte[] serviceData = null;
@@ -1898,9 +1795,8 @@ namespace Pritebex.DCWlan
                 }
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
@@ -1915,8 +1811,6 @@ namespace Pritebex.DCWlan
 
             int index = 0;
             byte[] multipleQuery = null;
-
-            Exception exp = null;
 
             retVal = false;
             
@@ -1960,9 +1854,8 @@ namespace Pritebex.DCWlan
                 }
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
@@ -1976,8 +1869,6 @@ namespace Pritebex.DCWlan
             int index = 0;
             byte[] multipleQuery = null;
             byte[] serviceLen = null;
-
-            Exception exp = null;
 
             retVal = false;
             
@@ -2037,9 +1928,8 @@ namespace Pritebex.DCWlan
                     retVal = (_wpaAdapter.P2PServiceDiscoveryRaw(device.Address.GetAddressBytes(), multipleQuery) != -1);
                 }
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
 
@@ -2151,7 +2041,6 @@ namespace Pritebex.DCWlan
         {
             int result = -1;
             string str = null;
-            Exception exp = null;
             string outpin = null;
 
             {
@@ -2196,9 +2085,8 @@ namespace Pritebex.DCWlan
                     result = _wpaAdapter.P2PConnectPeer(mac.GetAddressBytes(), pin, method, false, out outpin);
 
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                 }
 
@@ -2230,16 +2118,13 @@ namespace Pritebex.DCWlan
                 NativeWifi.traceSrc.TraceInformation("WpaWlanAdapter::InvitePeerToGroup:  {0}  {1}  {2} ", param);
             }
 
-            Exception exp = null;
-
             try
             {
                 _wpaAdapter.P2PInvite(groupIntfName, peerAddr.GetAddressBytes(), goAddr.GetAddressBytes());
 
             }
-            catch (Exception exp1)
+            catch (Exception exp)
             {
-                exp = exp1;
                 NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
             }
         }
@@ -2247,7 +2132,6 @@ namespace Pritebex.DCWlan
         private string GetSupplicantConfigFilePath()
         {
             string path = null;
-            Exception exp = null;
         
             path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
             path += @"\Pritebex\DirectConnect\Profiles\P2P\WpaSupplicant.config";
@@ -2262,9 +2146,8 @@ namespace Pritebex.DCWlan
                 {
                     File.AppendAllText(path, "ctrl_interface=dummyNoUse\nupdate_config=1\n");
                 }
-                catch (Exception exp1)
+                catch (Exception exp)
                 {
-                    exp = exp1;
                     NativeWifi.traceSrc.TraceEvent(TraceEventType.Error, 0, exp.Message);
                     path = null;
                 }
