@@ -344,53 +344,53 @@ namespace Pritebex.FolderSyncApp
                 {
                     while (!reader.EndOfStream)
                     {
-                        string str2 = reader.ReadLine();
+                        string line = reader.ReadLine();
                         char[] separator = new char[] { ';' };
-                        string[] strArray = str2.Split(separator);
+                        string[] fields = line.Split(separator);
                         // The length check allows 6 fields, but indexes 6 and 7 are read below, so
                         // lines with 6 or 7 fields throw and are silently dropped.
-                        if ((strArray != null) && (strArray.Length >= 6))
+                        if ((fields != null) && (fields.Length >= 6))
                         {
                             try
                             {
-                                PhysicalAddress address = PhysicalAddress.Parse(strArray[0]);
+                                PhysicalAddress address = PhysicalAddress.Parse(fields[0]);
                                 // Lines for other devices are skipped. Unparseable MACs throw and
                                 // are swallowed by the catch.
                                 if (!address.Equals(this.APIMac))
                                 {
                                     continue;
                                 }
-                                int num = int.Parse(strArray[1]);
-                                string str3 = strArray[2];
-                                int num2 = int.Parse(strArray[3]);
-                                string str4 = strArray[4];
-                                long num3 = long.Parse(strArray[5]);
-                                string str5 = strArray[6];
-                                string str6 = strArray[7];
-                                this.UIImageIndex = num2;
-                                this.UIDescription = str4;
-                                this.UILastSee = new DateTime(num3);
-                                this.UIDeviceType = (DCDeviceType)num;
-                                this.DeviceName = str3;
+                                int deviceType = int.Parse(fields[1]);
+                                string deviceName = fields[2];
+                                int imageIndex = int.Parse(fields[3]);
+                                string description = fields[4];
+                                long lastSeeTicks = long.Parse(fields[5]);
+                                string reserved1 = fields[6];
+                                string reserved2 = fields[7];
+                                this.UIImageIndex = imageIndex;
+                                this.UIDescription = description;
+                                this.UILastSee = new DateTime(lastSeeTicks);
+                                this.UIDeviceType = (DCDeviceType)deviceType;
+                                this.DeviceName = deviceName;
                                 // The file uses 14 fields. Shorter lines (8 to 13 fields) load
                                 // only the display data and leave the sync config at its defaults.
-                                if (strArray.Length >= 14)
+                                if (fields.Length >= 14)
                                 {
-                                    string str7 = strArray[8];
-                                    string str8 = strArray[9];
-                                    string str9 = strArray[10];
-                                    string str10 = strArray[11];
-                                    string str11 = strArray[12];
-                                    string str12 = strArray[13];
-                                    this.FileSyncCfg._localFolderToSyncWith = str7;
-                                    this.FileSyncCfg._remoteFolderForSync = str8;
+                                    string localFolder = fields[8];
+                                    string remoteFolder = fields[9];
+                                    string syncDirection = fields[10];
+                                    string autoSync = fields[11];
+                                    string excludeHiddenSystem = fields[12];
+                                    string excludeSubFolder = fields[13];
+                                    this.FileSyncCfg._localFolderToSyncWith = localFolder;
+                                    this.FileSyncCfg._remoteFolderForSync = remoteFolder;
                                     // Any text other than UpdateLocal or UpdateRemote, including
                                     // an empty field, maps to Fully.
-                                    if (str9.Equals(DCFileSycDirection.UpdateLocal.ToString()))
+                                    if (syncDirection.Equals(DCFileSycDirection.UpdateLocal.ToString()))
                                     {
                                         this.FileSyncCfg._folderSyncAction = DCFileSycDirection.UpdateLocal;
                                     }
-                                    else if (str9.Equals(DCFileSycDirection.UpdateRemote.ToString()))
+                                    else if (syncDirection.Equals(DCFileSycDirection.UpdateRemote.ToString()))
                                     {
                                         this.FileSyncCfg._folderSyncAction = DCFileSycDirection.UpdateRemote;
                                     }
@@ -400,9 +400,9 @@ namespace Pritebex.FolderSyncApp
                                     }
                                     // Flags are true only for the exact text "True", as written by
                                     // bool.ToString.
-                                    this.FileSyncCfg._autoSyncOnConnect = str10.Equals(bool.TrueString);
-                                    this.FileSyncCfg._excludeHiddenSystemFile = str11.Equals(bool.TrueString);
-                                    this.FileSyncCfg._excludeSubFolder = str12.Equals(bool.TrueString);
+                                    this.FileSyncCfg._autoSyncOnConnect = autoSync.Equals(bool.TrueString);
+                                    this.FileSyncCfg._excludeHiddenSystemFile = excludeHiddenSystem.Equals(bool.TrueString);
+                                    this.FileSyncCfg._excludeSubFolder = excludeSubFolder.Equals(bool.TrueString);
                                 }
                             }
                             catch
@@ -437,47 +437,47 @@ namespace Pritebex.FolderSyncApp
                 {
                     while (!reader.EndOfStream)
                     {
-                        string str2 = reader.ReadLine();
+                        string line = reader.ReadLine();
                         char[] separator = new char[] { ';' };
-                        string[] strArray = str2.Split(separator);
-                        if ((strArray != null) && (strArray.Length >= 6))
+                        string[] fields = line.Split(separator);
+                        if ((fields != null) && (fields.Length >= 6))
                         {
                             try
                             {
-                                PhysicalAddress address = PhysicalAddress.Parse(strArray[0]);
+                                PhysicalAddress address = PhysicalAddress.Parse(fields[0]);
                                 if (!address.Equals(pMac))
                                 {
                                     continue;
                                 }
-                                int num = int.Parse(strArray[1]);
-                                string str3 = strArray[2];
-                                int num2 = int.Parse(strArray[3]);
-                                string str4 = strArray[4];
-                                long num3 = long.Parse(strArray[5]);
-                                string str5 = strArray[6];
-                                string str6 = strArray[7];
+                                int deviceType = int.Parse(fields[1]);
+                                string deviceName = fields[2];
+                                int imageIndex = int.Parse(fields[3]);
+                                string description = fields[4];
+                                long lastSeeTicks = long.Parse(fields[5]);
+                                string reserved1 = fields[6];
+                                string reserved2 = fields[7];
                                 UIDCDevice device = new UIDCDevice();
                                 device.APIMac = address;
-                                device.UIImageIndex = num2;
-                                device.UIDescription = str4;
-                                device.UILastSee = new DateTime(num3);
-                                device.UIDeviceType = (DCDeviceType)num;
-                                device.DeviceName = str3;
-                                if (strArray.Length >= 14)
+                                device.UIImageIndex = imageIndex;
+                                device.UIDescription = description;
+                                device.UILastSee = new DateTime(lastSeeTicks);
+                                device.UIDeviceType = (DCDeviceType)deviceType;
+                                device.DeviceName = deviceName;
+                                if (fields.Length >= 14)
                                 {
-                                    string str7 = strArray[8];
-                                    string str8 = strArray[9];
-                                    string str9 = strArray[10];
-                                    string str10 = strArray[11];
-                                    string str11 = strArray[12];
-                                    string str12 = strArray[13];
-                                    device.FileSyncCfg._localFolderToSyncWith = str7;
-                                    device.FileSyncCfg._remoteFolderForSync = str8;
-                                    if (str9.Equals(DCFileSycDirection.UpdateLocal.ToString()))
+                                    string localFolder = fields[8];
+                                    string remoteFolder = fields[9];
+                                    string syncDirection = fields[10];
+                                    string autoSync = fields[11];
+                                    string excludeHiddenSystem = fields[12];
+                                    string excludeSubFolder = fields[13];
+                                    device.FileSyncCfg._localFolderToSyncWith = localFolder;
+                                    device.FileSyncCfg._remoteFolderForSync = remoteFolder;
+                                    if (syncDirection.Equals(DCFileSycDirection.UpdateLocal.ToString()))
                                     {
                                         device.FileSyncCfg._folderSyncAction = DCFileSycDirection.UpdateLocal;
                                     }
-                                    else if (str9.Equals(DCFileSycDirection.UpdateRemote.ToString()))
+                                    else if (syncDirection.Equals(DCFileSycDirection.UpdateRemote.ToString()))
                                     {
                                         device.FileSyncCfg._folderSyncAction = DCFileSycDirection.UpdateRemote;
                                     }
@@ -485,9 +485,9 @@ namespace Pritebex.FolderSyncApp
                                     {
                                         device.FileSyncCfg._folderSyncAction = DCFileSycDirection.Fully;
                                     }
-                                    device.FileSyncCfg._autoSyncOnConnect = str10.Equals(bool.TrueString);
-                                    device.FileSyncCfg._excludeHiddenSystemFile = str11.Equals(bool.TrueString);
-                                    device.FileSyncCfg._excludeSubFolder = str12.Equals(bool.TrueString);
+                                    device.FileSyncCfg._autoSyncOnConnect = autoSync.Equals(bool.TrueString);
+                                    device.FileSyncCfg._excludeHiddenSystemFile = excludeHiddenSystem.Equals(bool.TrueString);
+                                    device.FileSyncCfg._excludeSubFolder = excludeSubFolder.Equals(bool.TrueString);
                                 }
                                 return device;
                             }
@@ -522,46 +522,46 @@ namespace Pritebex.FolderSyncApp
                 {
                     while (!reader.EndOfStream)
                     {
-                        string str2 = reader.ReadLine();
+                        string line = reader.ReadLine();
                         char[] separator = new char[] { ';' };
-                        string[] strArray = str2.Split(separator);
-                        if ((strArray != null) && (strArray.Length >= 6))
+                        string[] fields = line.Split(separator);
+                        if ((fields != null) && (fields.Length >= 6))
                         {
                             try
                             {
-                                PhysicalAddress address = PhysicalAddress.Parse(strArray[0]);
-                                int num = int.Parse(strArray[1]);
-                                string str3 = strArray[2];
-                                int num2 = int.Parse(strArray[3]);
-                                string str4 = strArray[4];
-                                long num3 = long.Parse(strArray[5]);
-                                string str5 = strArray[6];
-                                string str6 = strArray[7];
+                                PhysicalAddress address = PhysicalAddress.Parse(fields[0]);
+                                int deviceType = int.Parse(fields[1]);
+                                string deviceName = fields[2];
+                                int imageIndex = int.Parse(fields[3]);
+                                string description = fields[4];
+                                long lastSeeTicks = long.Parse(fields[5]);
+                                string reserved1 = fields[6];
+                                string reserved2 = fields[7];
                                 UIDCDevice device = new UIDCDevice();
                                 device.APIMac = address;
-                                device.UIImageIndex = num2;
-                                device.UIDescription = str4;
-                                device.UILastSee = new DateTime(num3);
-                                device.UIDeviceType = (DCDeviceType)num;
-                                device.DeviceName = str3;
+                                device.UIImageIndex = imageIndex;
+                                device.UIDescription = description;
+                                device.UILastSee = new DateTime(lastSeeTicks);
+                                device.UIDeviceType = (DCDeviceType)deviceType;
+                                device.DeviceName = deviceName;
                                 // The device is added before the sync fields are parsed. A failure
                                 // there leaves an entry with display data only.
                                 hashtable.Add(address.ToString(), device);
-                                if (strArray.Length >= 14)
+                                if (fields.Length >= 14)
                                 {
-                                    string str7 = strArray[8];
-                                    string str8 = strArray[9];
-                                    string str9 = strArray[10];
-                                    string str10 = strArray[11];
-                                    string str11 = strArray[12];
-                                    string str12 = strArray[13];
-                                    device.FileSyncCfg._localFolderToSyncWith = str7;
-                                    device.FileSyncCfg._remoteFolderForSync = str8;
-                                    if (str9.Equals(DCFileSycDirection.UpdateLocal.ToString()))
+                                    string localFolder = fields[8];
+                                    string remoteFolder = fields[9];
+                                    string syncDirection = fields[10];
+                                    string autoSync = fields[11];
+                                    string excludeHiddenSystem = fields[12];
+                                    string excludeSubFolder = fields[13];
+                                    device.FileSyncCfg._localFolderToSyncWith = localFolder;
+                                    device.FileSyncCfg._remoteFolderForSync = remoteFolder;
+                                    if (syncDirection.Equals(DCFileSycDirection.UpdateLocal.ToString()))
                                     {
                                         device.FileSyncCfg._folderSyncAction = DCFileSycDirection.UpdateLocal;
                                     }
-                                    else if (str9.Equals(DCFileSycDirection.UpdateRemote.ToString()))
+                                    else if (syncDirection.Equals(DCFileSycDirection.UpdateRemote.ToString()))
                                     {
                                         device.FileSyncCfg._folderSyncAction = DCFileSycDirection.UpdateRemote;
                                     }
@@ -569,9 +569,9 @@ namespace Pritebex.FolderSyncApp
                                     {
                                         device.FileSyncCfg._folderSyncAction = DCFileSycDirection.Fully;
                                     }
-                                    device.FileSyncCfg._autoSyncOnConnect = str10.Equals(bool.TrueString);
-                                    device.FileSyncCfg._excludeHiddenSystemFile = str11.Equals(bool.TrueString);
-                                    device.FileSyncCfg._excludeSubFolder = str12.Equals(bool.TrueString);
+                                    device.FileSyncCfg._autoSyncOnConnect = autoSync.Equals(bool.TrueString);
+                                    device.FileSyncCfg._excludeHiddenSystemFile = excludeHiddenSystem.Equals(bool.TrueString);
+                                    device.FileSyncCfg._excludeSubFolder = excludeSubFolder.Equals(bool.TrueString);
                                 }
                             }
                             catch
@@ -604,29 +604,29 @@ namespace Pritebex.FolderSyncApp
             try
             {
                 StreamReader reader = null;
-                bool flag = false;
+                bool found = false;
                 StreamWriter writer = new StreamWriter(path);
                 if (File.Exists(folderPath))
                 {
                     reader = new StreamReader(folderPath);
                     while (!reader.EndOfStream)
                     {
-                        string str = reader.ReadLine();
+                        string line = reader.ReadLine();
                         char[] separator = new char[] { ';' };
-                        string[] strArray = str.Split(separator);
+                        string[] fields = line.Split(separator);
                         // Lines with fewer than 6 fields, and lines whose MAC fails to parse, are
                         // not copied. Saving drops them from the file.
-                        if ((strArray != null) && (strArray.Length >= 6))
+                        if ((fields != null) && (fields.Length >= 6))
                         {
                             try
                             {
-                                PhysicalAddress address = PhysicalAddress.Parse(strArray[0]);
+                                PhysicalAddress address = PhysicalAddress.Parse(fields[0]);
                                 if (address.Equals(this.APIMac))
                                 {
-                                    str = BuildDevString(this);
-                                    flag = true;
+                                    line = BuildDevString(this);
+                                    found = true;
                                 }
-                                writer.WriteLine(str);
+                                writer.WriteLine(line);
                             }
                             catch
                             {
@@ -635,10 +635,9 @@ namespace Pritebex.FolderSyncApp
                     }
                     reader.Close();
                 }
-                if (!flag)
+                if (!found)
                 {
-                    string str2 = BuildDevString(this);
-                    writer.WriteLine(str2);
+                    writer.WriteLine(BuildDevString(this));
                 }
                 writer.Close();
                 // The original file is deleted only once the temp file is complete, and before the
@@ -679,9 +678,9 @@ namespace Pritebex.FolderSyncApp
                     StreamWriter writer = new StreamWriter(folderPath);
                     if (writer != null)
                     {
-                        foreach (string str2 in lines)
+                        foreach (string line in lines)
                         {
-                            writer.WriteLine(str2);
+                            writer.WriteLine(line);
                         }
                         writer.Close();
                     }
