@@ -3,7 +3,7 @@ using Microsoft.Synchronization;
 
 namespace Pritebex.FolderSyncApp
 {
-    public delegate void ExpendControl(Boolean flag);
+    public delegate void ExpendControl(Boolean expanded);
     public delegate void DataModified();
     public delegate void SyncStateChange(FileSyncOperation status, Boolean mainStatus, String msg);
     public delegate void SyncReport(SyncOperationStatistics stats);

@@ -152,7 +152,7 @@ namespace Pritebex.FolderSyncApp
                 }
                 else
                 {
-                    _filter.AttributeExcludeMask &= (FileAttributes)((int)(~(int)(FileAttributes.Hidden)));
+                    _filter.AttributeExcludeMask &= ~FileAttributes.Hidden;
                 }
             }
         }
@@ -166,7 +166,7 @@ namespace Pritebex.FolderSyncApp
                 }
                 else
                 {
-                    _filter.AttributeExcludeMask &= (FileAttributes)((int)(~(int)(FileAttributes.System)));
+                    _filter.AttributeExcludeMask &= ~FileAttributes.System;
                 }
             }
         }
@@ -238,15 +238,15 @@ namespace Pritebex.FolderSyncApp
 
                 string localHost = _device.FileSyncCfg._localFolderToSyncWith;
                 string remoteHost = @"\\" + _device.DeviceName + @"\" + _device.FileSyncCfg._remoteFolderForSync + @"\";
-                string reason;
+                string foundRemotePath;
                 if (!Directory.Exists(localHost))
                 {
                     UpdateStatus(FileSyncOperation.Failed, true, ConnMgrResource.strErrLocalFolderNotAccess);
                     _syncStatus.SaveAll(ConnMgrResource.strFailed + ":" + ConnMgrResource.strErrLocalFolderNotAccess);
                     return;
                 }
-                reason = "";
-                if (!Tools.IsRemoteDirExists(_device.APIName, _device.APIIpAddress, _device.APIMac, _device.FileSyncCfg._remoteFolderForSync, out reason))
+                foundRemotePath = "";
+                if (!Tools.IsRemoteDirExists(_device.APIName, _device.APIIpAddress, _device.APIMac, _device.FileSyncCfg._remoteFolderForSync, out foundRemotePath))
                 {
                     UpdateStatus(FileSyncOperation.Failed, true, ConnMgrResource.strErrRemoteFolderNotAccessable);
                     _syncStatus.SaveAll(ConnMgrResource.strFailed + ":" + ConnMgrResource.strErrRemoteFolderNotAccessable);

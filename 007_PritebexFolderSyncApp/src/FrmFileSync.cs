@@ -296,11 +296,11 @@ namespace Pritebex.FolderSyncApp
 
 			// For example, device name DEV1 and remote folder Share give the share root \\DEV1\
 			// and the path \\DEV1\Share.
-			string mac = @"\\" + _device.DeviceName + @"\";
-			string remotePath = mac + _device.FileSyncCfg._remoteFolderForSync;
+			string root = @"\\" + _device.DeviceName + @"\";
+			string remotePath = root + _device.FileSyncCfg._remoteFolderForSync;
 			// When pre-connecting fails, the method returns without starting the engine and
 			// without showing an error here.
-			if (!DCFileSyncEngine.PreConnect(mac, remotePath))
+			if (!DCFileSyncEngine.PreConnect(root, remotePath))
 			{
 				return;
 			}

@@ -26,8 +26,7 @@ namespace Pritebex.FolderSyncApp
             {
                 if (GetComputerName(pBuffer, &nSize))
                 {
-                    Encoding aSCII = Encoding.ASCII;
-                    str = aSCII.GetString(lpBuffer, 0, (int)nSize);
+                    str = Encoding.ASCII.GetString(lpBuffer, 0, (int)nSize);
                 }
             }
             return str;
@@ -42,10 +41,10 @@ namespace Pritebex.FolderSyncApp
         public static string GetHomeDirectory()
         {
             string folderPath = "";
-            string environmentVariable = "";
+            string documentsPath = "";
             try
             {
-                environmentVariable = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 string homeDrive = Environment.GetEnvironmentVariable("HOMEDRIVE");
                 folderPath = Environment.GetEnvironmentVariable("HOMEPATH");
                 folderPath = homeDrive + folderPath;
@@ -55,11 +54,11 @@ namespace Pritebex.FolderSyncApp
             }
             // If the environment variables are missing, the concatenation is empty and this check
             // fails, so the Documents path wins.
-            if ((folderPath != null) && (folderPath != "") && environmentVariable.StartsWith(folderPath))
+            if ((folderPath != null) && (folderPath != "") && documentsPath.StartsWith(folderPath))
             {
                 return folderPath;
             }
-            return environmentVariable;
+            return documentsPath;
         }
 
         public static string GetStringIpAddress(IPAddress addr)
@@ -82,8 +81,7 @@ namespace Pritebex.FolderSyncApp
 
         public static string GetStringMacAddress(PhysicalAddress addr)
         {
-            byte[] addressBytes = addr.GetAddressBytes();
-            return GetStringMacAddress(addressBytes);
+            return GetStringMacAddress(addr.GetAddressBytes());
         }
 
         /// <summary>
@@ -95,12 +93,12 @@ namespace Pritebex.FolderSyncApp
             string str = "";
             for (int i = 0; i < mac.Length; i++)
             {
-                string str2 = $"{mac[i]:x2}";
+                string hexPair = $"{mac[i]:x2}";
                 if (str != "")
                 {
                     str = str + ":";
                 }
-                str = str + str2;
+                str = str + hexPair;
             }
             return str.ToUpper();
         }
