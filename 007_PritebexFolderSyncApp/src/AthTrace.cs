@@ -128,7 +128,7 @@ namespace Pritebex.FolderSyncApp
 				msg = AddMsgInfo(msg);
 				if (_traceSource != null)
 				{
-					_traceSource.TraceEvent(TraceEventType.Error, 16384, msg);
+					_traceSource.TraceEvent(TraceEventType.Error, (int)LogCategory.Repairable, msg);
 				}
 			}
 			catch
@@ -173,7 +173,7 @@ namespace Pritebex.FolderSyncApp
 				msg = AddMsgInfo(msg);
 				if (_traceSource != null)
 				{
-					_traceSource.TraceEvent(TraceEventType.Warning, 8192, msg);
+					_traceSource.TraceEvent(TraceEventType.Warning, (int)LogCategory.AutoRecover, msg);
 				}
 			}
 			catch
