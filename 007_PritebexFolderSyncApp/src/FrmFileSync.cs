@@ -344,8 +344,7 @@ namespace Pritebex.FolderSyncApp
 			_eng.SyncOperationStatisticsLocalHandler = this.OnSyncOperationStatisticsLocal;
 			_eng.SyncOperationStatisticsRemoteHandler = this.OnSyncOperationStatisticsRemote;
 
-			SyncRunTimedata rtd = _eng.Status.GetRuntimeData;
-			this.userControlSynResult1.LoadData(rtd);
+			this.userControlSynResult1.LoadData(_eng.Status.GetRuntimeData);
 
 			//set focus to header
 			this.userControlSyncHeader1.SetInitialFocus();
