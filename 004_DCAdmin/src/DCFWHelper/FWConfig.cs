@@ -101,9 +101,9 @@ namespace DCFWHelper
                 }
             }
 
-            string v = DCRegHelper.GetInstallPath() + mainApplnName;
+            string applicationPath = DCRegHelper.GetInstallPath() + mainApplnName;
 
-            AddRule(httpRuleStr, httpRuleDescStr, v, (int)NetFwTypeLib.NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP, httpPort.ToString());
+            AddRule(httpRuleStr, httpRuleDescStr, applicationPath, (int)NetFwTypeLib.NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP, httpPort.ToString());
         }
 
         /// <summary>
@@ -114,9 +114,9 @@ namespace DCFWHelper
         {
             if (!CheckIfRuleExists(dhcpDnsRuleStr))
             {
-                string v = DCRegHelper.GetInstallPath() + dhcpApplnName;
+                string applicationPath = DCRegHelper.GetInstallPath() + dhcpApplnName;
 
-                AddRule(dhcpDnsRuleStr, dhcpDnsDescStr, v, (int)NetFwTypeLib.NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP, "53,67");
+                AddRule(dhcpDnsRuleStr, dhcpDnsDescStr, applicationPath, (int)NetFwTypeLib.NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP, "53,67");
             }
         }
         
@@ -174,33 +174,33 @@ namespace DCFWHelper
         // funcition helps in adding FW rule
         void AddRule(string ruleName, string ruleDesc, string applnName, int protocol, string localPorts)
         {
-            NetFwTypeLib.INetFwRule udpFWRule = null;
+            NetFwTypeLib.INetFwRule fwRule = null;
 
-            udpFWRule = (NetFwTypeLib.INetFwRule)Activator.CreateInstance(typeFWRule);
+            fwRule = (NetFwTypeLib.INetFwRule)Activator.CreateInstance(typeFWRule);
 
-            if (udpFWRule != null)
+            if (fwRule != null)
             {
-                udpFWRule.Name = ruleName;
-                udpFWRule.Description = ruleDesc;
-                udpFWRule.ApplicationName = applnName;
+                fwRule.Name = ruleName;
+                fwRule.Description = ruleDesc;
+                fwRule.ApplicationName = applnName;
                 
-                udpFWRule.Protocol = protocol;
-                udpFWRule.LocalPorts = localPorts;
-                udpFWRule.Grouping = ruleGrouping;
+                fwRule.Protocol = protocol;
+                fwRule.LocalPorts = localPorts;
+                fwRule.Grouping = ruleGrouping;
                 
                 //apply rule to current profiles
-                udpFWRule.Profiles = CurrentProfilesBitMask;
+                fwRule.Profiles = CurrentProfilesBitMask;
 
-                udpFWRule.Action = NetFwTypeLib.NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
-                udpFWRule.Enabled = true;
+                fwRule.Action = NetFwTypeLib.NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
+                fwRule.Enabled = true;
 
-                udpFWRule.InterfaceTypes = "Wireless";
+                fwRule.InterfaceTypes = "Wireless";
 
                 if (fwPolicy2 != null)
                 {
                     try
                     {
-                        fwPolicy2.Rules.Add(udpFWRule);
+                        fwPolicy2.Rules.Add(fwRule);
                     }
                     catch
                     {
@@ -244,9 +244,9 @@ namespace DCFWHelper
             {
                 if (fwPolicy2 != null)
                 {
-                    string v = System.Environment.GetFolderPath(Environment.SpecialFolder.System);
-                    v = "@" + v + firewallDll + firewallDllStringId;
-                    return fwPolicy2.IsRuleGroupEnabled(CurrentProfilesBitMask, v);
+                    string ruleGroup = System.Environment.GetFolderPath(Environment.SpecialFolder.System);
+                    ruleGroup = "@" + ruleGroup + firewallDll + firewallDllStringId;
+                    return fwPolicy2.IsRuleGroupEnabled(CurrentProfilesBitMask, ruleGroup);
                 }
             }
             catch
@@ -266,9 +266,9 @@ namespace DCFWHelper
             {
                 if (fwPolicy2 != null)
                 {
-                    string v = System.Environment.GetFolderPath(Environment.SpecialFolder.System);
-                    v = "@"+v + firewallDll+firewallDllStringId;
-                    fwPolicy2.EnableRuleGroup(CurrentProfilesBitMask, v, enable);
+                    string ruleGroup = System.Environment.GetFolderPath(Environment.SpecialFolder.System);
+                    ruleGroup = "@"+ruleGroup + firewallDll+firewallDllStringId;
+                    fwPolicy2.EnableRuleGroup(CurrentProfilesBitMask, ruleGroup, enable);
                     return true;
                 }
             }
