@@ -219,8 +219,8 @@ namespace DCAdmin
         /// </summary>
         static private void WaitForProcessExit(string processName)
         {
-            Process[] p = Process.GetProcessesByName(processName);
-            foreach (Process proc in p)
+            Process[] processes = Process.GetProcessesByName(processName);
+            foreach (Process proc in processes)
             {
                 // Polled: Mono's WaitForExit returns at once for a process it did not start.
                 for (int waited = 0; waited < 5000 && !proc.HasExited; waited += 100)
@@ -240,13 +240,13 @@ namespace DCAdmin
         /// </summary>
         static private void ShutdownProcess(string name)
         {
-            Process[] pArray = Process.GetProcessesByName(name);
+            Process[] processes = Process.GetProcessesByName(name);
             int processId;
-            foreach (Process process in pArray)
+            foreach (Process process in processes)
             {
                 processId = process.Id;
-                WinAPIHelper wah = new WinAPIHelper();
-                WinAPIHelper.EnumWindows(new WinAPIHelper.EnumWindowsProc(wah.WindowEnum), processId);
+                WinAPIHelper windowHelper = new WinAPIHelper();
+                WinAPIHelper.EnumWindows(new WinAPIHelper.EnumWindowsProc(windowHelper.WindowEnum), processId);
                 break;
             }
         }
@@ -375,15 +375,15 @@ namespace DCAdmin
                     // S-1-1-0 is the well-known Everyone SID; its account name is looked up rather
                     // than written literally because account names are localized.
                     SecurityIdentifier sid = new SecurityIdentifier("S-1-1-0");
-                    NTAccount nt = (NTAccount)sid.Translate(typeof(NTAccount));
-                    string nt1 = nt.ToString();
+                    NTAccount everyone = (NTAccount)sid.Translate(typeof(NTAccount));
+                    string everyoneName = everyone.ToString();
 
                     byte[] sidArray = new byte[sid.BinaryLength];
 
                     sid.GetBinaryForm(sidArray, 0);
 
                     ManagementClass trustee = new ManagementClass(new ManagementPath("Win32_Trustee"), null);
-                    trustee["Name"] = nt1;
+                    trustee["Name"] = everyoneName;
                     trustee["SID"] = sidArray;
 
                     // A single allow ACE (AceType 0) for that trustee makes up the whole DACL.
@@ -409,8 +409,8 @@ namespace DCAdmin
                         _traceSource.TraceInformation("Unsharing the folder");
                         // Backslashes and single quotes in the share name are escaped so the WMI
                         // object path stays well formed.
-                        ManagementObject shr = new ManagementObject(String.Format("\\\\.\\root\\cimv2:Win32_Share.Name='{0}'", shareName.Replace("\\", "\\\\").Replace("'", "\\'")));
-                        wmiObj = shr.InvokeMethod("delete", null, null);
+                        ManagementObject share = new ManagementObject(String.Format("\\\\.\\root\\cimv2:Win32_Share.Name='{0}'", shareName.Replace("\\", "\\\\").Replace("'", "\\'")));
+                        wmiObj = share.InvokeMethod("delete", null, null);
                     }
                 }
 

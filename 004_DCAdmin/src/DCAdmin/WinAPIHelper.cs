@@ -27,11 +27,11 @@ namespace DCAdmin
         /// that window handles the message. Returning 1 keeps the enumeration going, so all of the
         /// process's windows are reached.
         /// </summary>
-        public int WindowEnum(IntPtr hwnd, int PID)
+        public int WindowEnum(IntPtr hwnd, int processId)
         {
-            uint pid = 0;
-            GetWindowThreadProcessId(hwnd, out pid);
-            if (pid == PID)
+            uint windowProcessId = 0;
+            GetWindowThreadProcessId(hwnd, out windowProcessId);
+            if (windowProcessId == processId)
             {
                 SendMessage((int)hwnd, WM_CLOSE, 0, 0);
             }
