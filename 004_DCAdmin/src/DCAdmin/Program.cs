@@ -115,7 +115,7 @@ namespace DCAdmin
 											}
 											catch(Exception e)
 											{
-                                                _traceSource.TraceEvent(TraceEventType.Error, 0, "Exception while trying to remove firewall rules excepDesc = " + e.Message.ToString());
+                                                _traceSource.TraceEvent(TraceEventType.Error, 0, "Exception while trying to remove firewall rules excepDesc = " + e.Message);
 											}
 											// Removal doesn't count as a change, so a following
 											// unknown word still raises the invalid-arguments
@@ -129,7 +129,7 @@ namespace DCAdmin
 									}
 									catch (Exception e)
 									{
-										_traceSource.TraceEvent(TraceEventType.Error, 0, "exception occurred while iterating exceptionDesc = " + e.Message.ToString());
+										_traceSource.TraceEvent(TraceEventType.Error, 0, "exception occurred while iterating exceptionDesc = " + e.Message);
 									}
 								}
 								continue;
@@ -147,7 +147,7 @@ namespace DCAdmin
                             }
                             catch (Exception e)
                             {
-                                _traceSource.TraceEvent(TraceEventType.Error, 0, "exception in ShutdownUI, excepDesc = " + e.Message.ToString());
+                                _traceSource.TraceEvent(TraceEventType.Error, 0, "exception in ShutdownUI, excepDesc = " + e.Message);
                             }
                             continue;
 						case "-fps": //file and printing sharing enable/disable
@@ -325,9 +325,8 @@ namespace DCAdmin
             try
             {
                 FileInfo fi = new FileInfo(logFileName);
-                long len = fi.Length;
 
-                if (len >= maxlogFileSize)
+                if (fi.Length >= maxlogFileSize)
                 {
                     fi.MoveTo(BackFileName());
                 }
@@ -343,9 +342,7 @@ namespace DCAdmin
         /// </summary>
         private static string BackFileName()
         {
-            DateTime dt = DateTime.Now;
-            string dt1 = dt.ToString("yy-MM-dd-HH-mm");
-            return logFileName + "." + dt1;
+            return logFileName + "." + DateTime.Now.ToString("yy-MM-dd-HH-mm");
         }
 
 		/// <summary>
