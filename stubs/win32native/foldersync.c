@@ -1,5 +1,5 @@
 /*
- * Stand-ins for the Windows calls FolderSyncApp (007) makes that Mono lacks.
+ * Stand-ins for the Windows calls FolderSyncApp makes that Mono lacks.
  * GetComputerName (kernel32): this machine's host name.
  * WNetAddConnection2 (mpr.dll), used by ConnectFolder. There is no SMB host here: under MONO_IOMAP=all the program reaches \\NAME\share\sub as
  * the local path /NAME/share/sub, so "connecting" succeeds when that folder exists.

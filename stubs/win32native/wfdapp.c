@@ -1,5 +1,5 @@
 /*
- * Stand-in for the user32 and kernel32 calls that WiFiDirectApplication (009) makes to talk to
+ * Stand-in for the user32 and kernel32 calls that WiFiDirectApplication makes to talk to
  * its UI program, which Mono has no entry for: FindWindow/PostMessage and the named file mapping
  * and mutex behind CShareMemoryManager.
  * - The top-level windows that exist are the titles listed in WIN32NATIVE_WINDOWS (separated by

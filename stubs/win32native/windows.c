@@ -1,5 +1,5 @@
 /*
- * Stand-in for the user32 window calls that DCAdmin's -shutdownui (004's WinAPIHelper) makes,
+ * Stand-in for the user32 window calls that DCAdmin's -shutdownui (its WinAPIHelper) makes,
  * which Mono has no entry for. Plain model: every process of this machine has one top-level
  * window, whose handle is its process id.
  * - EnumWindows walks the processes under /proc and calls the callback once for each until it

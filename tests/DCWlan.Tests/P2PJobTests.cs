@@ -104,7 +104,7 @@ public class AdapterAndProfileJobTests
         Assert.Null(r.wlan.GetFirstHostProfile());
         Assert.Throws<DCException>(() => r.wlan.DeleteProfile("Host1"));
 
-        // without a profile name, as 008 and 009 save their default: what reads back replaces it
+        // without a profile name, as P2PUIMain and WiFiDirectApplication save their default: what reads back replaces it
         r.wlan.CreateProfile(new DCHostProfile { ssid = "OldHost" });
         back = r.wlan.GetFirstHostProfile();
         back.ssid = "NewHost";

@@ -88,11 +88,11 @@ namespace FileSharingWebSite.Tests
         {
             for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
             {
-                string s = Path.Combine(d.FullName, "006_FileSharingWebSite");
+                string s = Path.Combine(d.FullName, "FileSharingWebSite");
                 if (File.Exists(Path.Combine(s, "start-site.sh")))
                     return s;
             }
-            throw new DirectoryNotFoundException("006_FileSharingWebSite");
+            throw new DirectoryNotFoundException("FileSharingWebSite");
         }
 
         public HttpResponseMessage Send(HttpRequestMessage req, string userAgent = Desktop)

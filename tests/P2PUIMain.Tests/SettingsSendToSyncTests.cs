@@ -139,7 +139,7 @@ namespace P2PUIMain.Tests
             Assert.True(FileSyncGlobalManager.Instance.OpenFileSyncWindow(dev));
             string[] args = WaitForArgs("0A1B2C3D4E5F");
 
-            // as 007's Program.Main reads them; the window the user opens is not silent
+            // as FolderSyncApp's Program.Main reads them; the window the user opens is not silent
             Assert.Equal(5, args.Length);
             Assert.False(bool.Parse(args[0]));
             Assert.Equal(dev.macAddress, PhysicalAddress.Parse(args[1]));
