@@ -14,7 +14,7 @@ namespace WiFiDirectApplication
             string strProcessorID = "";
             strProcessorID = GetProcessorID();
 
-            int iCounter = 13;
+            int iSubnetOctet = 13;
             if(strProcessorID != null && strProcessorID.Length > 0)
             {
                 if ( strProcessorID.Length % 2 != 0)
@@ -22,16 +22,16 @@ namespace WiFiDirectApplication
                     strProcessorID = strProcessorID.Remove(0, 1);
                 }
 
-                iCounter = 0;
+                iSubnetOctet = 0;
                 for (int i = 0; i < strProcessorID.Length / 2; i++)
                 {
-                    string strTempString = strProcessorID.Substring(i * 2, 2);
-                    iCounter += Int32.Parse(strTempString, System.Globalization.NumberStyles.HexNumber);
+                    string strHexPair = strProcessorID.Substring(i * 2, 2);
+                    iSubnetOctet += Int32.Parse(strHexPair, System.Globalization.NumberStyles.HexNumber);
                 }
             }
 
-            iCounter %= 256;
-            string strSubNet = "192.168." + iCounter + ".1";
+            iSubnetOctet %= 256;
+            string strSubNet = "192.168." + iSubnetOctet + ".1";
             return IPAddress.Parse(strSubNet);
         }
 
@@ -43,11 +43,11 @@ namespace WiFiDirectApplication
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(strQuery))
             using (ManagementObjectCollection outData = searcher.Get())
             {
-                foreach( ManagementObject vBObject in outData)
+                foreach( ManagementObject processor in outData)
                 {
-                    using (vBObject)
+                    using (processor)
                     {
-                        strID = (string)vBObject["ProcessorId"];
+                        strID = (string)processor["ProcessorId"];
                     }
                 }
             }

@@ -525,11 +525,11 @@ namespace WiFiDirectApplication
 
                         // An unknown peer address gives an empty name. The empty name is still
                         // written to the registry and the join prompt is still posted.
-                        DCP2PDevice tempDevice = m_p2pInf.GetPeerInfo(m_P2PConnectionRequest.deviceAddr);
+                        DCP2PDevice peerDevice = m_p2pInf.GetPeerInfo(m_P2PConnectionRequest.deviceAddr);
                        
-                        if ( null != tempDevice )
+                        if ( null != peerDevice )
                         {
-                            m_strRequestConnDevName = tempDevice.name;
+                            m_strRequestConnDevName = peerDevice.name;
                         }
                         else
                         {
@@ -565,11 +565,11 @@ namespace WiFiDirectApplication
                         // The request guard stays set until a later connect result clears it.
                         try
                         {
-                            DCP2PDevice tempDevice = m_p2pInf.GetPeerInfo(m_P2PConnectionRequest.deviceAddr);
+                            DCP2PDevice peerDevice = m_p2pInf.GetPeerInfo(m_P2PConnectionRequest.deviceAddr);
 
-                            if ( null != tempDevice )
+                            if ( null != peerDevice )
                             {
-                                m_strRequestConnDevName = tempDevice.name;
+                                m_strRequestConnDevName = peerDevice.name;
                             }
                             else
                             {
@@ -1059,7 +1059,7 @@ namespace WiFiDirectApplication
         }
 
         /// <summary>
-        /// UpdateP2PConfig(DCP2PConf p2pConf)
+        /// UpdateP2PConfig(DCP2PConfig p2pConfig)
         /// 
         /// This function used to update the P2P configuration on adapter
         /// </summary>
@@ -1566,7 +1566,7 @@ namespace WiFiDirectApplication
         /// </summary>
         public  void WSCIEConnectFunc()
         {
-            bool   bLocalFindP2PFlag = false;
+            bool   bJoinedGroupOwner = false;
 
             // This throws if m_p2pInf is null while the peer list has not been cached.
             if ( null == m_P2PPeers )
@@ -1586,7 +1586,7 @@ namespace WiFiDirectApplication
                         // BRAVIA device.
                         if ( CheckDeviceGO( p2pDevice.name ) && null != m_p2pInf )
                         {
-                            bLocalFindP2PFlag = true;
+                            bJoinedGroupOwner = true;
 
                             m_p2pInf.JoinPeerGroup(p2pDevice);     
                             break;
@@ -1599,7 +1599,7 @@ namespace WiFiDirectApplication
             // A search that finds no BRAVIA group owner ends the NFC attempt at once. Because this
             // runs on every device-found event, the first peer that is not a TV already ends the
             // attempt.
-            if ( !bLocalFindP2PFlag && null != m_clMessageManager && null != m_clRegisterManager )
+            if ( !bJoinedGroupOwner && null != m_clMessageManager && null != m_clRegisterManager )
             {
                 m_clMessageManager.PostMessageToLogWindow( WM_WFD_WSCIE_CONNECT_FAILED );
                 m_clRegisterManager.SetWSCIEConnectStatus( RegisterConstant.CONNECT_FAILED );

@@ -28,7 +28,7 @@ namespace WiFiDirectApplication
         private const int ERROR_INVALID_HANDLE = 6;
 
         private IntPtr m_pSharedMemoryFile = IntPtr.Zero;
-        private IntPtr m_pDataRet = IntPtr.Zero;
+        private IntPtr m_pMappedView = IntPtr.Zero;
         private bool m_bInitShareMem = false;        
         private int m_iMemSize;
         private IntPtr m_hMutex = IntPtr.Zero;
@@ -98,10 +98,10 @@ namespace WiFiDirectApplication
             }
             if (m_pSharedMemoryFile != IntPtr.Zero)
             {
-                m_pDataRet = MapViewOfFile(m_pSharedMemoryFile, FILE_MAP_WRITE, 0, 0,(UIntPtr)(uint)lngSize);//read and write to share memory
+                m_pMappedView = MapViewOfFile(m_pSharedMemoryFile, FILE_MAP_WRITE, 0, 0,(UIntPtr)(uint)lngSize);//read and write to share memory
                 m_iMemSize = lngSize;
 
-                if (m_pDataRet == IntPtr.Zero)
+                if (m_pMappedView == IntPtr.Zero)
                 {
                     CloseHandle(m_pSharedMemoryFile);
                 }				
@@ -119,7 +119,7 @@ namespace WiFiDirectApplication
             bool bRet = false;
             if (m_bInitShareMem == true)
             {
-                bRet = UnmapViewOfFile(m_pDataRet);
+                bRet = UnmapViewOfFile(m_pMappedView);
                 CloseHandle(m_pSharedMemoryFile);
 
                 CloseHandle(m_hMutex);
@@ -134,7 +134,7 @@ namespace WiFiDirectApplication
             if (WAIT_OBJECT_0 == dwWaitResult)
             {
                 Byte[] buffer = (new UnicodeEncoding()).GetBytes(strDeviceName + "\0");//将字符串进行UCS编码分解为字节array
-                Marshal.Copy(buffer, 0, m_pDataRet, buffer.Length);
+                Marshal.Copy(buffer, 0, m_pMappedView, buffer.Length);
                 ReleaseMutex(m_hMutex);
             }                       
         }
@@ -142,7 +142,7 @@ namespace WiFiDirectApplication
         public void ClearShareMemory()
         {
             Byte[] ret = new Byte[m_iMemSize];
-            Marshal.Copy(ret, 0, m_pDataRet, m_iMemSize);
+            Marshal.Copy(ret, 0, m_pMappedView, m_iMemSize);
         }
 
         public bool OpenMemory()
@@ -163,9 +163,9 @@ namespace WiFiDirectApplication
             string strRet = "";
             byte[] ret = new byte[m_iMemSize];
 
-            if (m_bInitShareMem == true && m_pDataRet != IntPtr.Zero)
+            if (m_bInitShareMem == true && m_pMappedView != IntPtr.Zero)
             {
-                Marshal.Copy(m_pDataRet, ret, 0, m_iMemSize);
+                Marshal.Copy(m_pMappedView, ret, 0, m_iMemSize);
                 strRet = new UnicodeEncoding().GetString(ret);
                 int iEndPos = strRet.IndexOf("\0", 0);
                 strRet = strRet.Substring(0, iEndPos);

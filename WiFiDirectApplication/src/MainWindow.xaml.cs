@@ -71,10 +71,10 @@ namespace WiFiDirectApplication
         public MainWindow()
         {
             //one instance principle
-            bool bAppIsUncaught;
+            bool bIsFirstInstance;
             String strMutexName = "WiFiDirectApplication";
-            m_InstallMutex = new Mutex(true, strMutexName, out bAppIsUncaught);
-            if (!bAppIsUncaught)//application has lunched as a process except current one
+            m_InstallMutex = new Mutex(true, strMutexName, out bIsFirstInstance);
+            if (!bIsFirstInstance)//application has lunched as a process except current one
             {
                 App.Current.Shutdown();
             }
@@ -546,11 +546,11 @@ namespace WiFiDirectApplication
         /// <summary>
         /// access for applicaiton to call 
         /// </summary>
-        private void SetForSTARequestStatus(bool bRet)
+        private void SetForSTARequestStatus(bool bSTARequestStatus)
         {
             if (m_clPritebexWLANController != null)
             {
-                m_clPritebexWLANController.SetSTARequestStatus(bRet);
+                m_clPritebexWLANController.SetSTARequestStatus(bSTARequestStatus);
             }
         }
 
