@@ -491,12 +491,12 @@ namespace Pritebex.FolderSyncApp
         {
             if (SessionProcessChangeHandler != null)
             {
-                int newBase = (int)args.CompletedWork;
-                int totalBase = (int)args.TotalWork;
+                int progress = (int)args.CompletedWork;
+                int totalWork = (int)args.TotalWork;
 
-                newBase = _syncStatus.GetCurrent(newBase, totalBase);
+                progress = _syncStatus.GetCurrent(progress, totalWork);
 
-                SessionProcessChangeHandler(newBase);
+                SessionProcessChangeHandler(progress);
             }
         }
         private void CallSessionProcessUpdate(int cBase, int secPercent)

@@ -596,16 +596,16 @@ namespace Pritebex.FolderSyncApp
             {
                 Directory.CreateDirectory(folderPath);
             }
-            string path = folderPath + @"dcDeviceSyncSettings.temp.txt";
+            string tempPath = folderPath + @"dcDeviceSyncSettings.temp.txt";
             folderPath = folderPath + @"dcDeviceSyncSettings.txt";
             // Any leftover temp file from an earlier attempt is removed first, because
             // StreamWriter would otherwise overwrite it.
-            File.Delete(path);
+            File.Delete(tempPath);
             try
             {
                 StreamReader reader = null;
                 bool found = false;
-                StreamWriter writer = new StreamWriter(path);
+                StreamWriter writer = new StreamWriter(tempPath);
                 if (File.Exists(folderPath))
                 {
                     reader = new StreamReader(folderPath);
@@ -644,7 +644,7 @@ namespace Pritebex.FolderSyncApp
                 // move because File.Move fails if the destination exists. A failure between the two
                 // steps leaves only the temp file.
                 File.Delete(folderPath);
-                File.Move(path, folderPath);
+                File.Move(tempPath, folderPath);
             }
             catch
             {

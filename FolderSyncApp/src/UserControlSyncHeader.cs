@@ -202,7 +202,7 @@ namespace Pritebex.FolderSyncApp
             // The same root with the short name in place of the full name, for example \\PC2\
             // becoming \\pc2\ when the short name is pc2, so a folder chosen under either form is
             // accepted.
-            String unqSharedPath = _remoteRoot.Replace(_device.DeviceName, _device.DeviceShortName);
+            String shortNameRoot = _remoteRoot.Replace(_device.DeviceName, _device.DeviceShortName);
 
             // Do pre-connect to allow user enter user name and password;
             if (lblRemoteFolder.Text != "" && !DCFileSyncEngine.PreConnect(_remoteRoot, path))
@@ -217,7 +217,7 @@ namespace Pritebex.FolderSyncApp
             DialogResult res = folderDlg.ShowDialog();
             if (res == DialogResult.OK)
             {
-                String retPath = "";
+                String relativePath = "";
 
                 string selPath = folderDlg.SelectedPath;
                 selPath.Replace('/', '\\');
@@ -227,11 +227,11 @@ namespace Pritebex.FolderSyncApp
                     if (selPath.StartsWith(_remoteRoot))
                     {
                         // Removes the root to keep the relative part: \\PC2\Docs\A becomes Docs\A.
-                        retPath = selPath.Replace(_remoteRoot, "");
+                        relativePath = selPath.Replace(_remoteRoot, "");
                     }
-                    else if (selPath.StartsWith(unqSharedPath))
+                    else if (selPath.StartsWith(shortNameRoot))
                     {
-                        retPath = selPath.Replace(unqSharedPath, "");
+                        relativePath = selPath.Replace(shortNameRoot, "");
                     }
                     else
                     {
@@ -241,10 +241,10 @@ namespace Pritebex.FolderSyncApp
 
                 // An empty result leaves the stored folder unchanged. This happens when the share
                 // root itself or a folder outside the device is chosen.
-                if (retPath != "" && this.lblRemoteFolder.Text != retPath)
+                if (relativePath != "" && this.lblRemoteFolder.Text != relativePath)
                 {
-                    this.lblRemoteFolder.Text = retPath;
-                    _device.FileSyncCfg._remoteFolderForSync = retPath;
+                    this.lblRemoteFolder.Text = relativePath;
+                    _device.FileSyncCfg._remoteFolderForSync = relativePath;
                     if (OnModified != null)
                     {
                         OnModified();
