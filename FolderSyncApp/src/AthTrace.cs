@@ -53,9 +53,8 @@ namespace Pritebex.FolderSyncApp
 							  SourceLevels.Warning | SourceLevels.ActivityTracing);
 				_traceSource.Listeners.Add(eventLogTraceListener);
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				string x = e.Message;
 			}
 
 			// TraceSource loads the listeners named in the application configuration. Without one
@@ -115,11 +114,10 @@ namespace Pritebex.FolderSyncApp
 			// For example, at 14:03:07.125 on managed thread 10 this gives "14:03:07.125  [ A]
 			// msg". The thread id is in hex, right-aligned to two characters, and there are two
 			// spaces because the time format ends in a space.
-			string newMsg = String.Format("{0} [{1,2:X}] {2}",
+			return String.Format("{0} [{1,2:X}] {2}",
 				dt.ToString("HH:mm:ss.fff "),
 				Thread.CurrentThread.ManagedThreadId,
 				msg);
-			return newMsg;
 		}
 		public static void Error(string msg)
 		{

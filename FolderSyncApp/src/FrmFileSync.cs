@@ -474,8 +474,7 @@ namespace Pritebex.FolderSyncApp
 			if (_underLineOnMouseOver)
 			{
 
-				FontStyle fontstyle = (FontStyle.Underline);
-				this.Font = new Font(this.Font, fontstyle);
+				this.Font = new Font(this.Font, FontStyle.Underline);
 				if (!this.FixedColor)
 				{
 					this.ForeColor = System.Drawing.SystemColors.HotTrack;
@@ -507,8 +506,7 @@ namespace Pritebex.FolderSyncApp
 			{
 				this.ForeColor = System.Drawing.SystemColors.MenuText;
 			}
-			FontStyle fontstyle = (FontStyle.Regular);
-			this.Font = new Font(this.Font, fontstyle);
+			this.Font = new Font(this.Font, FontStyle.Regular);
 			this.Cursor = saved;
 		}
 
