@@ -401,7 +401,7 @@ namespace Pritebex.FolderSyncApp
 		Color _footNoteForeColor = Color.Black;
 
 		/// <summary>
-		/// Gets or sets FlatRanButton's ToolTip Text
+		/// Gets or sets MyFlatButton's ToolTip Text
 		/// </summary>
 		public string TipText
 		{
@@ -416,7 +416,7 @@ namespace Pritebex.FolderSyncApp
 		}
 
 		/// <summary>
-		/// Gets or sets FlatRanButton's Mouse-Over Underline state
+		/// Gets or sets MyFlatButton's Mouse-Over Underline state
 		/// </summary>
 		public bool MouseOverUnderLine
 		{
@@ -431,7 +431,7 @@ namespace Pritebex.FolderSyncApp
 		}
 
 		/// <summary>
-		/// Gets or sets FlatRanButton's Hand Cursor Effect On Mouseover
+		/// Gets or sets MyFlatButton's Hand Cursor Effect On Mouseover
 		/// </summary>
 		public bool ShowHandCursorOnMouseOver
 		{
