@@ -208,7 +208,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
             }
         }
         /// <summary>
-        /// Does nothing when idle. Otherwise it resets the machine and reports CanceledByUser.
+        /// Does nothing when idle. Otherwise it resets the machine and reports Canceled.
         /// </summary>
         public void CancelConnectionRequest()
         {

@@ -438,7 +438,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     break;
                 case NewConnReqQuickConnectStates.Timeout:
                     // A timeout while still discovering means the peer was never seen, so it is
-                    // reported as DevNotFound instead of Failed.
+                    // reported as DiscoverFail instead of ConnectFail.
                     if (lastState == NewConnReqQuickConnectStates.Discovering)
                     {
                         FireFinishEvent(ConnectionReqStatus.DiscoverFail);
@@ -489,7 +489,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         }
 
         /// <summary>
-        /// Does nothing when idle; otherwise it resets and reports Cancelled.
+        /// Does nothing when idle; otherwise it resets and reports Canceled.
         /// </summary>
         public void CancelConnectionRequest()
         {
@@ -673,8 +673,8 @@ namespace Pritebex.P2PUIMain.CustomWizard
                     FireFinishEvent(ConnectionReqStatus.Connected);
                     break;
                 case NewConnReqPinConnectStates.Timeout:
-                    // Only a timeout during discovery counts as DevNotFound. Timeouts while
-                    // waiting for a PIN or while connecting are reported as Failed.
+                    // Only a timeout during discovery counts as DiscoverFail. Timeouts while
+                    // waiting for a PIN or while connecting are reported as ConnectFail.
                     if (lastState == NewConnReqPinConnectStates.Discovering)
                     {
                         FireFinishEvent(ConnectionReqStatus.DiscoverFail);

@@ -13,7 +13,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
 {
     /// <summary>
     /// Drives one reconnection to a single previously paired display, identified by MAC. Only one
-    /// request runs at a time; a new one is accepted only from Idle.
+    /// request runs at a time; a new one is accepted only from NotInited.
     /// </summary>
     class ReconnectionRequestManager : ReconnectionRequestStateMachine
     {
@@ -57,7 +57,7 @@ namespace Pritebex.P2PUIMain.CustomWizard
         }
 
         /// <summary>
-        /// Resets to Idle before notifying, so a listener may issue a new request from inside
+        /// Resets to NotInited before notifying, so a listener may issue a new request from inside
         /// OnFinish.
         /// </summary>
         protected void FireFinishEvent(ConnectionReqStatus status)

@@ -75,7 +75,7 @@ namespace Pritebex.P2PUIMain.ObjLib
         private P2PProfile persistedGroup = default(P2PProfile);
 
         /// <summary>
-        /// Description from the last DCEVT_P2P_CONNECT_FAILED event, passed to the wizard with
+        /// Description from the last DC_Event_P2P_Connection_FAILURE event, passed to the wizard with
         /// ConnectionFailed; it is reset to empty only on the timeout triggers.
         /// </summary>
         private string connectionFailedDesc = "";
@@ -385,7 +385,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             }
             
             // The invite is sent before InvitedPeer is recorded and the state changes. The outcome
-            // arrives later, either as DCEVT_P2P_INVITATION_SUCCESS, which raises
+            // arrives later, either as an accepted DC_Event_P2P_INVITATION_RESULT, which raises
             // P2PInviteResultSuccess, or as the P2PInviteTimeout trigger, which reports
             // InvitationTimedOut.
             _p2pInf.InvitePeer(device);
@@ -578,8 +578,8 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             get
             {
-                // Reports Device when no host interface exists; CurrentOperatingMode and DcMode
-                // report None and AP in that case.
+                // Reports DC_P2P_InActive when no host interface exists; CurrentOperatingMode and
+                // DcMode report DC_Disabled and DC_Host in that case.
                 if (_hostInterface != null)
                     return _hostInterface.p2pMode;
                 return DCMode.DC_P2P_InActive;

@@ -764,7 +764,7 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             get
             {
-                // None without a host interface.
+                // DC_Disabled without a host interface.
                 if (_hostInterface != null)
                     return _hostInterface.p2pMode;
                 else
@@ -776,7 +776,7 @@ namespace Pritebex.P2PUIMain.ObjLib
         {
             get 
             {
-                // AP without a host interface, unlike CurrentOperatingMode and P2PMode.
+                // DC_Host without a host interface, unlike CurrentOperatingMode and P2PMode.
                 if (_hostInterface == null)
                     return DCMode.DC_Host;
                 return _hostInterface.p2pMode;

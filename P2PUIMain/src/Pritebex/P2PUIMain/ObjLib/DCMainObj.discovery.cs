@@ -720,7 +720,7 @@ namespace Pritebex.P2PUIMain.ObjLib
                         _WizardConnectionEventHandler(WizardConnectionEvents.InvitationTimedOut, "");
                     }
                     break;
-                // A failure reports the description left by DCEVT_P2P_CONNECT_FAILED, which may be
+                // A failure reports the description left by DC_Event_P2P_Connection_FAILURE, which may be
                 // empty; unlike the timeouts, both the handlers and the description are kept.
                 case DCStateTrigger.P2PConnectionFailed:
                     if (_p2pInf != null)
