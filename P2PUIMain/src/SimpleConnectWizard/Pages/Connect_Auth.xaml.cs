@@ -50,7 +50,6 @@ namespace SimpleConnectWizard.Pages
         //=============================================
         void HandleNextPage(Object sender, RoutedEventArgs e)
         {
-            WzMainWindow parent = this.GetParentMainWindow();
         }
 
         /// <summary>
