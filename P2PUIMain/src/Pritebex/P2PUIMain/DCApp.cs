@@ -15,11 +15,11 @@ namespace Pritebex.P2PUIMain
     {
 
         protected DCTrayWindow _dcTrayIcon;
-        protected ObjLib.DCMainObj _me;
+        protected ObjLib.DCMainObj _mainObj;
         protected DCPlugInServer _plugins;
 
 
-        public ObjLib.DCMainObj appObj { get { return _me; } }
+        public ObjLib.DCMainObj appObj { get { return _mainObj; } }
         public DCTrayWindow appMainWindow { get { return _dcTrayIcon; } }
 
         protected override void OnStartup(StartupEventArgs e)
@@ -70,12 +70,12 @@ namespace Pritebex.P2PUIMain
             AthTrace.Information("DRV Ver:" + AboutWindowContent.DriverVersion);
             AthTrace.Information("SUP Ver:" + AboutWindowContent.SupplicantVersion);
 
-            _me = new ObjLib.DCMainObj();
+            _mainObj = new ObjLib.DCMainObj();
             _dcTrayIcon = new DCTrayWindow();
             _dcTrayIcon.InitializeWindow();
             // The tray window is initialised before the adapter, so it exists when adapter work
             // starts.
-            _me.InitAdapter();
+            _mainObj.InitAdapter();
 
             _plugins = new DCPlugInServer();
 

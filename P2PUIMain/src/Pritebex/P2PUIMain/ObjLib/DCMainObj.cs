@@ -561,7 +561,7 @@ namespace Pritebex.P2PUIMain.ObjLib
         /// </summary>
         /// <param name="freq"></param>
         /// <returns></returns>
-        public static int ConvertGHzToChannel(int freq)
+        public static int ConvertMHzToChannel(int freq)
         {
             // freq is in MHz. 2484 gives channel 14. Below 2484, 2437 gives (2437-2407)/5 = 6. In
             // 4900–4980, 4920 gives 256 - 80/5 = 240. In 2512–2732 the steps are 20 MHz, so 2532
@@ -595,7 +595,7 @@ namespace Pritebex.P2PUIMain.ObjLib
             // missing or non-positive frequency gives 0.
             if (freq > 0)
             {
-                return ConvertGHzToChannel(freq);
+                return ConvertMHzToChannel(freq);
             }
             return 0;
         }

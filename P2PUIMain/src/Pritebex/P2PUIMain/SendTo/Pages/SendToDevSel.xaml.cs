@@ -77,9 +77,9 @@ namespace Pritebex.P2PUIMain.SendTo.Pages
         private void NeighbourList_SelectionChangedEvent(object sender, SelectionChangedEventArgs e)
         {
             DCDevice dev = NeighbourList.SelectedDevice as DCDevice;
-            IPAddress selfIp = IPAddress.Parse("0.0.0.0");
+            IPAddress noAddress = IPAddress.Parse("0.0.0.0");
 
-            if (dev != null && dev.ipAddress.ToString() != selfIp.ToString())
+            if (dev != null && dev.ipAddress.ToString() != noAddress.ToString())
             {
                 // The destination is the device's public users share built from its name, e.g.
                 // name "PC1" gives \\PC1\Users\Public.
@@ -97,8 +97,8 @@ namespace Pritebex.P2PUIMain.SendTo.Pages
         private void DeviceDoubleClicked(Object _device)
         {
             DCDevice dev = _device as DCDevice;
-            IPAddress selfIp = IPAddress.Parse("0.0.0.0");
-            if (dev != null && dev.ipAddress.ToString() != selfIp.ToString())
+            IPAddress noAddress = IPAddress.Parse("0.0.0.0");
+            if (dev != null && dev.ipAddress.ToString() != noAddress.ToString())
             {
                 DCFTManager.Instance.DestFolderPath = @"\\" + dev.name + @"\Users\Public";
                 // Unlike selection, a double-click skips the Next step and jumps straight to the
