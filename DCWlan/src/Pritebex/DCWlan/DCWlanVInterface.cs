@@ -670,22 +670,22 @@ namespace Pritebex.DCWlan
             get
             {
                 DCPowerSetting pwSet;
-                int ret;
+                _WLAN_POWER_SETTING ret;
 
-                ret = (int)m_pAdapter.GetPowerSetting();
+                ret = m_pAdapter.GetPowerSetting();
                 pwSet = DCPowerSetting.DC_Power_Saving_Unknown;
                 switch (ret)
                 {
-                    case 0:
+                    case _WLAN_POWER_SETTING.wlan_power_setting_no_saving:
                         pwSet = DCPowerSetting.DC_Power_Saving_None;
                         break;
-                    case 1:
+                    case _WLAN_POWER_SETTING.wlan_power_setting_low_saving:
                         pwSet = DCPowerSetting.DC_Power_Saving_Low;
                         break;
-                    case 2:
+                    case _WLAN_POWER_SETTING.wlan_power_setting_medium_saving:
                     // Driver values 2 and 3 both count as high saving, so reading the value back
                     // after a set cannot tell medium from maximum.
-                    case 3:
+                    case _WLAN_POWER_SETTING.wlan_power_setting_maximum_saving:
                         pwSet = DCPowerSetting.DC_Power_Saving_High;
                         break;
                     default:
@@ -843,14 +843,14 @@ namespace Pritebex.DCWlan
 
             // The window handle is converted before the adapter check, so a zero handle still
             // reaches the native dialog.
-            HWND__* param1 = (HWND__ *)ptrOfHWND.ToPointer();
+            HWND__* hWnd = (HWND__ *)ptrOfHWND.ToPointer();
 
             if (m_pAdapter == null)
             {
                 throw new DCException("Cannot open adapter interface");
             }
 
-            dwStatus = m_pAdapter.EditProfileUI(profileName, param1);
+            dwStatus = m_pAdapter.EditProfileUI(profileName, hWnd);
             if (0 != dwStatus)
             {
                 throw new DCException(new StringWlanError(dwStatus));
