@@ -14,7 +14,7 @@ internal class NativeWFDAdapter : DCWFDInterface
     /// Takes any sub-element through its base type; any exception is swallowed, so a setter never
     /// throws from here.
     /// </summary>
-    private void SetDisplayIEs(DCWFDInfoSubElement i)
+    private void SetDisplayIEs(DCWFDInfoSubElement subElement)
     {
         try
         {
