@@ -112,10 +112,7 @@ using Pritebex.DCWlan;
         public static void RaiseDCEvent(Guid intf, DCEventType e, Object desc)
         {
             System.ValueType adapterId = null;
-            DCEventArgs arg = null;
-            arg = new DCEventArgs(e, desc);
 
-            adapterId = null;
             m_mut.WaitOne();
             try
             {

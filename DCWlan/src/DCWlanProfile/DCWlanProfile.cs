@@ -441,7 +441,6 @@ namespace DCWlanProfile
         private string GetDCWpaPSK()
         {
             string key = null;
-            key = null;
             if(this.MSM.security.sharedKey.keyType ==  WLANProfileMSMSecuritySharedKeyKeyType.passPhrase && this.MSM.security.sharedKey.ProtectedField == false)
             {
                 key= this.MSM.security.sharedKey.keyMaterial;

@@ -41,7 +41,7 @@ namespace Pritebex.DCWlan
                 container.Add(this);
                 InitializeComponent();
 
-                uint intfStatus = GetWlanAdapter();
+                GetWlanAdapter();
                 if (m_pAdapter == null)
                 {
                     throw new DCException("System Error: Cannot open wlan interface");
@@ -799,8 +799,6 @@ namespace Pritebex.DCWlan
         /// </summary>
         public DCProfile GetProfile(String profileName)
         {
-            DCProfile profile = null;
-
             NativeWifi.traceSrc.TraceInformation("Pritebex::DCWlan::DCWlanVInterface::GetProfile:  {0} ", profileName);
 
             if (m_pAdapter == null)
@@ -808,9 +806,7 @@ namespace Pritebex.DCWlan
                 throw new DCException("Cannot open adapter interface");
             }
 
-            profile = m_pAdapter.GetProfile(profileName);
-
-            return profile;
+            return m_pAdapter.GetProfile(profileName);
         }
 
         /// <summary>
@@ -818,16 +814,9 @@ namespace Pritebex.DCWlan
         /// </summary>
         public DCHostProfile GetFirstHostProfile()
         {
-            DCHostProfile profile = null;
-
             NativeWifi.traceSrc.TraceInformation("Pritebex::DCWlan::DCWlanVInterface::GetFirstHostProfile: ");
-            
-            profile = null;
 
-            profile = m_pAdapter.GetHostProfile();
-            if (profile != null)
-                return profile;
-            return profile;
+            return m_pAdapter.GetHostProfile();
         }
 
         /// <summary>
@@ -932,19 +921,14 @@ namespace Pritebex.DCWlan
         /// </summary>
         public string ExportProfile(string profileName)
         {
-            string profile = null;
-
             NativeWifi.traceSrc.TraceInformation("Pritebex::DCWlan::DCWlanVInterface::ExportProfile:  {0} ", profileName);
-
-            profile = null;
 
             if (m_pAdapter == null)
             {
                 throw new DCException("Cannot open adapter interface");
             }
 
-            profile = m_pAdapter.ExportProfile(profileName);
-            return profile;
+            return m_pAdapter.ExportProfile(profileName);
         }
 		
         /// <summary>
@@ -997,19 +981,14 @@ namespace Pritebex.DCWlan
         /// </summary>
         public DCNetwork[] GetNetworkList()
         {		
-            DCNetwork[] networks = null;
-
             NativeWifi.traceSrc.TraceInformation("Pritebex::DCWlan::DCWlanVInterface::GetNetworkList: ");
-            networks = null;
 
             if (m_pAdapter == null)
             {
                 throw new DCException("Cannot open adapter interface");
             }
 
-            networks = m_pAdapter.GetBSSScanList();
-
-            return networks;
+            return m_pAdapter.GetBSSScanList();
         }
 
         /// <summary>
