@@ -33,7 +33,7 @@ namespace Pritebex.DCWlan
         internal DCWlanVInterface(System.ComponentModel.IContainer container)
         {
             _mode = DCMode.DC_Client;
-            bool retval = false;
+            bool constructed = false;
             try
             {
                 // The component joins the container before the adapter is opened. The failure path
@@ -47,20 +47,20 @@ namespace Pritebex.DCWlan
                     throw new DCException("System Error: Cannot open wlan interface");
                 }
                 NativeWifi.RegisterAdapterEvents(this);
-                retval = true;
+                constructed = true;
             }
             finally
             {
                 // When the adapter cannot be opened, the partly built component is disposed before
                 // the exception leaves the constructor.
-                if (!retval) base.Dispose(true);
+                if (!constructed) base.Dispose(true);
             }
         }
 
         internal DCWlanVInterface(string wlanInterfaceName)
         {
             _mode = DCMode.DC_Client;
-            bool retval = false;
+            bool constructed = false;
             try
             {
                 InitializeComponent();
@@ -73,18 +73,18 @@ namespace Pritebex.DCWlan
                         throw new DCException("No Adapter found");
                 }
                 NativeWifi.RegisterAdapterEvents(this);
-                retval = true;
+                constructed = true;
             }
             finally
             {
-                if (!retval) base.Dispose(true);
+                if (!constructed) base.Dispose(true);
             }
         }
 
         internal DCWlanVInterface(Guid guidInterface)
         {
             _mode = DCMode.DC_Client;
-            bool retval = false;
+            bool constructed = false;
             try
             {
                 InitializeComponent();
@@ -97,11 +97,11 @@ namespace Pritebex.DCWlan
                         throw new DCException("No Adapter found");
                 }
                 NativeWifi.RegisterAdapterEvents(this);
-                retval = true;
+                constructed = true;
             }
             finally
             {
-                if (!retval) base.Dispose(true);
+                if (!constructed) base.Dispose(true);
             }
         }
 
@@ -111,7 +111,7 @@ namespace Pritebex.DCWlan
         internal DCWlanVInterface()
         {
             _mode = DCMode.DC_Client;		
-            bool retval = false;	
+            bool constructed = false;	
             try
             {
                 InitializeComponent();
@@ -125,11 +125,11 @@ namespace Pritebex.DCWlan
                         throw new DCException("No Adapter found");
                 }
                 NativeWifi.RegisterAdapterEvents(this);
-                retval = true;
+                constructed = true;
             }
             finally
             {
-                if (!retval) base.Dispose(true);
+                if (!constructed) base.Dispose(true);
             }				
         }	
 
